@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// No members or behaviour.
+/// </summary>
+public class CityNavigator : MonoBehaviour {      
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to MenuNavigator.
+/// </summary>
+public class ConfirmationNavigator : MenuNavigator {
+}

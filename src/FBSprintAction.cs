@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Action subclass that adds nothing.
+/// </summary>
+public class FBSprintAction : Action
+{
+}

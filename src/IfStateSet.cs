@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to the base Action.
+/// </summary>
+public class IfStateSet : Action {
+}

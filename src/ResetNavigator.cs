@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to MenuNavigator.
+/// </summary>
+public class ResetNavigator : MenuNavigator{
+
+
+}

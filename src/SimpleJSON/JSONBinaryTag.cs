@@ -1,0 +1,16 @@
+namespace SimpleJSON
+{
+	/// <summary>
+	/// Type tags written before each node in the binary JSON format.
+	/// </summary>
+	public enum JSONBinaryTag
+	{
+		Array = 1,
+		Class = 2,
+		Value = 3,
+		IntValue = 4,
+		DoubleValue = 5,
+		BoolValue = 6,
+		FloatValue = 7
+	}
+}

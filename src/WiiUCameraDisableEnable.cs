@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WiiUCameraDisableEnable : MonoBehaviour
+{
+    void OnLevelWasLoaded(int level)
+    {
+    }
+}
