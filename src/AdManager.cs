@@ -163,7 +163,7 @@ public class AdManager : MonoBehaviour
         // this check could most likely fail on the main menu, so checking to see if we even have
         // a mission manager is a first order of business.
 
-        bool levelAllowsAds = MissionManager.Get() != null && MissionManager.Get().GetMissionState(TARGET_LEVEL_TO_ENABLE_ADS) >= MissionManager.MissionState.Completed;
+        bool levelAllowsAds = MissionManager.Get() != null && MissionManager.Get().GetMissionState(TARGET_LEVEL_TO_ENABLE_ADS) >= LevelSelection.LevelSelectState.COMPLETED_0;
         // The level must also allow ads: either the target mission is completed or the loaded
         // level index is above 6.
         return adTimer && (levelAllowsAds || levelIndex);

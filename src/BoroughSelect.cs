@@ -352,12 +352,12 @@ public class BoroughSelect : MonoBehaviour
                 // - Update state to indicate current status of diamonds completed
                 if (numGoalsCompleted > 0 && state == LevelSelection.LevelSelectState.UNLOCKED)
                 {
-                    MissionManager.Get().SetMissionState(child.name, (LevelSelection.LevelSelectState)((int)LevelSelection.LevelSelectState.COMPLETED + numGoalsCompleted));
+                    MissionManager.Get().SetMissionState(child.name, (LevelSelection.LevelSelectState)((int)LevelSelection.LevelSelectState.COMPLETED_0 + numGoalsCompleted));
                 }
 
                 // Uses the state read before the write above, so a job promoted on this pass earns
                 // its completion point only on a later call.
-                if (state >= LevelSelection.LevelSelectState.COMPLETED)
+                if (state >= LevelSelection.LevelSelectState.COMPLETED_0)
                 {
                     ++curPoints;
                 }

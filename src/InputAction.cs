@@ -85,7 +85,7 @@ public class InputAction : MonoBehaviour
 
         if (m_gamePadSelection)
         {
-            if (m_gamePadButton != VirtualController.Button.NONE)
+            if (m_gamePadButton != VirtualController.Button.None)
             {
                 if (m_objectSelection)
                 {

@@ -858,7 +858,7 @@ public class MissionManager
 		{
 			// This relies on the order of the LevelSelectState values: every state from COMPLETED
 			// onward counts as won.
-			if(MissionManager.Get().GetMissionState(mission) >= LevelSelection.LevelSelectState.COMPLETED) //Check to see if the level has been won
+			if(MissionManager.Get().GetMissionState(mission) >= LevelSelection.LevelSelectState.COMPLETED_0) //Check to see if the level has been won
 			{
 				numGoals++;
 				if(MissionManager.Get().DidCompleteTimeGoal(mission))
@@ -965,7 +965,7 @@ public class MissionManager
 		int numSkipped = levels.Count;
 		foreach(string levelID in levels)
 		{
-			if(Get().GetMissionState(levelID) >= LevelSelection.LevelSelectState.COMPLETED)
+			if(Get().GetMissionState(levelID) >= LevelSelection.LevelSelectState.COMPLETED_0)
 			{
 				--numSkipped;
 			}
@@ -1052,7 +1052,7 @@ public class MissionManager
 			
 			foreach(string mission in reqMissionList)
 			{
-				if(GetMissionState(mission) < LevelSelection.LevelSelectState.COMPLETED)
+				if(GetMissionState(mission) < LevelSelection.LevelSelectState.COMPLETED_0)
 				{
 					reqMissions = false;
 					break;
@@ -1077,7 +1077,7 @@ public class MissionManager
 			if(info.m_jobName.ToUpper().Contains("_LOST"))
 				continue;
 			
-			if(info.LevelState < LevelSelection.LevelSelectState.COMPLETED)
+			if(info.LevelState < LevelSelection.LevelSelectState.COMPLETED_0)
 			{
 				everyMission = false;
 				break;

@@ -136,7 +136,7 @@ public class PanelManager : MonoBehaviour
 			}
         }
 
-        GameManager.PlaySound(m_sndAnimateIn, null);
+        GameManager.PlaySound(m_sndAnimateIn);
 		// AnimateOutPanel above left the outgoing panel as current. If no panel matches panelName,
 		// nothing is current afterwards.
 		m_curShowingPanel = null;
@@ -231,7 +231,7 @@ public class PanelManager : MonoBehaviour
             }
             else
             {
-				GameManager.PlaySound(m_sndAnimateOut, null);
+				GameManager.PlaySound(m_sndAnimateOut);
 
 				PopupCreator.ShowNextPopup();
 				// This is the first-visit flow. Closing any other panel returns to the briefing.

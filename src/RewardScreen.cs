@@ -133,7 +133,7 @@ public class RewardScreen : MonoBehaviour
         for (int i = 0; i < itemToUnlock.Length; i++)
         {
             // Store.UnlockItem must return true, so items already unlocked are not shown again.
-            if (itemToUnlock[i] != string.Empty && itemToUnlock[i] != "None" && Store.UnlockItem(itemToUnlock[i]))
+            if (itemToUnlock[i] != string.Empty && itemToUnlock[i] != "None" && Store.UnlockItem(itemToUnlock[i], false, null))
             {
                 m_rewards[m_numRewards].m_text.text = StringTranslator.GetString("UNLOCKED_" + itemToUnlock[i]);
                 m_rewards[m_numRewards].m_icon.renderer.material.mainTexture = Store.Get().GetIcon(Store.GetItemWithName(itemToUnlock[i]));

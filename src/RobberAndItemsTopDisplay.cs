@@ -78,7 +78,7 @@ public class RobberAndItemsTopDisplay : MonoBehaviour
         int curAvailableSlot = 0;
         for (int i = 0; i < numFreeItemSlots; i++)
         {
-            if (m_robberInfo.m_items[i].m_slotState == RobberInfoItem.SlotState.Free)
+            if (m_robberInfo.m_items[i].m_slotState == RobberInfo.ItemSlot.SLOT_STATE.FILLED)
             {
                 // Free items beyond the icon count are skipped.
                 if (curAvailableSlot >= m_itemIcons.Count)

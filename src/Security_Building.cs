@@ -331,9 +331,9 @@ public class Security_Building : CNR_Building
 		if(!actor)
 			return base.GetWaitTime(actor);
 		Robber r = actor.GetComponent<Robber>();
-		if(r && r.robberType == Robber.RobberType.INFORMANT)
+		if(r && r.robberType == RobberInfo.ACCOMPLICE_TYPE.HACKER)
 		{
-			// An informant gets -1 while the alarm is linked to a bank and 0 once it is not.
+			// The hacker (the informant of old) gets -1 while the alarm is linked to a bank and 0 once it is not.
 			if(bankBuilding)
 				return -1;
 			return 0;

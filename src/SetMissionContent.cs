@@ -54,7 +54,7 @@ public class SetMissionContent : Action
         {
             // A completed level shows its high score instead of the cash reward; the high score
             // meshes are optional and are null-checked, the cash meshes are not.
-            if (missionMng.GetMissionState(m_levelName) >= LevelSelection.LevelSelectState.COMPELETED_LEVEL)
+            if (missionMng.GetMissionState(m_levelName) >= LevelSelection.LevelSelectState.COMPLETED_0)
             {
                 if (m_highScoreTitle)
                 {

@@ -1,0 +1,53 @@
+using System.IO;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+public class BootTests
+{
+	[Fact]
+	public void TitleBootReadsTheDataAndTheSaveComesBackOnTheNextStart()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		Assert.Empty(Host.Exceptions);
+		Assert.Equal("0_Title", Application.loadedLevelName);
+		Assert.Equal(LevelSelection.LevelSelectState.UNLOCKED, MissionManager.Get().GetMissionState(StringTranslator.GetString("FIRST_LEVEL")));
+		Assert.True(InventoryManager.Get().AllRobbers.Count > 1);
+		Assert.NotNull(Store.GetItemWithName("SafeTool"));
+		Host.PauseApplication(true);
+		Assert.True(Apmetrix.instance.sessionOpen);
+
+		GameManager.Instance.m_showOpening = false;
+		SaveManager.Save();
+		JSONNode data = JSONNode.LoadFromStream(File.OpenRead(TestWorld.SaveFile))["data"];
+		foreach (string key in new[] { "GameManager", "Missions", "LevelFailRecord", "AllRobberInfo", "Inventory", "PurchaseHistory", "AudioManager" })
+			Assert.True(data[key] != null, key);
+
+		TestWorld.Restart();
+		Assert.False(GameManager.Instance.m_showOpening);
+	}
+
+	[Fact]
+	public void BackKeyOnTheTitleAsksToQuitAndYesEndsTheProgram()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		Host.PressKey(KeyCode.Escape);
+		GameObject popup = TestWorld.Popup();
+		Assert.Equal(StringTranslator.GetString("QUIT_MESSAGE_TITLE"), TestWorld.Text(popup, "Title"));
+		Assert.Equal(StringTranslator.GetString("QUIT_GAME_MESSAGE"), TestWorld.Text(popup, "Message"));
+		Assert.Equal(StringTranslator.GetString("NO_TEXT"), TestWorld.Text(popup, "Button2/Text"));
+
+		Host.Tap(popup.transform.Find("Button2").gameObject);
+		Host.Run(0.2f);
+		Assert.Null(TestWorld.Popup());
+		Assert.False(Host.QuitRequested);
+
+		Host.PressKey(KeyCode.Escape);
+		Host.Run(0.5f);
+		Host.Tap(TestWorld.Popup().transform.Find("Button1").gameObject);
+		Host.Run(0.5f);
+		Assert.True(Host.QuitRequested);
+	}
+}
