@@ -34,7 +34,7 @@ public static class Boot
 		Camera camera = cam.AddComponent<Camera>();
 		camera.orthographic = true;
 		camera.depth = 10;
-		camera.cullingMask = 1 << LayerMask.NameToLayer("GUI");
+		camera.cullingMask = (1 << LayerMask.NameToLayer("GUI")) | (1 << LayerMask.NameToLayer("FG"));
 		cam.transform.position = new Vector3(0, 0, -10);
 		cam.AddComponent<GUICamera>();
 		return camera;
@@ -61,7 +61,7 @@ public static class Boot
 
 		GameObject input = new GameObject("InputSelection");
 		InputSelection selection = input.AddComponent<InputSelection>();
-		selection.m_guiSelection.m_selectableLayers = 1 << LayerMask.NameToLayer("GUI");
+		selection.m_guiSelection.m_selectableLayers = (1 << LayerMask.NameToLayer("GUI")) | (1 << LayerMask.NameToLayer("FG"));
 		selection.m_worldSelection.m_cameraName = "Main Camera";
 
 		GuiCamera();

@@ -315,9 +315,9 @@ public class AccompliceTabInfo : Action
 		
 		InventoryManager.Get().SetCurrentRobberInfo(m_index);
 		InventoryManager.Get().GiveRobberInformation();
-		// Hire counts as done only when the robber has an owner object and is not arrested;
-		// otherwise false is returned and the panel stays open.
-		if(robber.GetOwner() && !robber.IsArrested)
+		// Hire counts as done only when the robber has an owner object, is not arrested and its
+		// cost is paid; otherwise false is returned and the panel stays open.
+		if(robber.GetOwner() && !robber.IsArrested && InventoryManager.Get().TakeFatBucks(robber.GetCost()))
 		{
 			robber.GetOwner().GetComponent<Robber>().Show();
 			PanelManager.Get().AnimateOutPanel("AccomplicePanel");
@@ -355,15 +355,13 @@ public class AccompliceTabInfo : Action
 	
 	bool FireAccomplice()
 	{
-		// The robber is removed from the current slot before m_employmentSecured is checked, so a
-		// secured robber still goes through this step even though false is returned.
-		InventoryManager.Get().RemoveCurrentRobberInfo(m_index);
-		InventoryManager.Get().GiveRobberInformation();
 		RobberInfo robber = InventoryManager.Get().Robbers[m_index];
 		if(robber.m_employmentSecured)
 		{
 			return false;
 		}
+		InventoryManager.Get().RemoveCurrentRobberInfo(m_index);
+		InventoryManager.Get().GiveRobberInformation();
 		// Refunds the robber's full cost when fired.
 		InventoryManager.Get().GiveFatBucks(robber.GetCost());
 		if(robber.GetOwner() && !robber.IsArrested)

@@ -351,16 +351,19 @@ public class AudioManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Flags are set to the opposite of the target so the toggles flip them back. For example, mute
-	/// = true sets them false, and the toggles leave true and apply it to each source.
+	/// Flags are set to the opposite of the target so the toggles flip them back and apply it to each
+	/// source; the target keeps what the player muted, and the player's flags are put back after.
 	/// </summary>
 	private void MuteAllSounds(bool mute) {
+		bool playerSFX = muteSFX, playerMusic = muteMusic;
 		//dirty hack, but easier then somethign stupid like a delegate
-		muteSFX = !mute;
-		muteMusic = !mute;
+		muteSFX = !(mute || playerSFX);
+		muteMusic = !(mute || playerMusic);
 
 		ToggleSFX();
 		ToggleMusic();
+		muteSFX = playerSFX;
+		muteMusic = playerMusic;
 	}
 
 	private void StopPausedSounds()

@@ -9,12 +9,12 @@ public class BlockLastAction : Action
 	}
 	
 	/// <summary>
-	/// Clears the shared static flag on destroy whatever m_resetOnDestroy holds, even if another
-	/// blocker set it.
+	/// With m_resetOnDestroy, clears the shared static flag on destroy, even if another blocker set it.
 	/// </summary>
 	protected override void OnDestroy ()
 	{
-		StartLastAction.m_blockLastAction = false;
+		if (m_resetOnDestroy)
+			StartLastAction.m_blockLastAction = false;
 		base.OnDestroy ();
 	}
 }

@@ -59,12 +59,11 @@ public class BoroughSelection : Action
         {
             if (Locked())
             {
-                // Complete and Unlocked set the same material; m_completedMat is never assigned.
                 mesh.material = m_lockedMat;
             }
             else if (Complete())
             {
-                mesh.material = m_unlockedMat;
+                mesh.material = m_completedMat;
             }
             else if (Unlocked())
             {
@@ -170,7 +169,7 @@ public class BoroughSelection : Action
             }
             else if (Complete())
             {
-                mesh.material = m_unlockedMat;
+                mesh.material = m_completedMat;
             }
             else if (Unlocked())
             {

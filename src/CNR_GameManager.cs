@@ -1654,11 +1654,9 @@ public class CNR_GameManager : MonoBehaviour {
 	{
 		if (nodeIn.nodeType == NavNode.NodeType.BANK)
 		{
-			// Reaching a bank sets the count to 1 instead of adding to it, so readiness triggers
-			// here only when the map has exactly one bank.
 			if (banksApproached < bankList.Count)  //because it's been cleared out)
 			{
-				banksApproached = 1;
+				banksApproached++;
 				
 				if (banksApproached == bankList.Count)
 				{
@@ -1689,9 +1687,7 @@ public class CNR_GameManager : MonoBehaviour {
 	{
 		if (nodeIn.nodeType == NavNode.NodeType.BANK)
 		{
-			// Removing any bank resets the count, so approach readiness is dropped whenever the
-			// bank count is non-zero.
-			banksApproached = 0;
+			banksApproached--;
 			{
 				if (banksApproached < bankList.Count)
 				{

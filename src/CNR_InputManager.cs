@@ -619,10 +619,15 @@ public class CNR_InputManager : MonoBehaviour
 	void Update ()
 	{
 		// Input is dropped entirely while stopped, while world selection is blocked, or while
-		// paused, including the pending start, reset and exit checks.
+		// paused, including the pending start, reset and exit checks; only the pause menu's own
+		// buttons still answer while paused.
 		if (m_stopInput || InputSelection.m_blockWorldSelection) return;
 
-		if(gameManager != null && gameManager.GetGamePaused ()) return; 
+		if(gameManager != null && gameManager.GetGamePaused ()) {
+			DetectElements (0, Input.mousePosition);
+			if (Input.GetButtonDown ("Fire1") && curTarget [0] != null && curTarget [0].tag == "PAUSE_MENU") StartClick (0);
+			return;
+		}
 
 		if (HUD_Target != null) {
 			if (HUD_Target.transform.FindChild ("TopLeft")) { 

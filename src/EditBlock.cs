@@ -40,6 +40,14 @@ public class EditBlock : MonoBehaviour {
     }
     
     public virtual void HandleEvent(Event curEvent) {
+        // GUI positions run from the top left; the ray wants screen positions from the bottom left.
+        Ray mouseRay = Camera.main.ScreenPointToRay(new Vector3(curEvent.mousePosition.x, Screen.height - curEvent.mousePosition.y, 0));
+        switch(curEvent.type) {
+            case UnityEngine.EventType.MouseDown: HandleMouseDown(curEvent.mousePosition, mouseRay, curEvent.button); break;
+            case UnityEngine.EventType.MouseMove: case UnityEngine.EventType.MouseDrag: HandleMouseMove(curEvent.mousePosition, mouseRay); break;
+            case UnityEngine.EventType.KeyDown: HandleKeyDown(curEvent.keyCode); break;
+            case UnityEngine.EventType.KeyUp: HandleKeyUp(curEvent.keyCode); break;
+        }
     }
     
     protected virtual void HandleMouseDown(Vector2 mousePosition, Ray mouseRay, int button) {

@@ -45,6 +45,7 @@ public class GooglePlayAchievements : AchievementsManager
 
 	public override void ResetAchievements()
 	{
+		completedProgress.Clear();
 		using (AndroidJavaClass plugin = new AndroidJavaClass("com.renraria.fatcity.GooglePlayUnityInterface"))
 		{
 			plugin.CallStatic("ResetAchievements");

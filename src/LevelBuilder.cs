@@ -125,6 +125,14 @@ public class LevelBuilder : EditBlock
 	
 	private void CreateNodes(float startX, float startY, float endX, float endY)
 	{
+		// One node per whole step from the start, end values exclusive as in RemoveNodes.
+		for(float x = startX; x < endX; x++)
+		{
+			for(float y = startY; y < endY; y++)
+			{
+				CreateNode(new Vector3(gridStartPos.x + x * nodeOffset.x, gridStartPos.y, gridStartPos.z + y * nodeOffset.y)).name = "NavNode" + x + "x" + y;
+			}
+		}
 	}
 	
 	private void RemoveNodes(int startX, int startY, int endX, int endY)
@@ -182,7 +190,10 @@ public class LevelBuilder : EditBlock
 	
 	public GameObject CreateNode(Vector3 position)
 	{
-		return null;
+		GameObject node = (GameObject)Instantiate(toolkit.basicNode, position, Quaternion.identity);
+		objects.Add(node);
+		AddToMap(node);
+		return node;
 	}
 	
 	public void AddToActors(GameObject actor)
@@ -1129,7 +1140,6 @@ public class LevelBuilder : EditBlock
 					{
 						robber.NavNodeList.RemoveRange(1, robber.NavNodeList.Count-1);
 					}
-					robber.NavNodeList.Clear();
 
 					foreach(string strName in path.lastPath)
 					{

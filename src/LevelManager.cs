@@ -55,8 +55,8 @@ public class LevelManager : MonoBehaviour
     // When loaded from another scene
     void OnLevelWasLoaded(int level)
     {
-        // m_currentLevel is never changed from "Title" in this class, so this shows only the
-        // object named "Title".
+        // Only the child object whose name equals the newly loaded scene name stays active.
+        m_currentLevel = Application.loadedLevelName;
         for(int a=0;a<m_levels.Length;++a)
         {
             if(m_levels[a].name == m_currentLevel)

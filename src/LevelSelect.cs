@@ -30,6 +30,7 @@ public class LevelSelect : MonoBehaviour {
 					levelSelectScript.SetLevelSelect(this);
 					levelSelectScript.SetUnlock(state);
 					levelClickScripts.Add(levelSelectScript);
+					++lvl;
 				}
 			}
 		}

@@ -176,13 +176,9 @@ public class LoadingScreen : MonoBehaviour
 
 	} // Update
 	
-	/// <summary>
-	/// Returns true while the background is active, which is the opposite of what the name
-	/// suggests.
-	/// </summary>
 	public bool IsLoadingScreenHidden()
 	{
-		return m_bgTexture.activeSelf;
+		return !m_bgTexture.activeSelf;
 	}
 
 	// Use this to make the loading screen reset all in-level related things

@@ -506,11 +506,10 @@ public class Menu : MonoBehaviour
 
 		AdjustMenuHeight();
 
-		// A seven-item list is taken to be the settings page, whose last button is moved to x 1 in
-		// local space.
-		if( numItems == 7 )
+		// The settings page's last button (LANGUAGE) is moved to x 1 in local space.
+		if( isSettingItem )
 		{
-			Transform t = m_settingsButtons[6].transform;
+			Transform t = m_settingsButtons[numItems - 1].transform;
 			t.localPosition = new Vector3( 1, t.localPosition.y, t.localPosition.z );
 		}
 

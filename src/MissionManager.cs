@@ -900,10 +900,8 @@ public class MissionManager
 			bool isCorrectBorough = StringTranslator.GetString(pair.Value.m_location).Contains(location);				
 			if(isCorrectBorough)
 			{
-				// The list holds job names, not dictionary keys, and callers pass them to
-				// GetMissionState. That lookup only finds a mission whose JobName equals its
-				// LevelName; any other mission reads as LOCKED.
-				result.Add(pair.Value.m_jobName);
+				// The list holds dictionary keys (level names), which callers pass to GetMissionState.
+				result.Add(pair.Key);
 				
 			}
 		}

@@ -200,8 +200,7 @@ public class NotificationBehavior : MonoBehaviour
 
     static void RegisterImmediateNotification(NotificationBehavior notification)
     {
-        // IsEnabled always returns false here, so any non-empty queue takes this branch and jumps
-        // the new notice ahead of the current first one.
+        // A first notice not shown yet is jumped: the new notice goes ahead of it.
         if (mActiveNotifications.Count > 0 && !IsEnabled(mActiveNotifications[0]))
         {
             mActiveNotifications[0].gameObject.SetActive(false);
@@ -217,6 +216,14 @@ public class NotificationBehavior : MonoBehaviour
     static bool IsEnabled(NotificationBehavior notification)
     {
         bool isEnabled = false;
+        // Shown when the children that SetEnabled switches are on.
+        foreach (Transform xform in notification.transform)
+        {
+            if (xform.name != "Button1" && xform.name != "Button2" && xform.name != "SingleButton")
+            {
+                isEnabled = xform.gameObject.activeSelf;
+            }
+        }
 
         return isEnabled;
     }
@@ -227,10 +234,9 @@ public class NotificationBehavior : MonoBehaviour
 
         if (mActiveNotifications.Count > 0)
         {
-            // Reactivates the last notice in the list, not the first.
-            mActiveNotifications[mActiveNotifications.Count - 1].gameObject.SetActive(true);
+            mActiveNotifications[0].gameObject.SetActive(true);
             // Re-enable the next notification
-            mActiveNotifications[mActiveNotifications.Count - 1].SetEnabled(true);
+            mActiveNotifications[0].SetEnabled(true);
 
             // Another notification is still displayed, so keep the popups hidden
             // and the camera movement disabled

@@ -121,6 +121,7 @@ public class PanelManager : MonoBehaviour
         {
 			if (m_curShowingPanel.GetComponent<Panel>().IsAnimatingIn())
 			{
+				m_isAnimatingIn = false;
 				return;
 			}
 

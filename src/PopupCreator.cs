@@ -147,8 +147,8 @@ public static class PopupCreator
 		string robberName = StringTranslator.GetString(robber.GetNameText());
 		int bailAmount = robber.RobberBailInformation.BailAmount;
 
-		string title = string.Format(Translate("BAIL_ACCOMPLICE_TITLE", "{0} IS IN JAIL"), robberName);
-		string message = string.Format(Translate("BAIL_ACCOMPLICE_MESSAGE", "{0} was arrested.\nPost bail of {1} fat bucks\nto get back to work now?"), robberName, bailAmount);
+		string title = string.Format(StringTranslator.GetString("BAIL_TITLE"), robberName);
+		string message = string.Format(StringTranslator.GetString("BAIL_MESSAGE"), bailAmount);
 
 		GameObject root = NewRoot("BailPopup");
 		GeneralPopupIcon popup = root.AddComponent<GeneralPopupIcon>();
@@ -165,7 +165,7 @@ public static class PopupCreator
 			buttons.Add(closeButton);
 		}
 		Popup.ButtonInfo bailButton = new Popup.ButtonInfo();
-		bailButton.m_text = string.Format(Translate("POST_BAIL_TEXT", "POST BAIL: {0}"), bailAmount);
+		bailButton.m_text = StringTranslator.GetString("POST_BAIL_TEXT");
 		bailButton.m_buttonSelected = PostBail;
 		bailButton.m_obj = request;
 		buttons.Add(bailButton);
@@ -412,14 +412,5 @@ public static class PopupCreator
 		Transform cam = guiCamera.transform;
 		popup.transform.position = cam.position + cam.forward * POPUP_DISTANCE;
 		popup.transform.rotation = cam.rotation;
-	}
-
-	/// <summary>
-	/// A key with no entry in the strings table comes back unchanged; the English text is used then.
-	/// </summary>
-	private static string Translate(string key, string fallback)
-	{
-		string text = StringTranslator.GetString(key);
-		return (text == key) ? fallback : text;
 	}
 }

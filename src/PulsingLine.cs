@@ -72,9 +72,7 @@ public class PulsingLine : MonoBehaviour
             }
         }
 
-        // Uses the layer "NavNode", while the other Make uses "NavNodes". If "NavNode" does not
-        // exist, NameToLayer returns -1.
-        line.layer = LayerMask.NameToLayer("NavNode");
+        line.layer = LayerMask.NameToLayer("NavNodes");
 
         firstWidth = maxWidth;
         secondWidth = minWidth;

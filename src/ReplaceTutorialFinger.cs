@@ -16,7 +16,9 @@ public class ReplaceTutorialFinger : MonoBehaviour
 	void Start () 
     {
         // The object destroys itself on start, so Initialize is never reached from the code here.
+        // The destroy lands at the end of the frame: Update is kept from running before it.
         Destroy(this.gameObject);
+        enabled = false;
 	}
 	
 	// Update is called once per frame

@@ -78,7 +78,7 @@ public class RobberDescWindow : MonoBehaviour
 
 				if (m_bailCostText != null)
 				{
-					m_bailCostText.text = "Cost: " + "50";
+					m_bailCostText.text = "Cost: " + robber.RobberBailInformation.BailAmount;
 				}
 			}
 			else 

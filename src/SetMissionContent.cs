@@ -282,8 +282,8 @@ public class SetMissionContent : Action
         {
             m_freeItems = new List<GameObject>();
         }
-        // Only the list is cleared here; widgets from an earlier call stay as children of this
-        // object.
+        // Widgets from an earlier call are destroyed before the list is cleared.
+        foreach (GameObject old in m_freeItems) Destroy(old);
         m_freeItems.Clear();
 
         int totalPositionSlots = m_freeItemPosition.Count;
@@ -340,6 +340,7 @@ public class SetMissionContent : Action
         {
             m_optionalItems = new List<GameObject>();
         }
+        foreach (GameObject old in m_optionalItems) Destroy(old);
         m_optionalItems.Clear();
 
         int totalPositionSlots = m_optionalItemPosition.Count;

@@ -555,7 +555,7 @@ public class Store : MonoBehaviour
 						{							  
 							for( int k = 0; k < maxItemSlots; k++ )
 							{
-								if( curRobber.GetSlotState( k ) != RobberInfo.ItemSlot.SLOT_STATE.EMPTY )
+								if( curRobber.GetSlotState( k ) != RobberInfo.ItemSlot.SLOT_STATE.FILLED )
 								{
 									curRobber.EnsureSlotAvailable( k );
 									curRobber.ReplaceItem( k, itemName, m_storeItems[i].count);
@@ -611,7 +611,7 @@ public class Store : MonoBehaviour
 			m_curPage = 0;
 		}
 		
-		UpdatePage();
+		(m_storeDisplay ? m_storeDisplay : m_storeDisplayIphone).Page(direction);
 		
 		PlaySound("NextPrevPage");
 	}

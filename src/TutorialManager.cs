@@ -71,6 +71,10 @@ public class TutorialManager : EditBlock
     private void Start()
     {
         transform.position = startPos;
+        if (!created)
+        {
+            Create();
+        }
     }
 
     public Vector3 GetAnchorPos()
@@ -647,6 +651,7 @@ public class TutorialManager : EditBlock
             if (changeTipIndex != -1)
             {
                 SwitchTip(changeTipIndex + 1);
+                waitTimer = -1;
             }
         }
     }

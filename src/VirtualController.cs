@@ -117,14 +117,27 @@ public class VirtualController : MonoBehaviour {
     }
 
 	/// <summary>
-	/// Previous state becomes current here. Pressed and Released therefore report a change only
-	/// until the next Update copies the state again.
+	/// Current state becomes previous here and is read again. Pressed and Released therefore report
+	/// a change only until the next Update copies the state again.
 	/// </summary>
 	public void Update () {
         m_lastLeftStick = m_currLeftStick;
         m_lastRightStick = m_currRightStick;
 
         m_last = m_curr;
+
+        // The engine's input fills the current state: one input button per Button name, the
+        // sticks from the input axes.
+        m_curr = 0;
+        foreach (Button button in System.Enum.GetValues(typeof(Button)))
+        {
+            if (button != Button.None && Input.GetButton(button.ToString()))
+            {
+                m_curr |= (ulong)button;
+            }
+        }
+        m_currLeftStick = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
+        m_currRightStick = new Vector2(Input.GetAxis("RightHorizontal"), Input.GetAxis("RightVertical"));
 	}
 
     /// <summary>

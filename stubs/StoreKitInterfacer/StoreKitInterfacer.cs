@@ -1,6 +1,7 @@
 // Stand-in for the StoreKitInterfacer in-app purchase plug-in (the billing bridge): a billing stand-in
 // that always answers unpaid. Answers come back through the callbacks the game registers, on this
-// object's next Update (the game sets up its "in progress" popup right after MakePurchase returns):
+// object's first Update of a later frame (the game sets up its "in progress" popup right after MakePurchase
+// returns, and a store answers after it has been shown):
 // GetProducts -> product info for every id asked; MakePurchase -> a FAILED transaction;
 // PurchaseRestoration -> an empty transaction list (nothing restored).
 // Only a test may call MarkNextPurchasePaid, which makes the next purchase come back PURCHASED.
@@ -37,8 +38,9 @@ public class StoreKitInterfacer : MonoBehaviour
 	private List<InvalidIDCallback> m_invalidIDCallbacks = new List<InvalidIDCallback>();
 	private List<TransactionsUpdateCallback> m_transactionsCallbacks = new List<TransactionsUpdateCallback>();
 
-	// Answers waiting for the next Update.
+	// Answers waiting for a later frame.
 	private List<System.Action> m_pending = new List<System.Action>();
+	private int m_askedFrame = -1;
 	private bool m_nextPurchasePaid;
 
 	public static StoreKitInterfacer instance
@@ -68,7 +70,7 @@ public class StoreKitInterfacer : MonoBehaviour
 
 	void Update()
 	{
-		if (m_pending.Count == 0)
+		if (m_pending.Count == 0 || Time.frameCount == m_askedFrame)
 			return;
 		List<System.Action> answers = new List<System.Action>(m_pending);
 		m_pending.Clear();
@@ -104,6 +106,7 @@ public class StoreKitInterfacer : MonoBehaviour
 			products.Add(p);
 		}
 		IAPProduct[] answer = products.ToArray();
+		m_askedFrame = Time.frameCount;
 		m_pending.Add(delegate
 		{
 			foreach (ProductInfoCallback cb in m_productInfoCallbacks.ToArray())
@@ -136,6 +139,7 @@ public class StoreKitInterfacer : MonoBehaviour
 
 	private void SendTransactions(List<Transaction> transactions)
 	{
+		m_askedFrame = Time.frameCount;
 		m_pending.Add(delegate
 		{
 			foreach (TransactionsUpdateCallback cb in m_transactionsCallbacks.ToArray())

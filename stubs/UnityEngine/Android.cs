@@ -1,5 +1,6 @@
 // Stand-in for the UnityEngine engine API: the Android bridge (device stand-in: no phone here; calls are
-// accepted, bridge-object results come back as further bridge objects, every other result as its default).
+// accepted and noted in Host.AndroidCalls, bridge-object results come back as further bridge objects, every other
+// result as the device's answer in Host.AndroidAnswers ("<class>.<member>") or else its default).
 using System;
 
 namespace UnityEngine
@@ -22,20 +23,25 @@ namespace UnityEngine
 
 		public AndroidJavaObject(string className, params object[] args) { m_className = className; }
 
-		public void Call(string methodName, params object[] args) { }
-		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Result<ReturnType>(); }
-		public void CallStatic(string methodName, params object[] args) { }
-		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Result<ReturnType>(); }
-		public FieldType Get<FieldType>(string fieldName) { return Result<FieldType>(); }
-		public FieldType GetStatic<FieldType>(string fieldName) { return Result<FieldType>(); }
+		public void Call(string methodName, params object[] args) { Note(methodName, args); }
+		public ReturnType Call<ReturnType>(string methodName, params object[] args) { Note(methodName, args); return Result<ReturnType>(methodName); }
+		public void CallStatic(string methodName, params object[] args) { Note(methodName, args); }
+		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { Note(methodName, args); return Result<ReturnType>(methodName); }
+		public FieldType Get<FieldType>(string fieldName) { return Result<FieldType>(fieldName); }
+		public FieldType GetStatic<FieldType>(string fieldName) { return Result<FieldType>(fieldName); }
 
 		public IntPtr GetRawClass() { return IntPtr.Zero; }
 		public IntPtr GetRawObject() { return IntPtr.Zero; }
 
 		public void Dispose() { }
 
-		private static T Result<T>()
+		private void Note(string methodName, object[] args) { Host.AndroidCalls.Add(m_className + "." + methodName + "(" + string.Join(",", args) + ")"); }
+
+		private T Result<T>(string member)
 		{
+			object answer;
+			if (Host.AndroidAnswers.TryGetValue(m_className + "." + member, out answer))
+				return (T)answer;
 			if (typeof(T) == typeof(AndroidJavaClass))
 				return (T)(object)new AndroidJavaClass("java.lang.Class");
 			if (typeof(T) == typeof(AndroidJavaObject))

@@ -16,6 +16,9 @@ namespace UnityEngine
 		public static bool QuitRequested;
 		public static bool Echo = true;
 		public static float FrameTime = 1f / 30f;
+		// The device behind the Android bridge: the calls made through it, and its answers by "<class>.<member>".
+		public static List<string> AndroidCalls = new List<string>();
+		public static Dictionary<string, object> AndroidAnswers = new Dictionary<string, object>();
 
 		public static void Write(string line)
 		{
@@ -36,6 +39,8 @@ namespace UnityEngine
 			Assets.Clear();
 			Log.Clear();
 			Exceptions.Clear();
+			AndroidCalls.Clear();
+			AndroidAnswers.Clear();
 			QuitRequested = false;
 			Time.s_time = Time.s_deltaTime = Time.s_realtime = Time.s_timeSinceLevelLoad = 0f;
 			Time.s_frameCount = 0;
@@ -71,6 +76,9 @@ namespace UnityEngine
 			if (asset is GameObject) Asset((GameObject)asset);
 			Assets[resourcePath] = asset;
 		}
+
+		// Points Application.dataPath (the project's data folder, where editor tools write) at a folder.
+		public static void SetDataPath(string path) { Application.s_dataPath = path; }
 
 		public static void LoadScene(string name)
 		{

@@ -72,7 +72,10 @@ namespace UnityEngine
 				foreach (Component c in go.m_components)
 					if (type.IsInstanceOfType(c)) result.Add(c);
 			}
-			return result.ToArray();
+			// an array of the type asked for, as the engine returns: callers cast it (GameObject[])
+			Object[] typed = (Object[])Array.CreateInstance(type, result.Count);
+			result.CopyTo(typed);
+			return typed;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static T[] FindObjectsOfType<T>() where T : Object

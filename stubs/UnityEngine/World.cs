@@ -218,8 +218,27 @@ namespace UnityEngine
 				}
 			foreach (MonoBehaviour mb in LiveScripts())
 				if (mb.m_started && IsLive(mb)) Call(mb, "LateUpdate", null);
+			Render();
 			Overlaps();
 			EndOfFrame();
+		}
+
+		// ---- rendering (nothing is drawn): each enabled camera, lowest depth first, sends the scripts on its
+		// object OnPreCull and then OnRenderImage(source, destination), as the engine does for image effects
+		static void Render()
+		{
+			List<Camera> cameras = new List<Camera>(Camera.allCameras);
+			cameras.Sort((a, b) => a.depth.CompareTo(b.depth));
+			foreach (Camera cam in cameras)
+				foreach (string message in new[] { "OnPreCull", "OnRenderImage" })
+					foreach (Component c in cam.gameObject.m_components.ToArray())
+					{
+						MonoBehaviour mb = c as MonoBehaviour;
+						MethodInfo m = (object)mb != null && mb.m_started && IsLive(mb) ? Find(mb.GetType(), message, message == "OnPreCull" ? 0 : 2) : null;
+						if (m == null) continue;
+						try { m.Invoke(mb, m.GetParameters().Length == 0 ? null : new object[] { new RenderTexture(Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32), cam.targetTexture }); }
+						catch (TargetInvocationException e) { Host.Report(e.InnerException); }
+					}
 		}
 
 		internal static void EndOfFrame()
@@ -230,7 +249,8 @@ namespace UnityEngine
 				s_pendingDestroy.Remove(pair);
 				if (pair.Key) pair.Key.DestroyNow();
 			}
-			if (s_pendingLevel != null) LoadNow();
+			// what the new scene's Awake destroys is gone before its first Update, as in the engine
+			if (s_pendingLevel != null) { LoadNow(); EndOfFrame(); }
 		}
 
 		// ---- coroutines

@@ -1,0 +1,762 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Issue 10: panels and back key, pause menu and settings, notifications and popups, tutorial, cinematics,
+// achievements and ads, gamepad navigation. Each test builds what the scene would hold and plays it.
+public class PanelTests
+{
+	const string Level = "Tutorial_Pathing";
+	static readonly string[] PanelNames = { "BriefingPanel", "StorePanel", "AccomplicePanel", "PausePanel" };
+	static Dictionary<string, GameObject> s_panels = new Dictionary<string, GameObject>(), s_tabs = new Dictionary<string, GameObject>();
+	static GameObject s_guiBar, s_close;
+	static Menu s_menu;
+	static TutorialManager s_tutorial;
+
+	// ---- scene building
+	static GameObject Make(string name, GameObject parent, float x, float y, int layer = -1)
+	{
+		GameObject go = new GameObject(name);
+		go.layer = layer >= 0 ? layer : LayerMask.NameToLayer("GUI");
+		if (parent != null) go.transform.parent = parent.transform;
+		go.transform.localPosition = new Vector3(x, y, 0f);
+		return go;
+	}
+	static TextMesh Text(string name, GameObject parent)
+	{
+		GameObject go = Make(name, parent, 0, 0);
+		go.AddComponent<MeshRenderer>();
+		return go.AddComponent<TextMesh>();
+	}
+	// A touchable GUI object that starts the action on a tap.
+	static T Tappable<T>(GameObject go, float width = 3f) where T : Action
+	{
+		go.AddComponent<BoxCollider>().size = new Vector3(width, 0.8f, 0.2f);
+		T action = go.AddComponent<T>();
+		InputAction input = go.AddComponent<InputAction>();
+		input.m_objectSelection = true;
+		input.m_leftMouse = true;
+		input.m_touchType = InputAction.TouchType.TAP;
+		input.m_action = action;
+		return action;
+	}
+	static MenuButton MenuEntry(GameObject holder, int i)
+	{
+		GameObject b = Make("Button" + (i + 1), holder, 0, 3.5f - i);
+		b.AddComponent<MeshRenderer>();
+		MenuButton button = Tappable<MenuButton>(b);
+		button.m_text = Text("Text", b);
+		button.m_longStringText = Text("LongText", b);
+		return button;
+	}
+	static string Label(GameObject button)
+	{
+		MenuButton b = button.GetComponent<MenuButton>();
+		return b.m_text.text + b.m_longStringText.text;
+	}
+
+	// A level scene: FG camera, GUI bar, panels with their tabs (the pause panel holding the menu),
+	// the game play object and a tutorial.
+	static void BuildLevel()
+	{
+		Camera fg = Make("FG_Camera", null, 0, 0, LayerMask.NameToLayer("FG")).AddComponent<Camera>();
+		fg.orthographic = true;
+		fg.cullingMask = 1 << LayerMask.NameToLayer("FG");
+		fg.transform.position = new Vector3(0, 0, -10);
+		s_guiBar = Make("GUIBar", null, 0, -4.5f);
+		GameObject gamePlay = Make("GamePlay", null, 0, 0, 0);
+		gamePlay.AddComponent<CNR_GameManager>();
+		// the map camera (its own job is elsewhere): only its plan state is read here
+		Camera main = Make("Main Camera", null, 0, 20, 0).AddComponent<Camera>();
+		main.tag = "MainCamera";
+		main.enabled = false;
+		main.gameObject.AddComponent<CameraSystem>().enabled = false;
+
+		PanelManager manager = Make("PanelManager", null, 0, 0).AddComponent<PanelManager>();
+		manager.m_tabHolder = Make("Tabs", manager.gameObject, 0, 0);
+		manager.m_panels = new List<GameObject>();
+		for (int i = 0; i < PanelNames.Length; i++)
+		{
+			string name = PanelNames[i];
+			GameObject panel = Make(name, null, 0, 0);
+			Panel script = name == "PausePanel" ? panel.AddComponent<PauseMenuPanel>() : panel.AddComponent<Panel>();
+			script.m_offsetAnimOut = new Vector2(40, 0);
+			script.m_infoHolder = Make("Info", panel, 0, 0);
+			GameObject tabParent = Make("TabParent" + name, manager.m_tabHolder, 7.5f, 3f - 2f * i);
+			tabParent.AddComponent<Tab>();
+			GameObject tab = Make("Tab" + name, tabParent, 0, 0);
+			tab.AddComponent<MeshRenderer>();
+			TabSelected selected = Tappable<TabSelected>(tab, 1.5f);
+			selected.m_panel = script;
+			selected.m_leftArrow = Make("LeftArrow", tab, -1, 0);
+			selected.m_rightArrow = Make("RightArrow", tab, 1, 0);
+			script.m_tab = tab;
+			manager.m_panels.Add(panel);
+			s_panels[name] = panel;
+			s_tabs[name] = tab;
+		}
+		s_close = Make("Close", s_panels["AccomplicePanel"], 5, 4);
+		Tappable<ClosePanel>(s_close, 1f).m_panel = s_panels["AccomplicePanel"].GetComponent<Panel>();
+
+		GameObject content = Make("PauseContent", s_panels["PausePanel"], 0, 0);
+		s_menu = content.AddComponent<Menu>();
+		s_menu.m_mainButtonHolder = Make("Main", content, 0, 0);
+		s_menu.m_settingsButtonHolder = Make("Settings", content, -3, 0);
+		s_menu.m_buttons = new List<GameObject>();
+		s_menu.m_settingsButtons = new List<GameObject>();
+		for (int i = 0; i < 4; i++) s_menu.m_buttons.Add(MenuEntry(s_menu.m_mainButtonHolder, i).gameObject);
+		for (int i = 0; i < 8; i++) s_menu.m_settingsButtons.Add(MenuEntry(s_menu.m_settingsButtonHolder, i).gameObject);
+	}
+
+	static void Open(string scene, System.Action build, float seconds = 1.5f)
+	{
+		Host.SceneBuilder = name => { Boot.BuildScene(name); if (name == scene) build(); };
+		Host.LoadScene(scene);
+		Host.Run(seconds);
+	}
+	static void Tap(GameObject go, float wait = 0.5f)
+	{
+		Host.Tap(go);
+		Host.Run(wait);
+	}
+	static void Back()
+	{
+		Host.PressKey(KeyCode.Escape);
+		Host.Run(0.5f);
+	}
+	static bool Open(string panel) { return PanelManager.IsPanelOpen(panel) && s_panels[panel].transform.position.x == 0f; }
+
+	// ---- 1. tabs and back key
+	[Fact]
+	public void FirstVisitShowsTheBriefingAndClosingItStartsThePlanThenTabsSwitchPanels()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		Open(Level, BuildLevel, 0.1f);
+		Tap(s_tabs["AccomplicePanel"]);
+		Assert.True(Open("BriefingPanel"));
+		Assert.False(s_guiBar.activeSelf);
+		Assert.False(s_tabs["StorePanel"].GetComponent<TabSelected>().IsActive());
+		Tap(s_tabs["StorePanel"]);
+		Assert.True(Open("BriefingPanel"));
+		Assert.Contains(Apmetrix.instance.loggedEvents, e => e.data[0] == "Looked at briefing screen");
+
+		Back();
+		Assert.False(PanelManager.IsPanelOpen("BriefingPanel"));
+		Assert.Equal(40f, s_panels["BriefingPanel"].transform.position.x);
+		Assert.True(s_guiBar.activeSelf);
+		Assert.Equal(CameraSystem.CameraState.GOTO_PLAN, CameraSystem.Instance.m_cameraState);
+		Assert.True(s_tabs["StorePanel"].GetComponent<TabSelected>().IsActive());
+
+		Tap(s_tabs["StorePanel"]);
+		Assert.True(Open("StorePanel"));
+		Tap(s_tabs["AccomplicePanel"]);
+		Assert.True(Open("AccomplicePanel"));
+		Assert.Equal(40f, s_panels["StorePanel"].transform.position.x);
+		Tap(s_close);
+		Assert.False(PanelManager.IsPanelOpen("AccomplicePanel"));
+		Assert.Null(TestWorld.Popup());
+
+		Back();
+		Assert.Equal(StringTranslator.GetString("QUIT_MESSAGE"), TestWorld.Text(TestWorld.Popup(), "Message"));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// ---- 2. pause menu
+	static string[] Labels(List<GameObject> buttons)
+	{
+		List<string> labels = new List<string>();
+		foreach (GameObject b in buttons) if (b.activeSelf) labels.Add(Label(b));
+		return labels.ToArray();
+	}
+	static void Answer(string button)
+	{
+		Tap(TestWorld.Popup().transform.Find(button).gameObject, 1.5f);
+	}
+
+	[Fact]
+	public void PauseTabPausesTheGameAndItsMenuResumesRestartsAndQuitsTheJob()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		ParticleSystem smoke = null;
+		Animation siren = null;
+		Open(Level, () =>
+		{
+			BuildLevel();
+			GameObject fx = Make("Siren", null, 0, 0, 0);
+			fx.AddComponent<PauseEffects>();
+			smoke = fx.AddComponent<ParticleSystem>();
+			siren = fx.AddComponent<Animation>();
+			siren.clip = new AnimationClip { name = "Flash", length = 100f };
+		});
+		Back();
+		smoke.Play();
+		siren.Play();
+
+		Tap(s_tabs["PausePanel"]);
+		Assert.True(Open("PausePanel") && CNR_GameManager.Paused);
+		Assert.Equal(new[] { "Resume", "Restart", "Settings", "Quit" }, Labels(s_menu.m_buttons));
+		Assert.True(smoke.isPaused);
+		Assert.Equal(0f, siren["Flash"].speed);
+		Tap(s_menu.m_buttons[0]);
+		Assert.False(PanelManager.IsPanelOpen("PausePanel") || CNR_GameManager.Paused);
+		Assert.True(smoke.isPlaying);
+		Assert.Equal(1f, siren["Flash"].speed);
+
+		GameObject oldBar = s_guiBar;
+		Tap(s_tabs["PausePanel"]);
+		Plan.SetState(Plan.PlanType.GO);
+		Tap(s_menu.m_buttons[1]);
+		Assert.Equal("Restart this job?", TestWorld.Text(TestWorld.Popup(), "Message"));
+		Answer("Button1");
+		Assert.True(oldBar == null && Application.loadedLevelName == Level);
+		Assert.Equal(Plan.PlanType.APPROACH, Plan.GetState());
+		Assert.True(Open("BriefingPanel") && !CNR_GameManager.Paused);
+
+		Back();
+		Tap(s_tabs["PausePanel"]);
+		Tap(s_menu.m_buttons[3]);
+		Assert.Equal("Quit this job?", TestWorld.Text(TestWorld.Popup(), "Message"));
+		Answer("Button1");
+		Assert.Equal("2_Selection", Application.loadedLevelName);
+		Assert.Contains(Apmetrix.instance.loggedEvents, e => e.data[0] == "LEVEL_QUIT");
+		Assert.Empty(Host.Exceptions);
+	}
+
+	const string GooglePlay = "com.renraria.fatcity.GooglePlayUnityInterface";
+
+	[Fact]
+	public void SettingsToggleSoundSignInAndLanguageAreSavedAndReachResetRestoreAndLegal()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		GameObject resetPrefab = null, legal = null;
+		Open(Level, () =>
+		{
+			BuildLevel();
+			Make("StoreManager", null, 0, 0).AddComponent<Store>();
+			resetPrefab = Host.Asset(Make("ResetGamePopup", null, 0, 0));
+			ResetGame reset = resetPrefab.AddComponent<ResetGame>();
+			reset.m_title = Text("Title", resetPrefab);
+			reset.m_message = Text("Message", resetPrefab);
+			s_menu.m_restartGamePopup = resetPrefab;
+			legal = Host.Asset(Make("Legal", null, 0, 0));
+			legal.AddComponent<SupportScreenBehavior>();
+			s_menu.m_legalScreen = legal;
+			GameObject languages = Make("LanguageSelectionMenu", null, 0, 0);
+			Tappable<ChangeLanguage>(Make("French", languages, 0, -2)).Language = Language.French;
+			Host.Register("Prefabs/Menus/LanguageSelectionMenu", languages);
+		});
+		Back();
+		Tap(s_tabs["PausePanel"]);
+		Tap(s_menu.m_buttons[2]);
+		List<GameObject> settings = s_menu.m_settingsButtons;
+		Assert.Equal(new[] { "Reset game", "Restore purchases", "Sign in", "Legal", "Music: on", "Sound: on", "Back", "Language" }, Labels(settings));
+		Assert.Equal(1f, settings[7].transform.localPosition.x);
+
+		Tap(settings[4]);
+		Tap(settings[5]);
+		Assert.Equal("Music: off", Label(settings[4]));
+		Assert.Equal("Sound: off", Label(settings[5]));
+		Assert.True(GameManager.Instance.m_audioMng.IsMusicMuted() && GameManager.Instance.m_audioMng.IsSFXMuted());
+
+		Tap(settings[2]);
+		Assert.Contains(GooglePlay + ".SignIn()", Host.AndroidCalls);
+		Host.AndroidAnswers[GooglePlay + ".signedIn"] = true;
+		Back();
+		Assert.Equal("Resume", Label(s_menu.m_buttons[0]));
+		Tap(s_menu.m_buttons[2]);
+		Assert.Equal("Sign out", Label(settings[2]));
+
+		int bucks = InventoryManager.Get().GetFatBucks();
+		Tap(settings[1]);
+		Assert.Null(TestWorld.Popup());
+		Assert.Equal(bucks, InventoryManager.Get().GetFatBucks());
+
+		Tap(settings[7]);
+		Tap(GameObject.Find("LanguageSelectionMenu(Clone)").transform.Find("French").gameObject);
+		Assert.Null(GameObject.Find("LanguageSelectionMenu(Clone)"));
+		Assert.Equal("Langue", Label(settings[7]));
+
+		Tap(settings[3]);
+		Assert.NotNull(GameObject.Find("Legal(Clone)"));
+		Tap(settings[0]);
+		ResetGame popup = GameObject.Find("ResetGamePopup(Clone)").GetComponent<ResetGame>();
+		Assert.Equal("Remise a zero", popup.m_title.text);
+		Assert.Equal((ResetGame.ResetCallback)s_menu.CompleteResetGame, popup.m_resetCallback);
+		Assert.Empty(Host.Exceptions);
+
+		Tap(settings[6]);
+		TestWorld.Restart();
+		Assert.True(GameManager.Instance.m_audioMng.IsMusicMuted() && GameManager.Instance.m_audioMng.IsSFXMuted());
+		Assert.Equal("french", StringTranslator.currentLanguage);
+	}
+
+	// The older pause HUD: world-space buttons tagged PAUSE_MENU, read by the play input manager.
+	static Animation Slides(GameObject go, params string[] clips)
+	{
+		Animation anim = go.AddComponent<Animation>();
+		foreach (string clip in clips) anim.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
+		return anim;
+	}
+	static GameObject PauseButtonAt(string name, GameObject parent, float y, PauseButton.PauseType type)
+	{
+		GameObject b = Make(name, parent, 7, y, 0);
+		b.tag = "PAUSE_MENU";
+		b.AddComponent<BoxCollider>();
+		b.AddComponent<PauseButton>().pauseType = type;
+		return b;
+	}
+	static void Click(GameObject go)
+	{
+		Host.MouseMove(Host.ScreenPoint(go));
+		Tap(go, 1f);
+	}
+
+	[Fact]
+	public void OlderPauseButtonsPauseBriefResumeRestartAndExit()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		Dictionary<string, GameObject> hud = new Dictionary<string, GameObject>();
+		System.Action build = () =>
+		{
+			Camera main = Make("Main Camera", null, 0, 0, 0).AddComponent<Camera>();
+			main.tag = "MainCamera";
+			main.orthographic = true;
+			main.cullingMask = 1;
+			main.transform.position = new Vector3(0, 0, -10);
+			GameObject gamePlay = Make("GamePlay", null, 0, 0, 0);
+			gamePlay.tag = "MGMT";
+			gamePlay.AddComponent<CNR_GameManager>();
+			gamePlay.AddComponent<CNR_InputManager>();
+			hud["PauseIcon"] = PauseButtonAt("PauseIcon", null, 4, PauseButton.PauseType.PAUSE);
+			Slides(hud["PauseIcon"], "PauseIcon_Slide_In", "PauseIcon_Slide_Out");
+			hud["PauseMenu"] = Make("PauseMenu", null, -7, 0, 0);
+			Slides(hud["PauseMenu"], "PauseMenu_Slide_In", "PauseMenu_Slide_Out");
+			hud["BriefingPanel"] = Make("BriefingPanel", null, 0, 0, 0);
+			Slides(hud["BriefingPanel"], "SlideIn", "SlideOut");
+			string[] names = { "Resume", "Brief", "Restart", "Exit" };
+			PauseButton.PauseType[] types = { PauseButton.PauseType.RESUME, PauseButton.PauseType.BRIEF, PauseButton.PauseType.RESTART, PauseButton.PauseType.EXIT };
+			for (int i = 0; i < 4; i++) hud[names[i]] = PauseButtonAt(names[i], hud["PauseMenu"], 2 - 1.5f * i, types[i]);
+		};
+		Open(Level, build);
+		Click(hud["PauseIcon"]);
+		Assert.True(CNR_GameManager.Paused);
+		Assert.True(hud["PauseMenu"].animation["PauseMenu_Slide_In"].time > 0f && hud["PauseIcon"].animation["PauseIcon_Slide_Out"].time > 0f);
+		Click(hud["Brief"]);
+		Assert.True(hud["BriefingPanel"].animation["SlideIn"].time > 0f);
+		Click(hud["Resume"]);
+		Assert.False(CNR_GameManager.Paused);
+		Assert.True(hud["BriefingPanel"].animation["SlideOut"].time > 0f && hud["PauseIcon"].animation["PauseIcon_Slide_In"].time > 0f);
+
+		GameObject oldMenu = hud["PauseMenu"];
+		Click(hud["PauseIcon"]);
+		Click(hud["Restart"]);
+		Host.Run(1f);
+		Assert.True(oldMenu == null && Application.loadedLevelName == Level && !CNR_GameManager.Paused);
+		Click(hud["PauseIcon"]);
+		Click(hud["Exit"]);
+		Host.Run(1f);
+		Assert.Equal("0_Title", Application.loadedLevelName);
+		Assert.Contains(GooglePlay + ".ResetAchievements()", Host.AndroidCalls);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// ---- 4. tutorial
+	static GameObject Tip(string name, string text, params GameObject[] focus)
+	{
+		GameObject tip = Make(name, s_tutorial.gameObject, 0, 2);
+		TutorialTip script = tip.AddComponent<TutorialTip>();
+		script.focusObjects = new List<GameObject>(focus);
+		script.showLine = script.showCircle = false;
+		TextMesh mesh = Text("TipText", Make("TipContent", tip, 0, 0));
+		mesh.text = text;
+		mesh.gameObject.AddComponent<TranslateText>();
+		s_tutorial.tipList.Add(script);
+		return tip;
+	}
+	static GameObject EventButton(string name, string eventName, float x, GameObject parent)
+	{
+		GameObject b = Make(name, parent, x, 0);
+		Tappable<SendTutorialEvent>(b, 1f).eventName = eventName;
+		return b;
+	}
+	static string Clip()
+	{
+		AnimationClip clip = s_tutorial.defaultCursor.GetComponentInChildren<Animation>().clip;
+		return clip == null ? null : clip.name;
+	}
+	static void BuildTutorial()
+	{
+		BuildLevel();
+		GameObject root = Make("Tutorial", null, 0, 0);
+		root.tag = "TUTORIAL";
+		s_tutorial = root.AddComponent<TutorialManager>();
+		GameObject cursor = Make("Cursor", root, 0, 0);
+		CursorBehavior hand = cursor.AddComponent<CursorBehavior>();
+		hand.m_moveClip = new AnimationClip { name = "Move", length = 1f };
+		hand.m_waitClip = new AnimationClip { name = "Wait", length = 1f };
+		hand.m_stopClip = new AnimationClip { name = "Stop", length = 1f };
+		GameObject handMesh = Make("Hand", cursor, 0, 0);
+		handMesh.AddComponent<MeshRenderer>();
+		handMesh.AddComponent<Animation>();
+		s_tutorial.defaultCursor = cursor;
+	}
+
+	[Fact]
+	public void TutorialStartsWithThePlanAndItsCursorLeadsThroughTipsUntilCompletionIsRecorded()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		GameObject go = null, crew1 = null, crew2 = null;
+		Open(Level, () =>
+		{
+			BuildTutorial();
+			go = EventButton("GoButton", "TappedGo", 0, s_guiBar);
+			crew1 = Make("Crew1", null, -6, 3);
+			crew2 = Make("Crew2", null, 6, 3);
+			Tip("TipGo", "TIP_GO", go).GetComponent<TutorialTip>().learnEvent = "TappedGo";
+			Tip("TipCrew", "TIP_PATHING", crew1, crew2).GetComponent<TutorialTip>().cycleMode = TutorialTip.CycleMode.ONCE;
+			TutorialTip popup = Tip("TipPopup", "", go).GetComponent<TutorialTip>();
+			popup.isPopup = true;
+			popup.popupTitle = "TIP_TITLE";
+			popup.PopupMessage = "TIP_PATHING";
+			Make("Finger", null, 0, 0).AddComponent<ReplaceTutorialFinger>();
+		});
+		Assert.Null(GameObject.Find("Finger"));
+		Assert.False(s_tutorial.tipList[0].gameObject.activeInHierarchy);
+		Back();
+		Assert.True(s_tutorial.tipList[0].gameObject.activeInHierarchy);
+		Assert.Equal("Tap GO to start the heist.", TestWorld.Text(s_tutorial.tipList[0].gameObject, "TipContent/TipText"));
+		Assert.Equal(go.transform.position, s_tutorial.defaultCursor.transform.position);
+		Assert.Equal("Wait", Clip());
+
+		Tap(go, 0.1f);
+		Assert.False(s_tutorial.tipList[0].gameObject.activeSelf);
+		Assert.True(s_tutorial.tipList[1].gameObject.activeSelf);
+		Assert.True(Host.RunUntil(() => Clip() == "Stop", 5f));
+		Assert.True((s_tutorial.defaultCursor.transform.position - crew1.transform.position).sqrMagnitude < 1f);
+		Assert.True(Host.RunUntil(() => Clip() == "Move", 5f));
+		Assert.True(Host.RunUntil(() => Clip() == "Stop", 5f));
+		Assert.True((s_tutorial.defaultCursor.transform.position - crew2.transform.position).sqrMagnitude < 1f);
+
+		Assert.True(Host.RunUntil(() => TestWorld.Popup() != null, 5f));
+		Assert.Equal("Tip", TestWorld.Text(TestWorld.Popup(), "Title"));
+		Assert.Equal(StringTranslator.GetString("TIP_PATHING"), TestWorld.Text(TestWorld.Popup(), "Message"));
+		Assert.False(MissionManager.Get().GetTutorialCompleted(Level));
+		Tap(TestWorld.Popup().transform.Find("SingleButton").gameObject);
+		Assert.True(MissionManager.Get().GetTutorialCompleted(Level));
+		Assert.False(s_tutorial.defaultCursor.activeSelf || s_tutorial.tipList[2].gameObject.activeSelf);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// ---- 3. notifications and popups
+	static GameObject Notice(string name)
+	{
+		GameObject n = Make(name, null, 0, 0);
+		n.AddComponent<NotificationBehavior>();
+		Text("Message", n).text = name;
+		Tappable<KillParent>(Make("SingleButton", n, 0, -1));
+		return n;
+	}
+	static bool Shown(GameObject notice) { return notice != null && notice.activeInHierarchy && notice.transform.Find("Message").gameObject.activeSelf; }
+
+	[Fact]
+	public void NoticesQueueAfterTheLoadingScreenOneAtATimeAndHidePopupsWhileShown()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		GameObject play = null;
+		GameObject[] notices = new GameObject[3];
+		Open("2_Selection", () => Tappable<LoadLevel>(play = Make("Play", null, 0, 0)).m_nextLevel = Level);
+		Host.SceneBuilder = name => { Boot.BuildScene(name); for (int i = 0; i < 3; i++) notices[i] = Notice("Notice" + i); };
+		Tap(play, 0.3f);
+		Assert.Equal(Level, Application.loadedLevelName);
+		Assert.False(LoadingScreen.Get().IsLoadingScreenHidden());
+		Assert.False(Shown(notices[0]) || Shown(notices[1]) || Shown(notices[2]));
+		Back();
+		GameObject popup = TestWorld.Popup();
+		Assert.Equal("Quit this job?", TestWorld.Text(popup, "Message"));
+
+		Host.Run(1f);
+		Assert.True(LoadingScreen.Get().IsLoadingScreenHidden() && Shown(notices[0]));
+		Assert.False(popup.activeSelf || CameraSystem.CameraMovementEnabled);
+		GameObject urgent = Notice("Urgent");
+		urgent.GetComponent<NotificationBehavior>().DisplayImmediately = true;
+		Host.Run(0.5f);
+		Assert.True(Shown(notices[0]) && !Shown(urgent));
+
+		GameObject[] order = { notices[1], notices[2], urgent };
+		foreach (GameObject next in order)
+		{
+			Tap(Shown(notices[0]) ? notices[0].transform.Find("SingleButton").gameObject : GameObject.Find("SingleButton"));
+			Assert.True(Shown(next));
+			foreach (GameObject other in order) Assert.True(other == next || !Shown(other));
+			Assert.False(popup.activeSelf);
+		}
+		Tap(urgent.transform.Find("SingleButton").gameObject);
+		Assert.True(popup.activeSelf);
+		Answer("Button2");
+		Assert.Null(TestWorld.Popup());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// ---- 5. cinematics
+	static TypewriteText s_typewriter;
+	static void Click() { Host.MouseDown(Vector3.zero); Host.MouseUp(Vector3.zero); }
+	static void Press(string button)
+	{
+		Host.PressButton(button, true);
+		Host.Step();
+		Host.PressButton(button, false);
+		Host.Run(0.6f);
+	}
+
+	[Fact]
+	public void OpeningTypesItsLinesUntilTheStartAndTheConclusionClearsItsFlagOnTheWayToTheNextJob()
+	{
+		TestWorld.Fresh();
+		Host.Build(() =>
+		{
+			GameObject sound = new GameObject("sx_complete_text");
+			sound.AddComponent<AudioSource>().clip = new AudioClip { name = sound.name, length = 1f };
+			sound.AddComponent<SetAudioClip>().randomizeFrom = new AudioClip[0];
+			Host.Register("Prefabs/Audio/" + sound.name, sound);
+		});
+		TestWorld.Title();
+		GameObject next = null;
+		Host.SceneBuilder = name =>
+		{
+			Boot.BuildScene(name);
+			if (name == Level) Tappable<LoadLevel>(next = Make("2_Next", null, 0, 0)).m_goToNextMission = true;
+			if (!name.EndsWith("_Cinematic")) return;
+			Make("VirtualController", null, 0, 0).AddComponent<VirtualController>();
+			s_typewriter = Text("Line", null).gameObject.AddComponent<TypewriteText>();
+			if (name == "Opening_Cinematic") Make("Cinematic", null, 0, 0).AddComponent<OpeningCinematic>().m_typewriteText = s_typewriter;
+			else Make("Cinematic", null, 0, 0).AddComponent<ConclusionCinematic>().m_typewriteText = s_typewriter;
+		};
+		Tap(GameObject.Find("LoadLevel"), 0.3f);
+		Assert.Equal("Opening_Cinematic", Application.loadedLevelName);
+		string typed = s_typewriter.GetComponent<TextMesh>().text;
+		Assert.True(typed.Length > 0 && typed.Length < 16 && "The city sleeps.".StartsWith(typed));
+		Click();
+		Assert.Equal("The city sleeps.", s_typewriter.GetComponent<TextMesh>().text);
+		Press("Circle");
+		typed = s_typewriter.GetComponent<TextMesh>().text;
+		Assert.True(typed.Length > 0 && "Time for one more job.".StartsWith(typed));
+		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "1_Start", 8f));
+		Assert.False(GameManager.Instance.m_showOpening);
+
+		Host.LoadScene(Level);
+		MissionManager.Get().SetMissionState(Level, LevelSelection.LevelSelectState.COMPLETED_0);
+		MissionManager.Get().SetMissionState("Generic_Cops_SquareAndAlleys", LevelSelection.LevelSelectState.UNLOCKED);
+		GameManager.OnCompletedGame();
+		next.GetComponent<LoadLevel>().SetNextLevel("Conclusion_Cinematic");
+		Tap(next);
+		Assert.Equal("Conclusion_Cinematic", Application.loadedLevelName);
+		Click();
+		Assert.Equal("The whole city is yours.", s_typewriter.GetComponent<TextMesh>().text);
+		Assert.True(GameManager.ShouldShowConclusion());
+		Click();
+		Host.Run(1f);
+		Assert.Equal("Generic_Cops_SquareAndAlleys", Application.loadedLevelName);
+		Assert.False(GameManager.ShouldShowConclusion());
+		Assert.False(SimpleJSON.JSONNode.LoadFromStream(System.IO.File.OpenRead(TestWorld.SaveFile))["data"]["GameManager"]["showConclusion"].AsBool);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// ---- 7. gamepad
+	[Fact]
+	public void GamepadStickAndCrossMoveThroughTheTabs()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		Open(Level, () =>
+		{
+			BuildLevel();
+			Make("VirtualController", null, 0, 0).AddComponent<VirtualController>();
+			Make("TabNavigator", null, 0, 0).AddComponent<TabNavigator>().m_gameMenuItems = new[] { s_tabs["StorePanel"], s_tabs["AccomplicePanel"], s_tabs["PausePanel"] };
+		});
+		Back();
+		Host.SetAxis("RightVertical", -1f);
+		Host.Run(0.6f);
+		Assert.True(Open("AccomplicePanel"));
+		Host.SetAxis("RightVertical", 0f);
+		Host.Step();
+		Host.SetAxis("RightVertical", 1f);
+		Host.Run(0.6f);
+		Assert.True(Open("StorePanel"));
+		Press("Cross");
+		Assert.False(PanelManager.IsPanelOpen("StorePanel"));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// ---- 6. achievements, ads and analytics
+	const string Flurry = "FlurryPlugin.FlurryPlugin";
+	static Dictionary<string, GameObject> AdScene(string level)
+	{
+		Dictionary<string, GameObject> ads = new Dictionary<string, GameObject>();
+		Open(level, () =>
+		{
+			Tappable<FetchAd>(ads["Fetch"] = Make("Fetch", null, -4, 0));
+			Tappable<ShowAd>(ads["Show"] = Make("Show", null, 0, 0));
+			Tappable<ShowBannerAd>(ads["Banner"] = Make("ShowBanner", null, 4, 0));
+			Make("BannerAdPosition", Make("FrameBottom", null, 0, 0), 0, -4);
+			// nothing in the game instantiates GameManager.BannerPrefab: the clone is made here
+			GameObject prefab = Host.Asset(Make("BannerAd", null, 0, 0));
+			prefab.AddComponent<BannerAd>();
+			ads["Ad"] = (GameObject)Object.Instantiate(prefab);
+		});
+		return ads;
+	}
+	static int Calls(string part) { return Host.AndroidCalls.FindAll(c => c.Contains(part)).Count; }
+
+	[Fact]
+	public void AchievementsReachGooglePlayOnceSignedInAndAdsAreFetchedShownAndBannered()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		TimeExtensions.SetTimeScale(0.2f, 1f); // a robber's slow motion, as Robber starts it
+		Host.Run(1.5f);
+		Assert.Equal(0, Calls("Achievement"));
+		Host.AndroidAnswers[GooglePlay + ".signedIn"] = true;
+		TimeExtensions.SetTimeScale(0.2f, 1f);
+		Host.Run(1.5f);
+		Assert.Contains(GooglePlay + ".IncrementAchievement(ACHIEVEMENT_ID_Matrix,1)", Host.AndroidCalls);
+
+		Dictionary<string, GameObject> ads = AdScene("Generic_Cop_FollowPath");
+		Tap(ads["Fetch"]);
+		Assert.Contains(Flurry + ".FetchAdForSpace(SuccessScreenFullAd,False,True)", Host.AndroidCalls);
+		Tap(ads["Show"]);
+		Assert.Equal(1, Calls(".DisplayInterstitialAd(SuccessScreenFullAd)"));
+		GameObject.Find("AdManager").SendMessage("OnShowAd"); // the plug-in's notices
+		Assert.Equal(0f, AudioListener.volume);
+		GameObject.Find("AdManager").SendMessage("OnClosedAd");
+		Assert.Equal(1f, AudioListener.volume);
+
+		Tap(ads["Banner"]);
+		Assert.Contains(Flurry + ".FetchAdForSpace(BannerBottom,False,True)", Host.AndroidCalls);
+		Assert.Equal(0, Calls("DisplayAdForSpace"));
+		Host.AndroidAnswers[Flurry + ".AdReadyForSpace"] = true;
+		Host.Run(0.2f);
+		Assert.Contains(Flurry + ".DisplayAdForSpace(BannerBottom)", Host.AndroidCalls);
+		Assert.Equal(new Vector3(0, -4, 0), ads["Ad"].transform.position);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	// ---- rules
+	[Fact]
+	public void AdsWaitForALaterJobAndThreeMinutesAfterTheLastOneClosed()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		Tap(AdScene(Level)["Show"]);
+		Assert.Equal(0, Calls("DisplayInterstitialAd"));
+		Dictionary<string, GameObject> ads = AdScene("Generic_Cop_FollowPath");
+		Tap(ads["Show"]);
+		Assert.Equal(1, Calls("DisplayInterstitialAd"));
+		GameObject.Find("AdManager").SendMessage("OnClosedAd");
+		Host.Step(179f);
+		Tap(ads["Show"]);
+		Assert.Equal(1, Calls("DisplayInterstitialAd"));
+		Host.Step(2f);
+		Tap(ads["Show"]);
+		Assert.Equal(2, Calls("DisplayInterstitialAd"));
+	}
+
+	[Fact]
+	public void BackKeyAnswersOnlyTheNewestContext()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		Open(Level, () =>
+		{
+			BuildLevel();
+			GameObject legal = Host.Asset(Make("Legal", null, 0, 0));
+			legal.AddComponent<SupportScreenBehavior>();
+			Tappable<KillParent>(Make("Close", legal, 4, -4), 1f);
+			s_menu.m_legalScreen = legal;
+		});
+		Back();
+		Assert.False(PanelManager.IsPanelOpen("BriefingPanel"));
+		Assert.Null(TestWorld.Popup());
+		Tap(s_tabs["PausePanel"]);
+		Tap(s_menu.m_buttons[2]);
+		Tap(s_menu.m_settingsButtons[3]);
+		Back();
+		Assert.True(s_menu.m_settingsButtonHolder.activeSelf && Open("PausePanel") && TestWorld.Popup() == null);
+		Tap(GameObject.Find("Legal(Clone)").transform.Find("Close").gameObject);
+		Back();
+		Assert.True(s_menu.m_mainButtonHolder.activeSelf && Open("PausePanel"));
+		Back();
+		Assert.False(PanelManager.IsPanelOpen("PausePanel") || CNR_GameManager.Paused);
+		Assert.Null(TestWorld.Popup());
+		Back();
+		Back();
+		Assert.Single(Object.FindObjectsOfType<Popup>());
+		Answer("Button2");
+		Assert.Null(TestWorld.Popup());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void PopupsShowOneAtATimeTheNextWaitingHidden()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		Open(Level, () =>
+		{
+			BuildTutorial();
+			Tip("TipWait", "TIP_GO", s_guiBar).GetComponent<TutorialTip>().maxTime = 1f;
+			TutorialTip popup = Tip("TipPopup", "", s_guiBar).GetComponent<TutorialTip>();
+			popup.isPopup = true;
+			popup.popupTitle = "TIP_TITLE";
+			popup.PopupMessage = "TIP_PATHING";
+		});
+		Back();
+		Back();
+		Host.Run(1.5f);
+		Assert.False(s_tutorial.tipList[0].gameObject.activeSelf);
+		Assert.Single(Object.FindObjectsOfType<Popup>());
+		Assert.Equal("Quit this job?", TestWorld.Text(TestWorld.Popup(), "Message"));
+		Answer("Button2");
+		Assert.Single(Object.FindObjectsOfType<Popup>());
+		Assert.Equal("Tip", TestWorld.Text(TestWorld.Popup(), "Title"));
+		Answer("SingleButton");
+		Assert.Null(TestWorld.Popup());
+		Assert.True(MissionManager.Get().GetTutorialCompleted(Level));
+	}
+
+	[Fact]
+	public void TipsFollowTheirOrderAnEventSkipsAheadButNeverBack()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+		GameObject[] buttons = new GameObject[3];
+		Open(Level, () =>
+		{
+			BuildTutorial();
+			GameObject events = Make("Events", null, 0, 2);
+			for (int i = 0; i < 3; i++)
+			{
+				string name = "Event" + i;
+				buttons[i] = EventButton(name, name, 2f * i - 2f, events);
+				Tip("Tip" + i, "TIP_GO", buttons[i]).GetComponent<TutorialTip>().learnEvent = name;
+			}
+		});
+		Tap(buttons[2]);
+		Back();
+		Assert.True(s_tutorial.tipList[0].gameObject.activeSelf);
+		Tap(buttons[1]);
+		Assert.True(s_tutorial.tipList[2].gameObject.activeSelf && !s_tutorial.tipList[0].gameObject.activeSelf && !s_tutorial.tipList[1].gameObject.activeSelf);
+		Tap(buttons[0]);
+		Assert.True(s_tutorial.tipList[2].gameObject.activeSelf);
+		Assert.False(MissionManager.Get().GetTutorialCompleted(Level));
+		Tap(buttons[2]);
+		Assert.False(s_tutorial.tipList[2].gameObject.activeSelf || s_tutorial.defaultCursor.activeSelf);
+		Assert.True(MissionManager.Get().GetTutorialCompleted(Level));
+		Assert.Empty(Host.Exceptions);
+	}
+}
