@@ -12,10 +12,9 @@
 // (LevelBuilder, StartGame, NodeLinesManager) > "Level"; "CameraHolder" (CameraSystem) > "Main Camera",
 // "FarZoomPoint", "NearZoomPoint"; "GUICamera" (AccompliceTrackerCreator); "Ground"; "Scenery" (DoScaling);
 // "GUI" (layer GUI) > "RevealPath", "Planning" (PlanningManager: APPROACH, ESCAPE, GO > "GoButton": ActivateAllRobbers),
-// "RobberAndItem" (RobberAndItemsTopDisplay), "ZoomOut".
+// "RobberAndItem" (RobberAndItemsTopDisplay), "ZoomOut", "StoreHolder" (Store, without its panel).
 // To extend: set LevelWorld.Extra before Start/Load; it runs inside the scene build (on every reload of that
 // level) after the standard objects, and may call AddRobber, AddCop, AddAlarm, Node or read the handles below.
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -25,6 +24,8 @@ public static class LevelWorld
 {
 	public const float Spacing = 10f;
 	public static readonly string[] Rows = { "R.B", "..H" };
+	// The GUI and its camera stand away from the map, so that the map's camera never looks at them.
+	public static readonly Vector3 GuiPlace = new Vector3(0f, -200f, 0f);
 
 	public static string[] Map;
 	public static System.Action Extra;
@@ -246,6 +247,7 @@ public static class LevelWorld
 		cam.transform.localRotation = Quaternion.Euler(new Vector3(90f, 0f, 0f));
 
 		UnityEngine.Camera gui = global::Boot.GuiCamera();
+		gui.transform.position = GuiPlace + new Vector3(0f, 0f, -10f);
 		GameObject tracker = Host.Asset(GuiObject("AccompliceTracker", null, Vector3.zero));
 		tracker.transform.position = new Vector3(0f, 0f, 5f);
 		AccompliceTracker at = tracker.AddComponent<AccompliceTracker>();
@@ -261,6 +263,7 @@ public static class LevelWorld
 	{
 		Gui = new GameObject("GUI");
 		Gui.layer = Layer("GUI");
+		Gui.transform.position = GuiPlace;
 		Reveal = GuiObject("RevealPath", Gui, new Vector3(7f, -4f, 0f));
 		Tappable(Reveal, Reveal.AddComponent<RevealPath>());
 
@@ -272,13 +275,13 @@ public static class LevelWorld
 		{
 			PlanningManager.PlanningElement element = new PlanningManager.PlanningElement();
 			element.name = step;
-			element.baseObj = GuiObject(step, Planning, Planning.transform.position + new Vector3(0f, -1.5f * planning.elements.Count, 0f));
+			element.baseObj = GuiObject(step, Planning, new Vector3(0f, -1.5f * planning.elements.Count, 0f));
 			element.baseObj.AddComponent<Animation>();
 			element.incompleteObj = Child(element.baseObj, "Incomplete");
 			element.completeObj = Child(element.baseObj, "Complete");
 			planning.elements.Add(element);
 		}
-		GoButton = GuiObject("GoButton", planning.elements[2].baseObj, planning.elements[2].baseObj.transform.position + new Vector3(0f, 0f, -1f));
+		GoButton = GuiObject("GoButton", planning.elements[2].baseObj, new Vector3(0f, 0f, -1f));
 		FindAndBroadcast go = GoButton.AddComponent<FindAndBroadcast>();
 		go.m_gameObjectName = "GamePlay";
 		go.m_methodName = "ActivateAllRobbers";
@@ -293,14 +296,17 @@ public static class LevelWorld
 
 		ZoomOutButton = GuiObject("ZoomOut", Gui, new Vector3(7f, 4f, 0f));
 		Tappable(ZoomOutButton, ZoomOutButton.AddComponent<ZoomOut>());
+
+		// the level's store (its panel and pages are left out): purchases made from the level go through it
+		Child(Gui, "StoreHolder").AddComponent<Store>().m_storeSounds = new List<Store.StoreSounds>();
 	}
 
-	// A GUI element the GUI camera sees: a renderer and a collider on layer GUI.
-	public static GameObject GuiObject(string name, GameObject parent, Vector3 position)
+	// A GUI element the GUI camera sees (a renderer and a collider on layer GUI), at a place under its parent.
+	public static GameObject GuiObject(string name, GameObject parent, Vector3 localPosition)
 	{
 		GameObject go = parent != null ? Child(parent, name) : new GameObject(name);
 		go.layer = Layer("GUI");
-		go.transform.position = position;
+		go.transform.localPosition = localPosition;
 		go.AddComponent<MeshRenderer>();
 		go.AddComponent<BoxCollider>();
 		return go;

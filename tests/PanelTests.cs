@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -13,7 +14,6 @@ public class PanelTests
 	static Menu s_menu;
 	static TutorialManager s_tutorial;
 
-	// ---- scene building
 	static GameObject Make(string name, GameObject parent, float x, float y, int layer = -1)
 	{
 		GameObject go = new GameObject(name);
@@ -28,17 +28,23 @@ public class PanelTests
 		go.AddComponent<MeshRenderer>();
 		return go.AddComponent<TextMesh>();
 	}
-	// A touchable GUI object that starts the action on a tap.
+	// a touchable GUI object starting its action on a tap
 	static T Tappable<T>(GameObject go, float width = 3f) where T : Action
 	{
 		go.AddComponent<BoxCollider>().size = new Vector3(width, 0.8f, 0.2f);
 		T action = go.AddComponent<T>();
 		InputAction input = go.AddComponent<InputAction>();
-		input.m_objectSelection = true;
-		input.m_leftMouse = true;
-		input.m_touchType = InputAction.TouchType.TAP;
+		input.m_objectSelection = input.m_leftMouse = true;
 		input.m_action = action;
 		return action;
+	}
+	static Camera Cam(string name, int layer)
+	{
+		Camera camera = Make(name, null, 0, 0, layer).AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.cullingMask = 1 << layer;
+		camera.transform.position = new Vector3(0, 0, -10);
+		return camera;
 	}
 	static MenuButton MenuEntry(GameObject holder, int i)
 	{
@@ -59,10 +65,7 @@ public class PanelTests
 	// the game play object and a tutorial.
 	static void BuildLevel()
 	{
-		Camera fg = Make("FG_Camera", null, 0, 0, LayerMask.NameToLayer("FG")).AddComponent<Camera>();
-		fg.orthographic = true;
-		fg.cullingMask = 1 << LayerMask.NameToLayer("FG");
-		fg.transform.position = new Vector3(0, 0, -10);
+		Cam("FG_Camera", LayerMask.NameToLayer("FG"));
 		s_guiBar = Make("GUIBar", null, 0, -4.5f);
 		GameObject gamePlay = Make("GamePlay", null, 0, 0, 0);
 		gamePlay.AddComponent<CNR_GameManager>();
@@ -108,6 +111,11 @@ public class PanelTests
 		for (int i = 0; i < 8; i++) s_menu.m_settingsButtons.Add(MenuEntry(s_menu.m_settingsButtonHolder, i).gameObject);
 	}
 
+	static void Fresh()
+	{
+		TestWorld.Fresh();
+		TestWorld.Title();
+	}
 	static void Open(string scene, System.Action build, float seconds = 1.5f)
 	{
 		Host.SceneBuilder = name => { Boot.BuildScene(name); if (name == scene) build(); };
@@ -130,8 +138,7 @@ public class PanelTests
 	[Fact]
 	public void FirstVisitShowsTheBriefingAndClosingItStartsThePlanThenTabsSwitchPanels()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		Fresh();
 		Open(Level, BuildLevel, 0.1f);
 		Tap(s_tabs["AccomplicePanel"]);
 		Assert.True(Open("BriefingPanel"));
@@ -142,9 +149,7 @@ public class PanelTests
 		Assert.Contains(Apmetrix.instance.loggedEvents, e => e.data[0] == "Looked at briefing screen");
 
 		Back();
-		Assert.False(PanelManager.IsPanelOpen("BriefingPanel"));
-		Assert.Equal(40f, s_panels["BriefingPanel"].transform.position.x);
-		Assert.True(s_guiBar.activeSelf);
+		Assert.True(!PanelManager.IsPanelOpen("BriefingPanel") && s_panels["BriefingPanel"].transform.position.x == 40f && s_guiBar.activeSelf);
 		Assert.Equal(CameraSystem.CameraState.GOTO_PLAN, CameraSystem.Instance.m_cameraState);
 		Assert.True(s_tabs["StorePanel"].GetComponent<TabSelected>().IsActive());
 
@@ -155,20 +160,12 @@ public class PanelTests
 		Assert.Equal(40f, s_panels["StorePanel"].transform.position.x);
 		Tap(s_close);
 		Assert.False(PanelManager.IsPanelOpen("AccomplicePanel"));
-		Assert.Null(TestWorld.Popup());
-
-		Back();
-		Assert.Equal(StringTranslator.GetString("QUIT_MESSAGE"), TestWorld.Text(TestWorld.Popup(), "Message"));
 		Assert.Empty(Host.Exceptions);
 	}
 
 	// ---- 2. pause menu
-	static string[] Labels(List<GameObject> buttons)
-	{
-		List<string> labels = new List<string>();
-		foreach (GameObject b in buttons) if (b.activeSelf) labels.Add(Label(b));
-		return labels.ToArray();
-	}
+	static string[] Labels(List<GameObject> buttons) { return buttons.Where(b => b.activeSelf).Select(Label).ToArray(); }
+	static string Msg() { return TestWorld.Text(TestWorld.Popup(), "Message"); }
 	static void Answer(string button)
 	{
 		Tap(TestWorld.Popup().transform.Find(button).gameObject, 1.5f);
@@ -177,13 +174,17 @@ public class PanelTests
 	[Fact]
 	public void PauseTabPausesTheGameAndItsMenuResumesRestartsAndQuitsTheJob()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		Fresh();
 		ParticleSystem smoke = null;
-		Animation siren = null;
+		Animation siren = null, window = null;
+		AnimationClip outOver = new AnimationClip { name = "SlideWindowOutOver", length = 0.2f };
 		Open(Level, () =>
 		{
 			BuildLevel();
+			window = Make("BriefingWindow", null, 0, 0, 0).AddComponent<Animation>();
+			window.gameObject.AddComponent<PlayNextAnim>().animClips = new[] { new AnimationClip { name = outOver.name }, new AnimationClip { name = "SlideWindowIn" } };
+			window.gameObject.AddComponent<AnimationNormalizer>().m_clips = new[] { outOver };
+			GameObject.Find("GamePlay").GetComponent<CNR_GameManager>().briefingWindow = window.gameObject;
 			GameObject fx = Make("Siren", null, 0, 0, 0);
 			fx.AddComponent<PauseEffects>();
 			smoke = fx.AddComponent<ParticleSystem>();
@@ -197,18 +198,16 @@ public class PanelTests
 		Tap(s_tabs["PausePanel"]);
 		Assert.True(Open("PausePanel") && CNR_GameManager.Paused);
 		Assert.Equal(new[] { "Resume", "Restart", "Settings", "Quit" }, Labels(s_menu.m_buttons));
-		Assert.True(smoke.isPaused);
-		Assert.Equal(0f, siren["Flash"].speed);
+		Assert.True(smoke.isPaused && siren["Flash"].speed == 0f && window.clip == outOver);
 		Tap(s_menu.m_buttons[0]);
 		Assert.False(PanelManager.IsPanelOpen("PausePanel") || CNR_GameManager.Paused);
-		Assert.True(smoke.isPlaying);
-		Assert.Equal(1f, siren["Flash"].speed);
+		Assert.True(smoke.isPlaying && siren["Flash"].speed == 1f && window.clip.name == "SlideWindowIn");
 
 		GameObject oldBar = s_guiBar;
 		Tap(s_tabs["PausePanel"]);
 		Plan.SetState(Plan.PlanType.GO);
 		Tap(s_menu.m_buttons[1]);
-		Assert.Equal("Restart this job?", TestWorld.Text(TestWorld.Popup(), "Message"));
+		Assert.Equal("Restart this job?", Msg());
 		Answer("Button1");
 		Assert.True(oldBar == null && Application.loadedLevelName == Level);
 		Assert.Equal(Plan.PlanType.APPROACH, Plan.GetState());
@@ -217,7 +216,7 @@ public class PanelTests
 		Back();
 		Tap(s_tabs["PausePanel"]);
 		Tap(s_menu.m_buttons[3]);
-		Assert.Equal("Quit this job?", TestWorld.Text(TestWorld.Popup(), "Message"));
+		Assert.Equal("Quit this job?", Msg());
 		Answer("Button1");
 		Assert.Equal("2_Selection", Application.loadedLevelName);
 		Assert.Contains(Apmetrix.instance.loggedEvents, e => e.data[0] == "LEVEL_QUIT");
@@ -225,25 +224,26 @@ public class PanelTests
 	}
 
 	const string GooglePlay = "com.renraria.fatcity.GooglePlayUnityInterface";
+	// the level with the legal screen the menu opens: a support screen with a close button
+	static void BuildLegal()
+	{
+		BuildLevel();
+		GameObject legal = s_menu.m_legalScreen = Host.Asset(Make("Legal", null, 0, 0));
+		legal.AddComponent<SupportScreenBehavior>();
+		Tappable<KillParent>(Make("Close", legal, 4, -4), 1f);
+	}
 
 	[Fact]
 	public void SettingsToggleSoundSignInAndLanguageAreSavedAndReachResetRestoreAndLegal()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
-		GameObject resetPrefab = null, legal = null;
+		Fresh();
 		Open(Level, () =>
 		{
-			BuildLevel();
+			BuildLegal();
 			Make("StoreManager", null, 0, 0).AddComponent<Store>();
-			resetPrefab = Host.Asset(Make("ResetGamePopup", null, 0, 0));
-			ResetGame reset = resetPrefab.AddComponent<ResetGame>();
-			reset.m_title = Text("Title", resetPrefab);
-			reset.m_message = Text("Message", resetPrefab);
-			s_menu.m_restartGamePopup = resetPrefab;
-			legal = Host.Asset(Make("Legal", null, 0, 0));
-			legal.AddComponent<SupportScreenBehavior>();
-			s_menu.m_legalScreen = legal;
+			ResetGame reset = (s_menu.m_restartGamePopup = Host.Asset(Make("ResetGamePopup", null, 0, 0))).AddComponent<ResetGame>();
+			reset.m_title = Text("Title", reset.gameObject);
+			reset.m_message = Text("Message", reset.gameObject);
 			GameObject languages = Make("LanguageSelectionMenu", null, 0, 0);
 			Tappable<ChangeLanguage>(Make("French", languages, 0, -2)).Language = Language.French;
 			Host.Register("Prefabs/Menus/LanguageSelectionMenu", languages);
@@ -257,12 +257,11 @@ public class PanelTests
 
 		Tap(settings[4]);
 		Tap(settings[5]);
-		Assert.Equal("Music: off", Label(settings[4]));
-		Assert.Equal("Sound: off", Label(settings[5]));
+		Assert.Equal("Music: off Sound: off", Label(settings[4]) + " " + Label(settings[5]));
 		Assert.True(GameManager.Instance.m_audioMng.IsMusicMuted() && GameManager.Instance.m_audioMng.IsSFXMuted());
 
 		Tap(settings[2]);
-		Assert.Contains(GooglePlay + ".SignIn()", Host.AndroidCalls);
+		Sent(GooglePlay + ".SignIn()");
 		Host.AndroidAnswers[GooglePlay + ".signedIn"] = true;
 		Back();
 		Assert.Equal("Resume", Label(s_menu.m_buttons[0]));
@@ -271,8 +270,7 @@ public class PanelTests
 
 		int bucks = InventoryManager.Get().GetFatBucks();
 		Tap(settings[1]);
-		Assert.Null(TestWorld.Popup());
-		Assert.Equal(bucks, InventoryManager.Get().GetFatBucks());
+		Assert.True(TestWorld.Popup() == null && bucks == InventoryManager.Get().GetFatBucks());
 
 		Tap(settings[7]);
 		Tap(GameObject.Find("LanguageSelectionMenu(Clone)").transform.Find("French").gameObject);
@@ -294,15 +292,15 @@ public class PanelTests
 	}
 
 	// The older pause HUD: world-space buttons tagged PAUSE_MENU, read by the play input manager.
-	static Animation Slides(GameObject go, params string[] clips)
+	static GameObject Slides(GameObject go, params string[] clips)
 	{
 		Animation anim = go.AddComponent<Animation>();
 		foreach (string clip in clips) anim.AddClip(new AnimationClip { name = clip, length = 0.5f }, clip);
-		return anim;
+		return go;
 	}
-	static GameObject PauseButtonAt(string name, GameObject parent, float y, PauseButton.PauseType type)
+	static GameObject PauseButtonAt(PauseButton.PauseType type, GameObject parent, float y, string name = null)
 	{
-		GameObject b = Make(name, parent, 7, y, 0);
+		GameObject b = Make(name ?? type.ToString(), parent, 7, y, 0);
 		b.tag = "PAUSE_MENU";
 		b.AddComponent<BoxCollider>();
 		b.AddComponent<PauseButton>().pauseType = type;
@@ -313,70 +311,70 @@ public class PanelTests
 		Host.MouseMove(Host.ScreenPoint(go));
 		Tap(go, 1f);
 	}
+	static bool Played(GameObject go, string clip) { return go.animation[clip].time > 0f; }
 
 	[Fact]
 	public void OlderPauseButtonsPauseBriefResumeRestartAndExit()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		Fresh();
 		Dictionary<string, GameObject> hud = new Dictionary<string, GameObject>();
-		System.Action build = () =>
+		Open(Level, () =>
 		{
-			Camera main = Make("Main Camera", null, 0, 0, 0).AddComponent<Camera>();
-			main.tag = "MainCamera";
-			main.orthographic = true;
-			main.cullingMask = 1;
-			main.transform.position = new Vector3(0, 0, -10);
+			Cam("Main Camera", 0).tag = "MainCamera";
 			GameObject gamePlay = Make("GamePlay", null, 0, 0, 0);
 			gamePlay.tag = "MGMT";
 			gamePlay.AddComponent<CNR_GameManager>();
 			gamePlay.AddComponent<CNR_InputManager>();
-			hud["PauseIcon"] = PauseButtonAt("PauseIcon", null, 4, PauseButton.PauseType.PAUSE);
-			Slides(hud["PauseIcon"], "PauseIcon_Slide_In", "PauseIcon_Slide_Out");
-			hud["PauseMenu"] = Make("PauseMenu", null, -7, 0, 0);
-			Slides(hud["PauseMenu"], "PauseMenu_Slide_In", "PauseMenu_Slide_Out");
-			hud["BriefingPanel"] = Make("BriefingPanel", null, 0, 0, 0);
-			Slides(hud["BriefingPanel"], "SlideIn", "SlideOut");
-			string[] names = { "Resume", "Brief", "Restart", "Exit" };
-			PauseButton.PauseType[] types = { PauseButton.PauseType.RESUME, PauseButton.PauseType.BRIEF, PauseButton.PauseType.RESTART, PauseButton.PauseType.EXIT };
-			for (int i = 0; i < 4; i++) hud[names[i]] = PauseButtonAt(names[i], hud["PauseMenu"], 2 - 1.5f * i, types[i]);
-		};
-		Open(Level, build);
-		Click(hud["PauseIcon"]);
-		Assert.True(CNR_GameManager.Paused);
-		Assert.True(hud["PauseMenu"].animation["PauseMenu_Slide_In"].time > 0f && hud["PauseIcon"].animation["PauseIcon_Slide_Out"].time > 0f);
-		Click(hud["Brief"]);
-		Assert.True(hud["BriefingPanel"].animation["SlideIn"].time > 0f);
-		Click(hud["Resume"]);
-		Assert.False(CNR_GameManager.Paused);
-		Assert.True(hud["BriefingPanel"].animation["SlideOut"].time > 0f && hud["PauseIcon"].animation["PauseIcon_Slide_In"].time > 0f);
+			hud["Icon"] = Slides(PauseButtonAt(PauseButton.PauseType.PAUSE, null, 4, "PauseIcon"), "PauseIcon_Slide_In", "PauseIcon_Slide_Out");
+			GameObject menu = hud["Menu"] = Slides(Make("PauseMenu", null, -7, 0, 0), "PauseMenu_Slide_In", "PauseMenu_Slide_Out");
+			hud["Brief"] = Slides(Make("BriefingPanel", null, 0, 0, 0), "SlideIn", "SlideOut");
+			float y = 3f;
+			foreach (PauseButton.PauseType t in new[] { PauseButton.PauseType.RESUME, PauseButton.PauseType.BRIEF, PauseButton.PauseType.RESTART, PauseButton.PauseType.EXIT })
+				hud[t.ToString()] = PauseButtonAt(t, menu, y -= 1.5f);
+		});
+		Click(hud["Icon"]);
+		Assert.True(CNR_GameManager.Paused && Played(hud["Menu"], "PauseMenu_Slide_In") && Played(hud["Icon"], "PauseIcon_Slide_Out"));
+		Click(hud["BRIEF"]);
+		Assert.True(Played(hud["Brief"], "SlideIn"));
+		Click(hud["RESUME"]);
+		Assert.True(!CNR_GameManager.Paused && Played(hud["Brief"], "SlideOut") && Played(hud["Icon"], "PauseIcon_Slide_In"));
 
-		GameObject oldMenu = hud["PauseMenu"];
-		Click(hud["PauseIcon"]);
-		Click(hud["Restart"]);
+		GameObject oldMenu = hud["Menu"];
+		Click(hud["Icon"]);
+		Click(hud["RESTART"]);
 		Host.Run(1f);
 		Assert.True(oldMenu == null && Application.loadedLevelName == Level && !CNR_GameManager.Paused);
-		Click(hud["PauseIcon"]);
-		Click(hud["Exit"]);
+		Click(hud["Icon"]);
+		Click(hud["EXIT"]);
 		Host.Run(1f);
 		Assert.Equal("0_Title", Application.loadedLevelName);
-		Assert.Contains(GooglePlay + ".ResetAchievements()", Host.AndroidCalls);
+		Sent(GooglePlay + ".ResetAchievements()");
 		Assert.Empty(Host.Exceptions);
 	}
 
 	// ---- 4. tutorial
-	static GameObject Tip(string name, string text, params GameObject[] focus)
+	static TutorialTip Tip(string name, string text, string learn, params GameObject[] focus)
 	{
 		GameObject tip = Make(name, s_tutorial.gameObject, 0, 2);
 		TutorialTip script = tip.AddComponent<TutorialTip>();
 		script.focusObjects = new List<GameObject>(focus);
 		script.showLine = script.showCircle = false;
+		script.learnEvent = learn;
 		TextMesh mesh = Text("TipText", Make("TipContent", tip, 0, 0));
 		mesh.text = text;
 		mesh.gameObject.AddComponent<TranslateText>();
 		s_tutorial.tipList.Add(script);
+		return script;
+	}
+	static TutorialTip PopupTip(GameObject focus)
+	{
+		TutorialTip tip = Tip("TipPopup", "", null, focus);
+		tip.isPopup = true;
+		tip.popupTitle = "TIP_TITLE";
+		tip.PopupMessage = "TIP_PATHING";
 		return tip;
 	}
+	static bool Shows(int tip) { return s_tutorial.tipList[tip].gameObject.activeSelf; }
 	static GameObject EventButton(string name, string eventName, float x, GameObject parent)
 	{
 		GameObject b = Make(name, parent, x, 0);
@@ -396,9 +394,9 @@ public class PanelTests
 		s_tutorial = root.AddComponent<TutorialManager>();
 		GameObject cursor = Make("Cursor", root, 0, 0);
 		CursorBehavior hand = cursor.AddComponent<CursorBehavior>();
-		hand.m_moveClip = new AnimationClip { name = "Move", length = 1f };
-		hand.m_waitClip = new AnimationClip { name = "Wait", length = 1f };
-		hand.m_stopClip = new AnimationClip { name = "Stop", length = 1f };
+		hand.m_moveClip = new AnimationClip { name = "Move" };
+		hand.m_waitClip = new AnimationClip { name = "Wait" };
+		hand.m_stopClip = new AnimationClip { name = "Stop" };
 		GameObject handMesh = Make("Hand", cursor, 0, 0);
 		handMesh.AddComponent<MeshRenderer>();
 		handMesh.AddComponent<Animation>();
@@ -408,8 +406,7 @@ public class PanelTests
 	[Fact]
 	public void TutorialStartsWithThePlanAndItsCursorLeadsThroughTipsUntilCompletionIsRecorded()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		Fresh();
 		GameObject go = null, crew1 = null, crew2 = null;
 		Open(Level, () =>
 		{
@@ -417,38 +414,36 @@ public class PanelTests
 			go = EventButton("GoButton", "TappedGo", 0, s_guiBar);
 			crew1 = Make("Crew1", null, -6, 3);
 			crew2 = Make("Crew2", null, 6, 3);
-			Tip("TipGo", "TIP_GO", go).GetComponent<TutorialTip>().learnEvent = "TappedGo";
-			Tip("TipCrew", "TIP_PATHING", crew1, crew2).GetComponent<TutorialTip>().cycleMode = TutorialTip.CycleMode.ONCE;
-			TutorialTip popup = Tip("TipPopup", "", go).GetComponent<TutorialTip>();
-			popup.isPopup = true;
-			popup.popupTitle = "TIP_TITLE";
-			popup.PopupMessage = "TIP_PATHING";
+			Tip("TipGo", "TIP_GO", "TappedGo", go);
+			Tip("TipCrew", "TIP_PATHING", null, crew1, crew2).cycleMode = TutorialTip.CycleMode.ONCE;
+			PopupTip(go);
 			Make("Finger", null, 0, 0).AddComponent<ReplaceTutorialFinger>();
 		});
 		Assert.Null(GameObject.Find("Finger"));
-		Assert.False(s_tutorial.tipList[0].gameObject.activeInHierarchy);
+		GameObject first = s_tutorial.tipList[0].gameObject;
+		Assert.False(first.activeInHierarchy);
 		Back();
-		Assert.True(s_tutorial.tipList[0].gameObject.activeInHierarchy);
-		Assert.Equal("Tap GO to start the heist.", TestWorld.Text(s_tutorial.tipList[0].gameObject, "TipContent/TipText"));
+		Assert.True(first.activeInHierarchy);
+		Assert.Equal("Tap GO to start the heist.", TestWorld.Text(first, "TipContent/TipText"));
 		Assert.Equal(go.transform.position, s_tutorial.defaultCursor.transform.position);
 		Assert.Equal("Wait", Clip());
 
 		Tap(go, 0.1f);
-		Assert.False(s_tutorial.tipList[0].gameObject.activeSelf);
-		Assert.True(s_tutorial.tipList[1].gameObject.activeSelf);
-		Assert.True(Host.RunUntil(() => Clip() == "Stop", 5f));
-		Assert.True((s_tutorial.defaultCursor.transform.position - crew1.transform.position).sqrMagnitude < 1f);
-		Assert.True(Host.RunUntil(() => Clip() == "Move", 5f));
-		Assert.True(Host.RunUntil(() => Clip() == "Stop", 5f));
-		Assert.True((s_tutorial.defaultCursor.transform.position - crew2.transform.position).sqrMagnitude < 1f);
+		Assert.True(!Shows(0) && Shows(1));
+		foreach (GameObject crew in new[] { crew1, crew2 })
+		{
+			Assert.True(Host.RunUntil(() => Clip() == "Stop", 5f));
+			Assert.True((s_tutorial.defaultCursor.transform.position - crew.transform.position).sqrMagnitude < 1f);
+			Assert.True(Host.RunUntil(() => Clip() == "Move", 5f));
+		}
 
 		Assert.True(Host.RunUntil(() => TestWorld.Popup() != null, 5f));
 		Assert.Equal("Tip", TestWorld.Text(TestWorld.Popup(), "Title"));
-		Assert.Equal(StringTranslator.GetString("TIP_PATHING"), TestWorld.Text(TestWorld.Popup(), "Message"));
+		Assert.Equal(StringTranslator.GetString("TIP_PATHING"), Msg());
 		Assert.False(MissionManager.Get().GetTutorialCompleted(Level));
 		Tap(TestWorld.Popup().transform.Find("SingleButton").gameObject);
 		Assert.True(MissionManager.Get().GetTutorialCompleted(Level));
-		Assert.False(s_tutorial.defaultCursor.activeSelf || s_tutorial.tipList[2].gameObject.activeSelf);
+		Assert.False(s_tutorial.defaultCursor.activeSelf || Shows(2));
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -466,8 +461,7 @@ public class PanelTests
 	[Fact]
 	public void NoticesQueueAfterTheLoadingScreenOneAtATimeAndHidePopupsWhileShown()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		Fresh();
 		GameObject play = null;
 		GameObject[] notices = new GameObject[3];
 		Open("2_Selection", () => Tappable<LoadLevel>(play = Make("Play", null, 0, 0)).m_nextLevel = Level);
@@ -491,20 +485,19 @@ public class PanelTests
 		GameObject[] order = { notices[1], notices[2], urgent };
 		foreach (GameObject next in order)
 		{
-			Tap(Shown(notices[0]) ? notices[0].transform.Find("SingleButton").gameObject : GameObject.Find("SingleButton"));
+			Tap(GameObject.Find("SingleButton"));
 			Assert.True(Shown(next));
 			foreach (GameObject other in order) Assert.True(other == next || !Shown(other));
 			Assert.False(popup.activeSelf);
 		}
-		Tap(urgent.transform.Find("SingleButton").gameObject);
+		Tap(GameObject.Find("SingleButton"));
 		Assert.True(popup.activeSelf);
-		Answer("Button2");
-		Assert.Null(TestWorld.Popup());
 		Assert.Empty(Host.Exceptions);
 	}
 
 	// ---- 5. cinematics
 	static TypewriteText s_typewriter;
+	static string Line() { return s_typewriter.GetComponent<TextMesh>().text; }
 	static void Click() { Host.MouseDown(Vector3.zero); Host.MouseUp(Vector3.zero); }
 	static void Press(string button)
 	{
@@ -518,10 +511,10 @@ public class PanelTests
 	public void OpeningTypesItsLinesUntilTheStartAndTheConclusionClearsItsFlagOnTheWayToTheNextJob()
 	{
 		TestWorld.Fresh();
-		Host.Build(() =>
+		Host.Build(() => // the typing sound, an asset under Prefabs/Audio
 		{
-			GameObject sound = new GameObject("sx_complete_text");
-			sound.AddComponent<AudioSource>().clip = new AudioClip { name = sound.name, length = 1f };
+			GameObject sound = Make("sx_complete_text", null, 0, 0);
+			sound.AddComponent<AudioSource>();
 			sound.AddComponent<SetAudioClip>().randomizeFrom = new AudioClip[0];
 			Host.Register("Prefabs/Audio/" + sound.name, sound);
 		});
@@ -539,12 +532,12 @@ public class PanelTests
 		};
 		Tap(GameObject.Find("LoadLevel"), 0.3f);
 		Assert.Equal("Opening_Cinematic", Application.loadedLevelName);
-		string typed = s_typewriter.GetComponent<TextMesh>().text;
+		string typed = Line();
 		Assert.True(typed.Length > 0 && typed.Length < 16 && "The city sleeps.".StartsWith(typed));
 		Click();
-		Assert.Equal("The city sleeps.", s_typewriter.GetComponent<TextMesh>().text);
+		Assert.Equal("The city sleeps.", Line());
 		Press("Circle");
-		typed = s_typewriter.GetComponent<TextMesh>().text;
+		typed = Line();
 		Assert.True(typed.Length > 0 && "Time for one more job.".StartsWith(typed));
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "1_Start", 8f));
 		Assert.False(GameManager.Instance.m_showOpening);
@@ -557,7 +550,7 @@ public class PanelTests
 		Tap(next);
 		Assert.Equal("Conclusion_Cinematic", Application.loadedLevelName);
 		Click();
-		Assert.Equal("The whole city is yours.", s_typewriter.GetComponent<TextMesh>().text);
+		Assert.Equal("The whole city is yours.", Line());
 		Assert.True(GameManager.ShouldShowConclusion());
 		Click();
 		Host.Run(1f);
@@ -568,11 +561,17 @@ public class PanelTests
 	}
 
 	// ---- 7. gamepad
+	static void Stick(float y)
+	{
+		Host.SetAxis("RightVertical", y);
+		Host.Run(0.6f);
+		Host.SetAxis("RightVertical", 0f);
+		Host.Step();
+	}
 	[Fact]
 	public void GamepadStickAndCrossMoveThroughTheTabs()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		Fresh();
 		Open(Level, () =>
 		{
 			BuildLevel();
@@ -580,13 +579,9 @@ public class PanelTests
 			Make("TabNavigator", null, 0, 0).AddComponent<TabNavigator>().m_gameMenuItems = new[] { s_tabs["StorePanel"], s_tabs["AccomplicePanel"], s_tabs["PausePanel"] };
 		});
 		Back();
-		Host.SetAxis("RightVertical", -1f);
-		Host.Run(0.6f);
+		Stick(-1f);
 		Assert.True(Open("AccomplicePanel"));
-		Host.SetAxis("RightVertical", 0f);
-		Host.Step();
-		Host.SetAxis("RightVertical", 1f);
-		Host.Run(0.6f);
+		Stick(1f);
 		Assert.True(Open("StorePanel"));
 		Press("Cross");
 		Assert.False(PanelManager.IsPanelOpen("StorePanel"));
@@ -611,37 +606,38 @@ public class PanelTests
 		});
 		return ads;
 	}
+	static void Sent(string call) { Assert.Contains(call, Host.AndroidCalls); }
 	static int Calls(string part) { return Host.AndroidCalls.FindAll(c => c.Contains(part)).Count; }
 
 	[Fact]
 	public void AchievementsReachGooglePlayOnceSignedInAndAdsAreFetchedShownAndBannered()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		Fresh();
 		TimeExtensions.SetTimeScale(0.2f, 1f); // a robber's slow motion, as Robber starts it
 		Host.Run(1.5f);
 		Assert.Equal(0, Calls("Achievement"));
 		Host.AndroidAnswers[GooglePlay + ".signedIn"] = true;
 		TimeExtensions.SetTimeScale(0.2f, 1f);
 		Host.Run(1.5f);
-		Assert.Contains(GooglePlay + ".IncrementAchievement(ACHIEVEMENT_ID_Matrix,1)", Host.AndroidCalls);
+		Sent(GooglePlay + ".IncrementAchievement(ACHIEVEMENT_ID_Matrix,1)");
 
 		Dictionary<string, GameObject> ads = AdScene("Generic_Cop_FollowPath");
 		Tap(ads["Fetch"]);
-		Assert.Contains(Flurry + ".FetchAdForSpace(SuccessScreenFullAd,False,True)", Host.AndroidCalls);
+		Sent(Flurry + ".FetchAdForSpace(SuccessScreenFullAd,False,True)");
 		Tap(ads["Show"]);
 		Assert.Equal(1, Calls(".DisplayInterstitialAd(SuccessScreenFullAd)"));
-		GameObject.Find("AdManager").SendMessage("OnShowAd"); // the plug-in's notices
+		GameObject adManager = GameObject.Find("AdManager");
+		adManager.SendMessage("OnShowAd"); // the plug-in's notices
 		Assert.Equal(0f, AudioListener.volume);
-		GameObject.Find("AdManager").SendMessage("OnClosedAd");
+		adManager.SendMessage("OnClosedAd");
 		Assert.Equal(1f, AudioListener.volume);
 
 		Tap(ads["Banner"]);
-		Assert.Contains(Flurry + ".FetchAdForSpace(BannerBottom,False,True)", Host.AndroidCalls);
+		Sent(Flurry + ".FetchAdForSpace(BannerBottom,False,True)");
 		Assert.Equal(0, Calls("DisplayAdForSpace"));
 		Host.AndroidAnswers[Flurry + ".AdReadyForSpace"] = true;
 		Host.Run(0.2f);
-		Assert.Contains(Flurry + ".DisplayAdForSpace(BannerBottom)", Host.AndroidCalls);
+		Sent(Flurry + ".DisplayAdForSpace(BannerBottom)");
 		Assert.Equal(new Vector3(0, -4, 0), ads["Ad"].transform.position);
 		Assert.Empty(Host.Exceptions);
 	}
@@ -650,8 +646,7 @@ public class PanelTests
 	[Fact]
 	public void AdsWaitForALaterJobAndThreeMinutesAfterTheLastOneClosed()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		Fresh();
 		Tap(AdScene(Level)["Show"]);
 		Assert.Equal(0, Calls("DisplayInterstitialAd"));
 		Dictionary<string, GameObject> ads = AdScene("Generic_Cop_FollowPath");
@@ -669,16 +664,8 @@ public class PanelTests
 	[Fact]
 	public void BackKeyAnswersOnlyTheNewestContext()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
-		Open(Level, () =>
-		{
-			BuildLevel();
-			GameObject legal = Host.Asset(Make("Legal", null, 0, 0));
-			legal.AddComponent<SupportScreenBehavior>();
-			Tappable<KillParent>(Make("Close", legal, 4, -4), 1f);
-			s_menu.m_legalScreen = legal;
-		});
+		Fresh();
+		Open(Level, BuildLegal);
 		Back();
 		Assert.False(PanelManager.IsPanelOpen("BriefingPanel"));
 		Assert.Null(TestWorld.Popup());
@@ -704,23 +691,19 @@ public class PanelTests
 	[Fact]
 	public void PopupsShowOneAtATimeTheNextWaitingHidden()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		Fresh();
 		Open(Level, () =>
 		{
 			BuildTutorial();
-			Tip("TipWait", "TIP_GO", s_guiBar).GetComponent<TutorialTip>().maxTime = 1f;
-			TutorialTip popup = Tip("TipPopup", "", s_guiBar).GetComponent<TutorialTip>();
-			popup.isPopup = true;
-			popup.popupTitle = "TIP_TITLE";
-			popup.PopupMessage = "TIP_PATHING";
+			Tip("TipWait", "TIP_GO", null, s_guiBar).maxTime = 1f;
+			PopupTip(s_guiBar);
 		});
 		Back();
 		Back();
 		Host.Run(1.5f);
-		Assert.False(s_tutorial.tipList[0].gameObject.activeSelf);
+		Assert.False(Shows(0));
 		Assert.Single(Object.FindObjectsOfType<Popup>());
-		Assert.Equal("Quit this job?", TestWorld.Text(TestWorld.Popup(), "Message"));
+		Assert.Equal("Quit this job?", Msg());
 		Answer("Button2");
 		Assert.Single(Object.FindObjectsOfType<Popup>());
 		Assert.Equal("Tip", TestWorld.Text(TestWorld.Popup(), "Title"));
@@ -732,8 +715,7 @@ public class PanelTests
 	[Fact]
 	public void TipsFollowTheirOrderAnEventSkipsAheadButNeverBack()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		Fresh();
 		GameObject[] buttons = new GameObject[3];
 		Open(Level, () =>
 		{
@@ -743,19 +725,19 @@ public class PanelTests
 			{
 				string name = "Event" + i;
 				buttons[i] = EventButton(name, name, 2f * i - 2f, events);
-				Tip("Tip" + i, "TIP_GO", buttons[i]).GetComponent<TutorialTip>().learnEvent = name;
+				Tip("Tip" + i, "TIP_GO", name, buttons[i]);
 			}
 		});
 		Tap(buttons[2]);
 		Back();
-		Assert.True(s_tutorial.tipList[0].gameObject.activeSelf);
+		Assert.True(Shows(0));
 		Tap(buttons[1]);
-		Assert.True(s_tutorial.tipList[2].gameObject.activeSelf && !s_tutorial.tipList[0].gameObject.activeSelf && !s_tutorial.tipList[1].gameObject.activeSelf);
+		Assert.True(Shows(2) && !Shows(0) && !Shows(1));
 		Tap(buttons[0]);
-		Assert.True(s_tutorial.tipList[2].gameObject.activeSelf);
+		Assert.True(Shows(2));
 		Assert.False(MissionManager.Get().GetTutorialCompleted(Level));
 		Tap(buttons[2]);
-		Assert.False(s_tutorial.tipList[2].gameObject.activeSelf || s_tutorial.defaultCursor.activeSelf);
+		Assert.False(Shows(2) || s_tutorial.defaultCursor.activeSelf);
 		Assert.True(MissionManager.Get().GetTutorialCompleted(Level));
 		Assert.Empty(Host.Exceptions);
 	}

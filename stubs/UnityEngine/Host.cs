@@ -49,6 +49,8 @@ namespace UnityEngine
 			Input.mousePosition = Vector3.zero;
 			Input.touches = new Touch[0];
 			Input.s_mouse = new bool[3];
+			Input.s_buttons.Clear();
+			Input.s_axes.Clear();
 			Application.s_persistentDataPath = persistentDataPath;
 			Application.s_loadedLevelName = "";
 			Application.s_loadedLevel = -1;
