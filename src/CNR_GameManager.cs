@@ -385,9 +385,8 @@ public class CNR_GameManager : MonoBehaviour {
 		int numStars = this.GetNumStars();
 		if (numStars > numStarsEarned)
 		{
-			// The new state is written as 1 + stars, which assumes COMPLETED_0 has the value 1.
-			// Example: 2 stars gives state 3.
-			MissionManager.Get().SetMissionState(Application.loadedLevelName, (LevelSelection.LevelSelectState)(1 + numStars));
+			// The new state is written as COMPLETED_0 + stars. Example: 2 stars gives COMPLETED_2.
+			MissionManager.Get().SetMissionState(Application.loadedLevelName, (LevelSelection.LevelSelectState)((int)LevelSelection.LevelSelectState.COMPLETED_0 + numStars));
 		}
 		
 		InventoryManager.Get().LevelSuccess();

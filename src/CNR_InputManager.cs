@@ -179,7 +179,7 @@ public class CNR_InputManager : MonoBehaviour
 				//During Pre Level
 				if (!gameManager.GetLevelComplete ()) {
 					DisplayPreLevel ();
-					if (GetGameManager ().GetClockBegun ()) {
+					if (GetGameManager ().GetClockBegun () && !GetGameManager ().m_inExecution) {
 						GetGameManager ().ActivateAllRobbers ();
 					} else {
 					}

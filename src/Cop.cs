@@ -221,7 +221,7 @@ public class Cop : Detector {
 
 	public void RemoveVision() {
 		bAware = false;
-		m_visionObject.renderer.material.color = Color.red;
+		m_visionObject.renderer.material.color = Color.white;
 		if (detectionParticle != null) {
 			ParticleSystem ps = detectionParticle.GetComponent<ParticleSystem>();
 			if (ps) {

@@ -64,7 +64,7 @@ public class LoadLevel : Action {
                 saver.CleanUp();
         }
 
-        GameObject gameplay = GameObject.Find("Gameplay");
+        GameObject gameplay = GameObject.Find("GamePlay");
         if (gameplay) {
             CNR_GameManager game = gameplay.GetComponent<CNR_GameManager>();
             if (game)

@@ -7,13 +7,12 @@ public class QuickTimeAction : ShowItemAction {
 	float quickTimeTimer = 0.0f;
 	
 	/// <summary>
-	/// The first begin only arms the timer and stops; later begins apply slow motion.
+	/// The first begin only arms the timer; later begins, while it runs, apply slow motion.
 	/// </summary>
 	protected override void BeginAction () {
 		if(!started) {
 			quickTimeTimer = QuickTimeDuration;
 			started = true;
-			this.StopAction();
 		}
 		else {
 			TimeExtensions.SetTimeScale(SlowMoSlowDown);

@@ -23,7 +23,7 @@ public class ReloadLevel : Action {
         }
 
         // Unpausing keeps a paused game from leaving a frozen time state behind.
-        GameObject gameplay = GameObject.Find("Gameplay");
+        GameObject gameplay = GameObject.Find("GamePlay");
         if (gameplay) {
             CNR_GameManager game = gameplay.GetComponent<CNR_GameManager>();
             if (game)

@@ -230,6 +230,7 @@ public class Robber : Navigator
             allowDrag = true;
             speed = 6f;
         }
+        m_NormalSpeed = speed;
 
         base.CNR_Init();
     }
@@ -269,8 +270,6 @@ public class Robber : Navigator
         {
             m_robberList.Add(this);
         }
-
-        m_NormalSpeed = speed;
     }
 
 	void DisableRingBlink()
@@ -955,7 +954,7 @@ public class Robber : Navigator
             SetIconMaterial(riderMaterial);
 
             //if this robber's info is displayed, switch to his ride's info
-            if(CameraSystem.Instance.m_target.GetComponent<Robber>() == acc)
+            if(CameraSystem.Instance.m_target && CameraSystem.Instance.m_target.GetComponent<Robber>() == acc)
                 CameraSystem.Instance.SetTarget(this.transform, false);
 
             acc.Hide();

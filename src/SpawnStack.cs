@@ -47,6 +47,7 @@ public class SpawnStack : Action
             m_startSpawning = false;
 
             m_spawnStart = CNR_GameManager.PausedTime;
+            StartAction(name);
         }
         // PausedTime is in seconds, and m_spawnTime is in milliseconds. For example, 1.2 s gone
         // against the default 1000 means a spawn.

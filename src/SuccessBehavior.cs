@@ -116,10 +116,8 @@ public class SuccessBehavior : MonoBehaviour
                 {
                     m_new.gameObject.SetActive(true);
 
-                    // Adds a diamond only for a newly earned reward; each instance that reaches
-                    // this adds one, so the same stage on two instances counts twice.
-                    GameManager.Instance.m_globalDiamondCount += 1;
-
+                    // Adds a diamond only for a newly earned reward (FatBucksCounter.AddDiamond
+                    // below counts it).
                     m_bucksText.gameObject.SetActive(true);
                     m_bucksText.text = "+" + m_bucksCount.ToString();
                     FatBucksCounter.AddDiamond();

@@ -98,8 +98,7 @@ public class TurboTool : BaseItem
     // Update is called once per frame
     public override void Update()
     {
-        // After the turbo ends, rider is null and this item does nothing more, including the base
-        // expiry.
+        // After the turbo ends, rider is null and this item, destroyed then, does nothing more.
         if (!rider)
         {
             return;
@@ -134,8 +133,9 @@ public class TurboTool : BaseItem
             rider.turbo = null;
 
             // We only stored owner just in case it's this guy
-            // I don't think we destroy this object until in OnDestroy....
+            // The spent turbo goes, and its ring with it.
             rider = null;
+            Destroy(gameObject);
 
             // Sounds
             GameManager.PlaySound(turboEndSound);

@@ -377,4 +377,243 @@ public static class LevelWorld
 		if (points.Count < 2) points.Clear();
 		return points;
 	}
+
+	// ---- the heist level (issue 8: running the heist and ending the level)
+	//   Heist(fresh)  a fresh program (or, fresh false, its next start keeping the save), with the sound and item
+	//                 assets the end screens use, that went through the borough map (2_Selection: BROOKLYN, so jail
+	//                 and bail know their borough; the briefing's hint items set) to HeistLevel with HeistRows and
+	//                 the heist's parts; Extra, if set, runs after them.
+	//   Hire(type)    the player hires an accomplice of that type for the level (unlocked, picked, shown).
+	//   HeistRows ("R.B.", "...H", "...."): leader 0x0, a diamond (STAR) 1x0, bank 2x0 (HeistBank: 2 s to rob; its
+	//   alarm building HeistAlarm under 0x1 sends a cop 3 s later along 0x1-1x1-2x1-2x0), hideout 3x1 (MoneyStack),
+	//   a demolition accomplice at 0x2 (hidden until hired), PatrolCop on 3x2-2x2-1x2-2x2.
+	//   GUI: "Timer" (ExecutionTimer), "FatBucks" (FatBucksCounter), "Success" > "Summary" (SuccessScreen: a line a
+	//   stage, FIRST_STAGE..FINAL_SUM, each "Title"/"Bucks"), "ScoreContent" (end buttons "0_Map", "1_Replay",
+	//   "2_Next"), "RewardScreen" ("Reward<i>/Text"); "Busted", "Failed" (> "Reason"), "Jailed"; an empty PanelManager.
+	public const string HeistLevel = "Generic_Cop_FollowPath";
+	public static readonly string[] HeistRows = { "R.B.", "...H", "...." };
+	public static GameObject Success, Summary, ScoreContent, Rewards, FatBucks, Busted, Failed, Jailed, Timer, MoneyStack;
+	public static Bank_Building HeistBank;
+	public static Security_Building HeistAlarm;
+	public static Cop PatrolCop;
+
+	public static void Heist(bool fresh = true)
+	{
+		if (fresh) TestWorld.Fresh(); else TestWorld.Restart(false);
+		Host.Build(() =>
+		{
+			foreach (string name in new[] { "sx_tally_count_up", "sx_tally_count_down", "sx_complete_text" })
+			{
+				GameObject sound = new GameObject(name);
+				sound.AddComponent<AudioSource>().clip = new AudioClip { name = name, length = 0.5f };
+				sound.AddComponent<SetAudioClip>().randomizeFrom = new AudioClip[0];
+				Host.Register("Prefabs/Audio/" + name, sound);
+			}
+			foreach (string name in new[] { "SafeTool", "DoorTool" })
+			{
+				GameObject item = new GameObject(name);
+				item.AddComponent<BaseItem>().Name = name;
+				Host.Register("Prefabs/Items/" + name, item);
+			}
+		});
+		TestWorld.Title();
+		Tap(GameObject.Find("LoadLevel"));
+		Host.Run(1f);
+		Host.SceneBuilder = scene =>
+		{
+			global::Boot.BuildScene(scene);
+			if (scene != "2_Selection") return;
+			BoroughSelect select = new GameObject("BoroughSelect").AddComponent<BoroughSelect>();
+			select.gameObject.AddComponent<BoroughSelected>().boroughInfo = select;
+			BoroughSelect.BoroughInfo brooklyn = new BoroughSelect.BoroughInfo();
+			brooklyn.levelsObject = new GameObject("BROOKLYN");
+			select.m_boroughLevelHolder = new List<BoroughSelect.BoroughInfo> { brooklyn };
+			new GameObject("BROOKLYN").tag = "SELECT_BOROUGH";
+		};
+		Host.LoadScene("2_Selection");
+		Host.Run(0.5f);
+		System.Action extra = Extra;
+		MissionManager.Get().SetHintItems(MissionManager.Get().GetOptionalItems(HeistLevel)); // the briefing's hint items
+		Extra = () => { BuildHeist(); if (extra != null) extra(); };
+		Load(HeistLevel, HeistRows);
+	}
+
+	public static Robber Hire(RobberInfo.ACCOMPLICE_TYPE type)
+	{
+		RobberInfo info = InventoryManager.Get().GetRobberInfo(type);
+		InventoryManager.Get().UnlockAccomplice(info.GetNameText());
+		InventoryManager.Get().SetCurrentRobberInfo(info);
+		InventoryManager.Get().GiveRobberInformation();
+		Robber robber = info.GetOwner().GetComponent<Robber>();
+		robber.Show();
+		Host.Run(0.1f);
+		return robber;
+	}
+
+	static GameObject Lit(GameObject parent, string name, float x, float y)
+	{
+		GameObject go = Child(parent, name);
+		go.transform.localPosition = new Vector3(x, y, 0f);
+		go.AddComponent<MeshRenderer>();
+		return go;
+	}
+	static TextMesh Label(GameObject parent, string name, float x, float y) { return Lit(parent, name, x, y).AddComponent<TextMesh>(); }
+	static GameObject Hidden(GameObject go) { go.SetActive(false); return go; }
+	// An action on the (always active) GUI root that shows or hides a screen.
+	static T ScreenAction<T>(GameObject screen) where T : Action
+	{
+		T action = Gui.AddComponent<T>();
+		typeof(T).GetField("m_gameObject").SetValue(action, screen);
+		return action;
+	}
+
+	static void BuildHeist()
+	{
+		Nodes["NavNode1x0"].nodeType = NavNode.NodeType.STAR;
+
+		// the bank's safe (its disk turns red when the alarm goes off) and its alarm building
+		HeistBank = Nodes["NavNode2x0"].targetBuilding.GetComponent<Bank_Building>();
+		HeistBank.waitDuration = 2f;
+		HeistBank.diskAnimator = Child(HeistBank.gameObject, "Disk");
+		HeistBank.diskAnimator.AddComponent<MeshRenderer>();
+		HeistAlarm = AddAlarm("0x1", "2x0", "2x0", "2x1", "1x1", "0x1");
+		HeistAlarm.waitDuration = 3f;
+		HeistAlarm.copPrefab = CopPrefab();
+		HeistBank.AddAlarm(HeistAlarm);
+		GameObject siren = new GameObject("SirenObject");
+		siren.AddComponent<Animation>().AddClip(new AnimationClip { name = "SirenSpin", length = 1f }, "SirenSpin");
+		Host.Register("Prefabs/SirenObject", siren);
+
+		// the hideout's payout: money piles up by the door
+		Hideout_Building hideout = Nodes["NavNode3x1"].targetBuilding.GetComponent<Hideout_Building>();
+		hideout.m_particleSystem = Hidden(Child(hideout.gameObject, "Payout")).transform;
+		MoneyStack = Hidden(Child(hideout.gameObject, "MoneyStack"));
+		MoneyStack.AddComponent<SpawnStack>().m_spawnTime = 300f;
+		for (int i = 0; i < 3; i++) Hidden(Child(MoneyStack, "Cash" + i));
+		hideout.m_moneyStack = MoneyStack.transform;
+
+		AddRobber(RobberInfo.ACCOMPLICE_TYPE.DEMOLITION, "NavNode0x2");
+		PatrolCop = AddCop("3x2", "2x2", "1x2", "2x2");
+		Ring(PatrolCop);
+		BuildEndScreens();
+	}
+
+	// A cop's detection ring (particles); the alarm building's cop is a whole cop prefab.
+	static void Ring(Cop cop)
+	{
+		cop.detectionParticle = Child(cop.gameObject, "Ring");
+		cop.detectionParticle.AddComponent<ParticleSystem>();
+		cop.detectionParticle.AddComponent<MeshRenderer>();
+	}
+	static GameObject CopPrefab()
+	{
+		GameObject go = Host.Asset(new GameObject("AlarmCop"));
+		go.tag = "COP";
+		go.AddComponent<BoxCollider>().isTrigger = true;
+		Navigator nav = go.AddComponent<Navigator>();
+		nav.sndMoveStart = nav.sndMoveLoop = nav.sndMoveEnd = string.Empty;
+		Cop cop = go.AddComponent<Cop>();
+		cop.isAlarm = true;
+		cop.m_visionObject = Child(go, "Vision");
+		cop.m_visionObject.AddComponent<MeshRenderer>();
+		cop.m_visionObject.AddComponent<SphereCollider>().radius = 1f;
+		Ring(cop);
+		return go;
+	}
+
+	static void BuildEndScreens()
+	{
+		GameObject gui = Gui;
+		Timer = GuiObject("Timer", gui, new Vector3(-3f, 4.5f, 0f));
+		ExecutionTimer timer = Timer.AddComponent<ExecutionTimer>();
+		timer.minutesMesh = Label(Timer, "Minutes", -1f, 0f);
+		timer.secondsMesh = Label(Timer, "Seconds", 0f, 0f);
+		timer.hundredthsMesh = Label(Timer, "Hundredths", 1f, 0f);
+
+		FatBucks = GuiObject("FatBucks", gui, new Vector3(4f, 4.5f, 0f));
+		FatBucksCounter counter = FatBucks.AddComponent<FatBucksCounter>();
+		counter.fatBucksTotal = Label(FatBucks, "Total", 0f, 0f);
+		counter.diamondsTotal = Label(FatBucks, "Diamonds", 1f, 0f);
+
+		// the summary: one line a stage (cash for the job, the three diamonds and their bucks, the sum)
+		Success = Child(gui, "Success");
+		Summary = Hidden(Child(Success, "Summary"));
+		SuccessScreen summary = Summary.AddComponent<SuccessScreen>();
+		summary.startWait = 0.5f;
+		summary.stepWait = 1f;
+		summary.m_emptyDiamond = new Texture2D(1, 1);
+		SuccessScreen.SuccessState[] kinds = { SuccessScreen.SuccessState.FIRST_STAGE, SuccessScreen.SuccessState.DIAMOND_BEAT,
+			SuccessScreen.SuccessState.DIAMOND_TIME, SuccessScreen.SuccessState.DIAMOND_DANGER, SuccessScreen.SuccessState.FINAL_SUM };
+		summary.elements = new SuccessScreen.SuccessElement[kinds.Length];
+		for (int i = 0; i < kinds.Length; i++)
+		{
+			SuccessScreen.SuccessElement e = summary.elements[i] = new SuccessScreen.SuccessElement();
+			e.kind = kinds[i];
+			e.gameObj = Hidden(Lit(Summary, kinds[i].ToString(), 0f, 3f - i));
+			e.title = Label(e.gameObj, "Title", -1f, 0f);
+			e.bucks = Label(e.gameObj, "Bucks", 2f, 0f);
+			if (kinds[i] == SuccessScreen.SuccessState.FINAL_SUM) e.bucks.gameObject.AddComponent<LerpTransform>();
+			else if (i > 0)
+			{
+				e.diamond = Lit(e.gameObj, "Diamond", 3f, 0f);
+				e.diamond.AddComponent<Animation>().clip = new AnimationClip { name = "DiamondSpin", length = 1f };
+				Lit(e.diamond, "RotatingBackground", 0f, 0f);
+				Lit(e.diamond, "Content", 0f, 0f);
+			}
+		}
+		ScoreContent = Hidden(Child(Success, "ScoreContent"));
+		ScoreContent.AddComponent<Animation>();
+		summary.endButtons = ScoreContent;
+		EndButton<LoadLevel>("0_Map", -3f).m_nextLevel = "2_Selection";
+		EndButton<ReloadLevel>("1_Replay", 0f);
+		EndButton<LoadLevel>("2_Next", 3f).m_goToNextMission = true;
+
+		// the rewards, slid in when there are some
+		Rewards = Hidden(Child(Success, "RewardScreen"));
+		RewardScreen rewards = Rewards.AddComponent<RewardScreen>();
+		PlayAnim slideIn = Rewards.AddComponent<PlayAnim>();
+		slideIn.animClip = new AnimationClip { name = "RewardsIn", length = 0.5f };
+		Rewards.AddComponent<Animation>().AddClip(slideIn.animClip, slideIn.animClip.name);
+		rewards.m_endButtons = ScoreContent;
+		rewards.m_rewards = new List<RewardScreen.RewardElement>();
+		for (int i = 0; i < 4; i++)
+		{
+			RewardScreen.RewardElement r = new RewardScreen.RewardElement();
+			r.m_gameObj = Hidden(Lit(Rewards, "Reward" + i, 0f, 3f - i));
+			r.m_icon = Lit(r.m_gameObj, "Icon", -2f, 0f);
+			r.m_text = Label(r.m_gameObj, "Text", 0f, 0f);
+			rewards.m_rewards.Add(r);
+		}
+		summary.m_rewardScreen = Rewards;
+		PlayAnim slideOut = Summary.AddComponent<PlayAnim>();
+		slideOut.animClip = new AnimationClip { name = "SummaryOut", length = 0.5f };
+		Summary.AddComponent<Animation>().AddClip(slideOut.animClip, slideOut.animClip.name);
+		summary.m_animateOut = slideOut;
+		Game.m_successAction = ScreenAction<Enable>(Summary);
+
+		Busted = Hidden(Child(gui, "Busted"));
+		Failed = Hidden(Child(gui, "Failed"));
+		InputMgr.m_bustedAction = ScreenAction<Enable>(Busted);
+		InputMgr.m_failedAction = ScreenAction<Enable>(Failed);
+		InputMgr.failReason = Label(Failed, "Reason", 0f, 0f);
+		Jailed = Hidden(Child(gui, "Jailed"));
+		Jailed.AddComponent<Jailed>();
+		Game.m_playerJailAction = ScreenAction<Enable>(Jailed);
+
+		// the panels (none in this level) and the foreground camera their tabs line up with
+		UnityEngine.Camera fg = new GameObject("FG_Camera").AddComponent<UnityEngine.Camera>();
+		fg.orthographic = true;
+		fg.cullingMask = 0;
+		PanelManager panels = Child(gui, "PanelManager").AddComponent<PanelManager>();
+		panels.m_panels = new List<GameObject>();
+		panels.m_tabHolder = Child(panels.gameObject, "Tabs");
+	}
+
+	static T EndButton<T>(string name, float x) where T : Action
+	{
+		GameObject go = GuiObject(name, ScoreContent, new Vector3(x, -3f, 0f));
+		T action = go.AddComponent<T>();
+		Tappable(go, action);
+		return action;
+	}
 }
