@@ -49,6 +49,8 @@ public static class Boot
 		manager.m_effectMng = gm.AddComponent<ScreenEffectManager>();
 		gm.AddComponent<NavPathSaver>();
 		gm.AddComponent<InventoryGUIManager>();
+		manager.BannerPrefab = Host.Asset(new GameObject("BannerAd"));
+		manager.BannerPrefab.AddComponent<BannerAd>();
 
 		new GameObject("InventoryManager").AddComponent<InventoryManager>();
 

@@ -147,6 +147,12 @@ public class GameManager : MonoBehaviour
 
 		// Registering under the key "GameManager" links Save and Load to the shared save system.
 		SaveManager.AddSaveLoadDelegate("GameManager", Save, Load);
+
+		// The banner slot that ShowBannerAd looks for ("BannerAd(Clone)") lives as long as this manager.
+		if (BannerPrefab)
+		{
+			DontDestroyOnLoad(Instantiate(BannerPrefab));
+		}
 	}
 
 	private void CreateExitPopup()

@@ -599,11 +599,8 @@ public class PanelTests
 			Tappable<ShowAd>(ads["Show"] = Make("Show", null, 0, 0));
 			Tappable<ShowBannerAd>(ads["Banner"] = Make("ShowBanner", null, 4, 0));
 			Make("BannerAdPosition", Make("FrameBottom", null, 0, 0), 0, -4);
-			// nothing in the game instantiates GameManager.BannerPrefab: the clone is made here
-			GameObject prefab = Host.Asset(Make("BannerAd", null, 0, 0));
-			prefab.AddComponent<BannerAd>();
-			ads["Ad"] = (GameObject)Object.Instantiate(prefab);
 		});
+		ads["Ad"] = GameObject.Find("BannerAd(Clone)");
 		return ads;
 	}
 	static void Sent(string call) { Assert.Contains(call, Host.AndroidCalls); }
