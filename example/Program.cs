@@ -30,7 +30,8 @@ public static class Program
 		{
 			string[] parts = line.Trim().Split(new char[] { ' ' }, 2);
 			if (parts.Length < 2) continue;
-			if (parts[0] == "key") Host.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), parts[1]));
+			KeyCode key;
+			if (parts[0] == "key" && Enum.TryParse(parts[1], out key)) Host.PressKey(key);
 			else if (parts[0] == "tap")
 			{
 				GameObject go = GameObject.Find(parts[1]);

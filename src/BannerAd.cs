@@ -9,7 +9,6 @@ public class BannerAd : MonoBehaviour
 	public string m_adSpace = "BannerBottom";
 
 	private bool m_waitingForAd = false;
-	private bool m_displayed = false;
 
 	/// <summary>
 	/// An ad not yet ready is fetched first and shown when it arrives.
@@ -39,14 +38,5 @@ public class BannerAd : MonoBehaviour
 	{
 		AdManager.Flurry.DisplayAd(m_adSpace);
 		m_waitingForAd = false;
-		m_displayed = true;
-	}
-
-	void OnDestroy()
-	{
-		if (m_displayed)
-		{
-			AdManager.Flurry.RemoveAd(m_adSpace);
-		}
 	}
 }

@@ -23,7 +23,7 @@ public class ConclusionCinematic : MonoBehaviour
 
 	public static void SetNextLevel(string levelName)
 	{
-		m_nextLevel = string.IsNullOrEmpty(levelName) ? DEFAULT_NEXT_LEVEL : levelName;
+		m_nextLevel = levelName;
 	}
 
 	void Start()

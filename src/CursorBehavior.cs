@@ -12,45 +12,29 @@ public class CursorBehavior : MonoBehaviour
 	public AnimationClip m_waitClip;
 	public AnimationClip m_stopClip;
 
-	enum CursorState
-	{
-		NONE,
-		MOVING,
-		WAITING,
-		STOPPED,
-	}
-
-	private CursorState m_state = CursorState.NONE;
-
 	public void Move()
 	{
-		SetState(CursorState.MOVING, m_moveClip);
+		SetClip(m_moveClip);
 	}
 
 	public void Wait()
 	{
-		SetState(CursorState.WAITING, m_waitClip);
+		SetClip(m_waitClip);
 	}
 
 	public void Stop()
 	{
-		SetState(CursorState.STOPPED, m_stopClip);
+		SetClip(m_stopClip);
 	}
 
 	/// <summary>
-	/// Wait and Stop are called every frame while the hand rests, so a state already set is left
-	/// alone and its clip is not restarted.
+	/// Wait and Stop are called every frame while the hand rests, so a clip already set is left
+	/// alone and not restarted.
 	/// </summary>
-	void SetState(CursorState state, AnimationClip clip)
+	void SetClip(AnimationClip clip)
 	{
-		if (m_state == state)
-		{
-			return;
-		}
-		m_state = state;
-
 		Animation anim = GetComponentInChildren<Animation>();
-		if (anim != null && clip != null)
+		if (anim != null && clip != null && anim.clip != clip)
 		{
 			anim.clip = clip;
 			anim.Play(clip.name);

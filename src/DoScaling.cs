@@ -13,7 +13,6 @@ public class DoScaling : MonoBehaviour
 	private Vector3 m_toScale;
 	private float m_duration = 0.0f;
 	private float m_time = 0.0f;
-	private bool m_interpolating = false;
 
 	void Awake()
 	{
@@ -22,7 +21,6 @@ public class DoScaling : MonoBehaviour
 
 	/// <summary>
 	/// Starts from the current scale, so a call made halfway through another turns back smoothly.
-	/// A duration of 0 or less sets the scale at once.
 	/// </summary>
 	public void Interp(bool scaleUp, float duration)
 	{
@@ -30,29 +28,16 @@ public class DoScaling : MonoBehaviour
 		m_toScale = scaleUp ? m_scaledUp : m_baseScale;
 		m_duration = duration;
 		m_time = 0.0f;
-		m_interpolating = true;
-
-		if (m_duration <= 0.0f)
-		{
-			transform.localScale = m_toScale;
-			m_interpolating = false;
-		}
 	}
 
 	void Update()
 	{
-		if (!m_interpolating)
+		if (m_time >= m_duration)
 		{
 			return;
 		}
 
 		m_time += Time.deltaTime;
-		float t = Mathf.Clamp(m_time / m_duration, 0.0f, 1.0f);
-		transform.localScale = Vector3.Lerp(m_fromScale, m_toScale, t);
-
-		if (t >= 1.0f)
-		{
-			m_interpolating = false;
-		}
+		transform.localScale = Vector3.Lerp(m_fromScale, m_toScale, m_time / m_duration);
 	}
 }

@@ -6,7 +6,7 @@ public class EditBlock : MonoBehaviour {
 	[HideInInspector]
 	public bool created;
 	
-	void Start() {
+	protected void Start() {
 		if(!created) {
 			Create();
 		}

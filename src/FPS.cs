@@ -15,11 +15,11 @@ public class FPS : MonoBehaviour
 	private static FPS m_instance = null;
 	private static bool m_visible = false;
 
-	private static float m_sampleStart = -1.0f;
+	private static float m_sampleStart = 0.0f;
 	private static int m_sampleFrames = 0;
 	private static float m_fps = 0.0f;
 
-	private static float m_levelStart = -1.0f;
+	private static float m_levelStart = 0.0f;
 	private static int m_levelFrames = 0;
 	private static float m_minFps = 0.0f;
 
@@ -54,24 +54,9 @@ public class FPS : MonoBehaviour
 		}
 	}
 
-	void Awake()
-	{
-		if (m_instance != null && m_instance != this)
-		{
-			Destroy(gameObject);
-			return;
-		}
-		m_instance = this;
-	}
-
 	void Update()
 	{
 		float now = Time.realtimeSinceStartup;
-		if (m_sampleStart < 0.0f)
-		{
-			Reset(true);
-		}
-
 		m_sampleFrames++;
 		m_levelFrames++;
 
@@ -99,13 +84,5 @@ public class FPS : MonoBehaviour
 		float average = (levelTime > 0.0f) ? m_levelFrames / levelTime : 0.0f;
 
 		GUI.Label(new Rect(10, 10, 300, 25), string.Format("FPS {0:0.0}  avg {1:0.0}  min {2:0.0}", m_fps, average, m_minFps));
-	}
-
-	void OnDestroy()
-	{
-		if (m_instance == this)
-		{
-			m_instance = null;
-		}
 	}
 }

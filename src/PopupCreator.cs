@@ -108,7 +108,7 @@ public static class PopupCreator
 		popup.m_headerMessage = AddText(root, "Header", new Vector3(0.0f, 1.6f, -0.1f), TEXT_SIZE);
 		popup.m_footerMessage = AddText(root, "Footer", new Vector3(0.0f, -1.3f, -0.1f), TEXT_SIZE);
 
-		int itemCount = Mathf.Max(4, names != null ? names.Count : 0);
+		int itemCount = Mathf.Max(4, names.Count);
 		popup.m_items = new GameObject[itemCount];
 		for (int i = 0; i < itemCount; ++i)
 		{
@@ -124,10 +124,6 @@ public static class PopupCreator
 		AddButtons(root, popup, buttons);
 
 		// The header and footer are split on ';', which the text must hold.
-		if (text == null)
-		{
-			text = string.Empty;
-		}
 		if (!text.Contains(";"))
 		{
 			text += ";";
@@ -239,11 +235,7 @@ public static class PopupCreator
 
 	private static void PostBail(object obj)
 	{
-		BailRequest request = obj as BailRequest;
-		if (request == null || request.m_robber == null)
-		{
-			return;
-		}
+		BailRequest request = (BailRequest)obj;
 
 		// A popup waiting in the background no longer holds the front place, so its Dismiss must not
 		// release the popup that does.
@@ -336,13 +328,9 @@ public static class PopupCreator
 	{
 		GameObject textObject = NewChild(parent, name, localPosition);
 		TextMesh text = textObject.AddComponent<TextMesh>();
-		if (textObject.GetComponent<MeshRenderer>() == null)
-		{
-			textObject.AddComponent<MeshRenderer>();
-		}
+		textObject.AddComponent<MeshRenderer>();
 		text.anchor = TextAnchor.MiddleCenter;
 		text.characterSize = characterSize;
-		text.text = string.Empty;
 		return text;
 	}
 

@@ -204,11 +204,6 @@ public class ScreenEffectManager : MonoBehaviour
 
 	float CurrentAlpha()
 	{
-		if (m_effect == null)
-		{
-			return 0.0f;
-		}
-
 		if (IsDistanceType(m_effect.effectType))
 		{
 			if (m_distanceFrom == null || m_distanceTo == null)
@@ -252,7 +247,7 @@ public class ScreenEffectManager : MonoBehaviour
 
 	void ApplyAlpha(float alpha)
 	{
-		if (m_effect == null || m_effect.targetPlane == null || m_effect.targetPlane.renderer == null)
+		if (m_effect.targetPlane == null || m_effect.targetPlane.renderer == null)
 		{
 			return;
 		}
@@ -304,8 +299,7 @@ public class ScreenEffectManager : MonoBehaviour
 			return null;
 		}
 
-		// Overlays usually wait hidden, so children are searched by transform, which finds hidden
-		// ones too.
+		// Overlays usually wait hidden, so hidden children are searched too.
 		Transform found = FindChildRecursive(transform, effectName);
 		if (found == null)
 		{
@@ -324,17 +318,11 @@ public class ScreenEffectManager : MonoBehaviour
 
 	static Transform FindChildRecursive(Transform parent, string childName)
 	{
-		for (int i = 0; i < parent.childCount; ++i)
+		foreach (Transform child in parent.GetComponentsInChildren<Transform>(true))
 		{
-			Transform child = parent.GetChild(i);
-			if (child.name == childName)
+			if (child != parent && child.name == childName)
 			{
 				return child;
-			}
-			Transform inner = FindChildRecursive(child, childName);
-			if (inner != null)
-			{
-				return inner;
 			}
 		}
 		return null;

@@ -24,11 +24,6 @@ public class StoreRow : MonoBehaviour
 		get { return m_items; }
 	}
 
-	void Awake()
-	{
-		FindSlots();
-	}
-
 	/// <summary>
 	/// The number of places in the row, filled or not.
 	/// </summary>
@@ -46,19 +41,17 @@ public class StoreRow : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Slot i shows items[i]; slots past the end of the array are hidden. A null array empties the
-	/// row.
+	/// Slot i shows items[i]; slots past the end of the array are hidden.
 	/// </summary>
 	public void SetItems(StoreItemSelection.SlotInformation[] items)
 	{
 		FindSlots();
 		m_items.Clear();
 
-		int count = (items == null) ? 0 : items.Length;
 		for (int i = 0; i < m_slots.Count; ++i)
 		{
 			StoreItemSelection slot = m_slots[i];
-			if (i < count && items[i] != null)
+			if (i < items.Length && items[i] != null)
 			{
 				slot.gameObject.SetActive(true);
 				slot.SetInformation(items[i]);
@@ -141,8 +134,7 @@ public class StoreRow : MonoBehaviour
 			return;
 		}
 
-		m_slots = new List<StoreItemSelection>();
-		CollectSlots(transform);
+		m_slots = new List<StoreItemSelection>(GetComponentsInChildren<StoreItemSelection>(true));
 
 		if (width <= 0.0f && m_slots.Count > 1)
 		{
@@ -162,23 +154,6 @@ public class StoreRow : MonoBehaviour
 				{
 					height = mesh.bounds.max.y - mesh.bounds.min.y;
 				}
-			}
-		}
-	}
-
-	void CollectSlots(Transform parent)
-	{
-		for (int i = 0; i < parent.childCount; ++i)
-		{
-			Transform child = parent.GetChild(i);
-			StoreItemSelection slot = child.GetComponent<StoreItemSelection>();
-			if (slot != null)
-			{
-				m_slots.Add(slot);
-			}
-			else
-			{
-				CollectSlots(child);
 			}
 		}
 	}

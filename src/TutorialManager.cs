@@ -71,10 +71,7 @@ public class TutorialManager : EditBlock
     private void Start()
     {
         transform.position = startPos;
-        if (!created)
-        {
-            Create();
-        }
+        base.Start();
     }
 
     public Vector3 GetAnchorPos()

@@ -7,17 +7,9 @@ using Xunit;
 public class ActionTests
 {
 	// ---- scene building
-	static GameObject Make(string name, GameObject parent = null, float x = 0f, float y = 0f, float z = 0f)
-	{
-		GameObject go = new GameObject(name);
-		go.layer = LayerMask.NameToLayer("GUI");
-		if (parent != null) go.transform.parent = parent.transform;
-		go.transform.localPosition = new Vector3(x, y, z);
-		return go;
-	}
 	static GameObject Hidden(string name)
 	{
-		GameObject go = Make(name);
+		GameObject go = TestWorld.GuiElement(name);
 		go.SetActive(false);
 		return go;
 	}
@@ -31,28 +23,10 @@ public class ActionTests
 	static Enable Show(GameObject go, GameObject target) { return Add<Enable>(go, a => a.m_gameObject = target); }
 	static Disable Hide(GameObject go, GameObject target) { return Add<Disable>(go, a => a.m_gameObject = target); }
 	static SendMessage Message(GameObject target, string function) { return Add<SendMessage>(target, a => a.m_functionName = function); }
-	static InputAction Touch(GameObject go, Action action, InputAction.TouchType type = InputAction.TouchType.TAP)
-	{
-		if (!go.GetComponent<BoxCollider>()) go.AddComponent<BoxCollider>();
-		return Add<InputAction>(go, i => { i.m_objectSelection = true; i.m_leftMouse = true; i.m_touchType = type; i.m_action = action; });
-	}
 	static void Start(Action action, float run = 0.2f)
 	{
 		action.StartAction("test");
 		Host.Run(run);
-	}
-	static void Title()
-	{
-		TestWorld.Fresh();
-		TestWorld.Title();
-	}
-	// A sound prefab as the asset under Prefabs/Audio holds it: an AudioSource with its clip and a SetAudioClip.
-	static void Sound(string name, float length, bool loop = false)
-	{
-		GameObject go = new GameObject(name);
-		Add<AudioSource>(go, s => { s.clip = new AudioClip { name = name, length = length }; s.loop = loop; });
-		Add<SetAudioClip>(go, s => s.randomizeFrom = new AudioClip[0]);
-		Host.Register("Prefabs/Audio/" + name, go);
 	}
 	static void Near(Vector3 expected, Vector3 actual)
 	{
@@ -64,20 +38,20 @@ public class ActionTests
 	[Fact]
 	public void TapRunsAChainThatOpensThePanelHidesTheArtAndTellsThePanel()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		GameObject button = null, panel = null, art = null;
 		ActionTestLog log = null;
 		Host.Build(() =>
 		{
-			art = Make("TitleArt", null, -4f, 2f);
-			panel = Make("Panel", null, 0f, -3f);
+			art = TestWorld.GuiElement("TitleArt", null, -4f, 2f);
+			panel = TestWorld.GuiElement("Panel", null, 0f, -3f);
 			log = panel.AddComponent<ActionTestLog>();
 			panel.SetActive(false);
-			button = Make("OpenButton", null, 4f, 2f);
+			button = TestWorld.GuiElement("OpenButton", null, 4f, 2f);
 			Relay relay = Add<Relay>(button, a => a.m_countDown = 0.5f);
 			FindAndBroadcast tell = Add<FindAndBroadcast>(button, a => { a.m_countDown = 0.2f; a.m_gameObjectName = "Panel"; a.m_methodName = "OnOpened"; });
 			relay.m_actions = new Action[] { Show(button, panel), Hide(button, art), tell };
-			Touch(button, relay);
+			TestWorld.Tappable(button, relay);
 		});
 		Host.Tap(button);
 		Host.Run(0.3f);
@@ -92,16 +66,16 @@ public class ActionTests
 	[Fact]
 	public void AnActionBeginsAfterItsCountdownAndStopActionCancelsAPendingOne()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		GameObject a = null, b = null;
 		Enable late = null, cancelled = null;
 		Host.Build(() =>
 		{
 			a = Hidden("A");
 			b = Hidden("B");
-			late = Show(Make("Late"), a);
+			late = Show(TestWorld.GuiElement("Late"), a);
 			late.m_countDown = 1f;
-			cancelled = Show(Make("Cancelled"), b);
+			cancelled = Show(TestWorld.GuiElement("Cancelled"), b);
 			cancelled.m_countDown = 0.5f;
 		});
 		late.StartAction("test");
@@ -117,14 +91,14 @@ public class ActionTests
 	[Fact]
 	public void NextActionStartsItsActionsRoundRobin()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		NextAction next = null;
 		ActionTestLog log = null;
 		Host.Build(() =>
 		{
-			GameObject target = Make("Target");
+			GameObject target = TestWorld.GuiElement("Target");
 			log = target.AddComponent<ActionTestLog>();
-			next = Add<NextAction>(Make("Next"), a => a.m_actions = new Action[] { Message(target, "Ping"), Message(target, "Pong"), Message(target, "Pang") });
+			next = Add<NextAction>(TestWorld.GuiElement("Next"), a => a.m_actions = new Action[] { Message(target, "Ping"), Message(target, "Pong"), Message(target, "Pang") });
 		});
 		for (int i = 0; i < 4; i++) Start(next);
 		Assert.Equal(new[] { "Ping", "Pong", "Pang", "Ping" }, log.m_calls);
@@ -133,14 +107,14 @@ public class ActionTests
 	[Fact]
 	public void OnlyOneWaitRunsAtATimeAndStartsDuringItAreDropped()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		GameObject x = null, y = null;
 		Wait first = null, second = null;
 		Host.Build(() =>
 		{
 			x = Hidden("X");
 			y = Hidden("Y");
-			GameObject waits = Make("Waits");
+			GameObject waits = TestWorld.GuiElement("Waits");
 			first = Add<Wait>(waits, a => { a.m_waitTime = 1f; a.m_action = Show(waits, x); });
 			second = Add<Wait>(waits, a => { a.m_waitTime = 1f; a.m_action = Show(waits, y); });
 		});
@@ -156,14 +130,14 @@ public class ActionTests
 	[Fact]
 	public void MaxCountFiresFromTheMaxCountthBeginOnward()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		MaxCount max = null;
 		ActionTestLog log = null;
 		Host.Build(() =>
 		{
-			GameObject target = Make("Target");
+			GameObject target = TestWorld.GuiElement("Target");
 			log = target.AddComponent<ActionTestLog>();
-			max = Add<MaxCount>(Make("Max"), a => { a.m_maxCount = 2; a.m_action = Message(target, "Ping"); });
+			max = Add<MaxCount>(TestWorld.GuiElement("Max"), a => { a.m_maxCount = 2; a.m_action = Message(target, "Ping"); });
 		});
 		Start(max);
 		Assert.Empty(log.m_calls);
@@ -175,7 +149,7 @@ public class ActionTests
 	[Fact]
 	public void ControlActionsToggleFilterReplayAndTellTheirObjects()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		GameObject tabA = null, tabB = null, shown = null;
 		Action toggleA = null, toggleB = null, ping1 = null, ping2 = null, pong = null, setLast = null, replay = null, block = null, keep = null;
 		Action call = null, broadcast = null, upwards = null;
@@ -185,15 +159,15 @@ public class ActionTests
 		{
 			tabA = Hidden("TabA");
 			tabB = Hidden("TabB");
-			GameObject tabs = Make("Tabs");
+			GameObject tabs = TestWorld.GuiElement("Tabs");
 			NextAction nextA = Add<NextAction>(tabs, a => a.m_actions = new Action[] { Show(tabs, tabA), Hide(tabs, tabA) });
 			NextAction nextB = Add<NextAction>(tabs, a => a.m_actions = new Action[] { Show(tabs, tabB), Hide(tabs, tabB) });
 			toggleA = Add<ToggleActions>(tabs, a => { a.m_nextAction = nextA; a.m_nextActions = new List<NextAction> { nextA, nextB }; });
 			toggleB = Add<ToggleActions>(tabs, a => { a.m_nextAction = nextB; a.m_nextActions = new List<NextAction> { nextA, nextB }; });
 
-			GameObject target = Make("Target");
+			GameObject target = TestWorld.GuiElement("Target");
 			log = target.AddComponent<ActionTestLog>();
-			GameObject child = Make("Child", target);
+			GameObject child = TestWorld.GuiElement("Child", target);
 			childLog = child.AddComponent<ActionTestLog>();
 			SendMessage ping = Message(target, "Ping"), pongMessage = Message(target, "Pong");
 			ping1 = Add<IfNotActive>(target, a => a.m_action = ping);
@@ -201,8 +175,8 @@ public class ActionTests
 			pong = Add<IfNotActive>(target, a => a.m_action = pongMessage);
 			setLast = Add<SetLastAction>(target, a => a.m_action = Message(target, "Pang"));
 			replay = Add<StartLastAction>(target);
-			block = Add<BlockLastAction>(Make("Blocker"));
-			keep = Add<BlockLastAction>(Make("Keeper"), a => a.m_resetOnDestroy = false);
+			block = Add<BlockLastAction>(TestWorld.GuiElement("Blocker"));
+			keep = Add<BlockLastAction>(TestWorld.GuiElement("Keeper"), a => a.m_resetOnDestroy = false);
 			args = Add<SetArguments>(target, a => { a.m_action = pongMessage; a.m_arguments = new[] { "robber", "2" }; });
 			call = Add<CallDebug>(target, a => { a.m_message = "Reached"; a.m_action = ping; });
 			broadcast = Add<Broadcast>(target, a => a.m_methodName = "OnOpened");
@@ -247,7 +221,7 @@ public class ActionTests
 	[Fact]
 	public void ObjectActionsShowHideKillAndPlaceTheirTargets()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		GameObject[] group = new GameObject[2];
 		GameObject lamp = null, sign = null, box = null, crate = null, cup = null, door = null, mover = null, goal = null, here = null, marker = null, follower = null;
 		ActionTestLog script = null;
@@ -259,35 +233,35 @@ public class ActionTests
 		{
 			group[0] = Hidden("G0");
 			group[1] = Hidden("G1");
-			GameObject actions = Make("Actions");
+			GameObject actions = TestWorld.GuiElement("Actions");
 			showAll = Add<EnableMultiple>(actions, a => a.objects = new List<GameObject>(group));
 			hideAll = Add<DisableMultiple>(actions, a => a.objects = new List<GameObject>(group));
-			script = Make("Scripted").AddComponent<ActionTestLog>();
+			script = TestWorld.GuiElement("Scripted").AddComponent<ActionTestLog>();
 			off = Add<DisableComponent>(actions, a => a.components = new List<MonoBehaviour> { script });
 			on = Add<EnableComponent>(actions, a => a.components = new List<MonoBehaviour> { script });
-			lamp = Make("Lamp");
+			lamp = TestWorld.GuiElement("Lamp");
 			hideLamp = Add<FindAndEnable>(actions, a => { a.m_gameObjectName = "Lamp"; a.m_enable = false; });
 			showLamp = Add<FindAndEnable>(actions, a => a.m_gameObjectName = "Lamp");
-			sign = Make("Sign");
+			sign = TestWorld.GuiElement("Sign");
 			sign.AddComponent<MeshRenderer>();
 			hideSign = Add<FindAndEnable>(actions, a => { a.m_gameObject = sign; a.m_disableRendererInstead = true; a.m_enable = false; });
-			box = Make("Box");
-			cup = Make("Cup", box);
+			box = TestWorld.GuiElement("Box");
+			cup = TestWorld.GuiElement("Cup", box);
 			kill = Add<KillComponent>(box, a => a.m_components = new Component[] { box.AddComponent<BoxCollider>() });
-			crate = Make("Crate");
-			killParent = Add<KillParent>(Make("Lid", crate));
+			crate = TestWorld.GuiElement("Crate");
+			killParent = Add<KillParent>(TestWorld.GuiElement("Lid", crate));
 			scale = Add<ScaleObject>(actions, a => { a.m_gameObjectName = "Box"; a.m_scale = new Vector3(2f, 2f, 2f); });
-			goal = Make("Goal", null, 10f, 0f);
+			goal = TestWorld.GuiElement("Goal", null, 10f);
 			goal.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-			mover = Make("Mover");
+			mover = TestWorld.GuiElement("Mover");
 			move = Add<MoveTo>(mover, a => a.m_transform = goal.transform);
 			orient = Add<OrientTowards>(mover, a => { a.m_transform = goal.transform; a.m_minSpeed = a.m_maxSpeed = 90f; });
-			marker = Make("Marker", null, 3f, 3f);
-			position = Add<PositionAt>(Make("Label"), a => { a.m_gameObjectName = "Marker"; a.m_toScreenSpace = false; a.m_offset = new Vector3(0f, 1f, 0f); });
-			here = Make("Here", null, -5f, -1f);
-			follower = Make("Follower");
+			marker = TestWorld.GuiElement("Marker", null, 3f, 3f);
+			position = Add<PositionAt>(TestWorld.GuiElement("Label"), a => { a.m_gameObjectName = "Marker"; a.m_toScreenSpace = false; a.m_offset = new Vector3(0f, 1f, 0f); });
+			here = TestWorld.GuiElement("Here", null, -5f, -1f);
+			follower = TestWorld.GuiElement("Follower");
 			translate = Add<TranslateHere>(here, a => a.m_transform = follower.transform);
-			door = Make("Door", null, 1f, 1f);
+			door = TestWorld.GuiElement("Door", null, 1f, 1f);
 			lerp = Add<LerpTransform>(door, a => a.target = door);
 		});
 		Start(showAll);
@@ -345,7 +319,7 @@ public class ActionTests
 	[Fact]
 	public void AnimationActionsPlayTheirClipsInTurnWithTheNormalizersClips()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		GameObject window = null, door = null;
 		AnimationClip slideOut = new AnimationClip { name = "SlideOut", length = 0.5f }, wideIn = new AnimationClip { name = "SlideIn", length = 1f };
 		PlayNextAnim slide = null;
@@ -353,16 +327,16 @@ public class ActionTests
 		AudioSource speaker = null;
 		Host.Build(() =>
 		{
-			window = Make("Window");
+			window = TestWorld.GuiElement("Window");
 			window.AddComponent<Animation>();
 			slide = Add<PlayNextAnim>(window, a => a.animClips = new[] { new AnimationClip { name = "SlideIn", length = 0.5f }, slideOut });
 			Add<AnimationNormalizer>(window, n => n.m_clips = new[] { wideIn });
 			halt = Add<StopAnimation>(window);
-			door = Make("Door");
+			door = TestWorld.GuiElement("Door");
 			door.AddComponent<Animation>();
 			close = Add<PlayAnim>(door, a => { a.animClip = new AnimationClip { name = "Open", length = 1f }; a.reverse = true; });
 			stop = Add<StopAction>(door, a => a.action = close);
-			GameObject radio = Make("Radio");
+			GameObject radio = TestWorld.GuiElement("Radio");
 			speaker = Add<AudioSource>(radio, a => a.clip = new AudioClip { name = "Radio", length = 3f });
 			play = Add<PlayIfNotPlaying>(radio, a => a.soundAction = Add<SetAudioClip>(radio));
 		});
@@ -392,18 +366,22 @@ public class ActionTests
 	[Fact]
 	public void ASwipeOnAColliderRunsTheActionForItsDirectionAndAHeldPressIsNoTap()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		GameObject pager = null, left = null, right = null, held = null, button = null;
 		Host.Build(() =>
 		{
 			left = Hidden("PageLeft");
 			right = Hidden("PageRight");
 			held = Hidden("Held");
-			pager = Make("Pager", null, 4f, -2f);
-			Touch(pager, Show(pager, left), InputAction.TouchType.SWIPE).m_direction = InputAction.Direction.LEFT;
-			Touch(pager, Show(pager, right), InputAction.TouchType.SWIPE).m_direction = InputAction.Direction.RIGHT;
-			button = Make("HoldButton", null, -4f, -2f);
-			Touch(button, Show(button, held));
+			pager = TestWorld.GuiElement("Pager", null, 4f, -2f);
+			InputAction swipeLeft = TestWorld.Tappable(pager, Show(pager, left));
+			swipeLeft.m_touchType = InputAction.TouchType.SWIPE;
+			swipeLeft.m_direction = InputAction.Direction.LEFT;
+			InputAction swipeRight = TestWorld.Tappable(pager, Show(pager, right));
+			swipeRight.m_touchType = InputAction.TouchType.SWIPE;
+			swipeRight.m_direction = InputAction.Direction.RIGHT;
+			button = TestWorld.GuiElement("HoldButton", null, -4f, -2f);
+			TestWorld.Tappable(button, Show(button, held));
 		});
 		Vector3 p = Host.ScreenPoint(pager);
 		Host.MouseDown(p);
@@ -429,7 +407,7 @@ public class ActionTests
 	[Fact]
 	public void SteppingOntoANeighbourNodeAddsItThroughTheTriggerAction()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		GameObject player = null;
 		NavigationNode[] nodes = new NavigationNode[3];
 		PlayerController controller = null;
@@ -437,7 +415,7 @@ public class ActionTests
 		{
 			for (int i = 0; i < 3; i++)
 			{
-				GameObject node = Make("Node" + i, null, i * i * 2f, 20f);
+				GameObject node = TestWorld.GuiElement("Node" + i, null, i * i * 2f, 20f);
 				node.layer = 0;
 				node.AddComponent<BoxCollider>();
 				nodes[i] = node.AddComponent<NavigationNode>();
@@ -446,7 +424,7 @@ public class ActionTests
 			nodes[0].m_rightNode = nodes[1];
 			nodes[1].m_leftNode = nodes[0];
 			nodes[1].m_rightNode = nodes[2];
-			player = Make("Player", null, 50f, 50f);
+			player = TestWorld.GuiElement("Player", null, 50f, 50f);
 			player.layer = 0;
 			player.AddComponent<BoxCollider>().isTrigger = true;
 			controller = Add<PlayerController>(player, c => c.m_currentNavigationNode = nodes[0]);
@@ -466,13 +444,13 @@ public class ActionTests
 	[Fact]
 	public void LevelManagerShowsTheLoadedScenesObjectsAndGivesItsIndex()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		GameObject title = null, start = null;
 		Host.Build(() =>
 		{
-			GameObject manager = Make("LevelManager");
-			title = Make("0_Title", manager);
-			start = Make("1_Start", manager);
+			GameObject manager = TestWorld.GuiElement("LevelManager");
+			title = TestWorld.GuiElement("0_Title", manager);
+			start = TestWorld.GuiElement("1_Start", manager);
 			Add<LevelManager>(manager, m => m.m_levels = new[] { title, start });
 		});
 		Host.Run(0.2f);
@@ -489,11 +467,11 @@ public class ActionTests
 	[Fact]
 	public void QuitResetPrefsAndLinkActionsReachTheApplication()
 	{
-		Title();
+		TestWorld.FreshAtTitle();
 		Action quit = null, reset = null, link = null;
 		Host.Build(() =>
 		{
-			GameObject menu = Make("Menu");
+			GameObject menu = TestWorld.GuiElement("Menu");
 			quit = Add<QuitGame>(menu);
 			reset = Add<ResetPlayerPrefs>(menu);
 			link = Add<UrlLink>(menu, a => a.m_URLLink = "http://example.com/more");
@@ -513,11 +491,11 @@ public class ActionTests
 	{
 		Host.Build(() =>
 		{
-			Sound("mx_title_01", 60f, true);
-			Sound("mx_mission_execution_01", 60f, true);
-			Sound("sx_alarm_01", 5f);
-			Sound("sx_sting_01", 1f);
-			Sound("sx_menu_click_01", 0.2f);
+			TestWorld.RegisterSoundPrefab("mx_title_01", 60f, true);
+			TestWorld.RegisterSoundPrefab("mx_mission_execution_01", 60f, true);
+			TestWorld.RegisterSoundPrefab("sx_alarm_01", 5f);
+			TestWorld.RegisterSoundPrefab("sx_sting_01", 1f);
+			TestWorld.RegisterSoundPrefab("sx_menu_click_01", 0.2f);
 		});
 	}
 	static void TitleWithMusic()
@@ -548,11 +526,11 @@ public class ActionTests
 		CNR_GameManager game = null;
 		Host.Build(() =>
 		{
-			GameObject sounds = Make("Sounds"), named = Make("sx_alarm_01", sounds);
+			GameObject sounds = TestWorld.GuiElement("Sounds"), named = TestWorld.GuiElement("sx_alarm_01", sounds);
 			named.AddComponent<AudioSource>();
 			alarm = Add<SetAudioClip>(named, a => { a.randomizeFrom = new AudioClip[0]; a.maxDuration = 2f; });
 			stopAlarm = Add<StopSound>(sounds, a => a.soundAction = alarm);
-			game = Make("GamePlay").AddComponent<CNR_GameManager>();
+			game = TestWorld.GuiElement("GamePlay").AddComponent<CNR_GameManager>();
 		});
 		Start(alarm);
 		Assert.True(Source("sx_alarm_01").isPlaying);
@@ -608,14 +586,14 @@ public class ActionTests
 	public void VisualHelpersSetTheirValuesOnTransformsAndMaterials()
 	{
 		TestWorld.Fresh();
-		Host.Build(() => Sound("sx_complete_text", 0.3f));
+		Host.Build(() => TestWorld.RegisterSoundPrefab("sx_complete_text", 0.3f));
 		TestWorld.Title();
 		GameObject sprite = null, button = null, light = null, pulse = null, glow = null, hidden = null, distort = null, shock = null, shock2 = null, blur = null;
 		GameObject spark = null, carrier = null, locked = null, badge = null, centred = null, fitted = null, stuck = null, guard = null, stacker = null;
 		TextMesh text = null;
 		TypewriteText typewriter = null;
 		int x = -6;
-		System.Func<string, GameObject> drawn = name => { GameObject go = Make(name, null, x++, 4f); go.AddComponent<MeshRenderer>(); return go; };
+		System.Func<string, GameObject> drawn = name => TestWorld.GuiMesh(name, null, x++, 4f);
 		Host.Build(() =>
 		{
 			sprite = drawn("Sprite");
@@ -633,34 +611,34 @@ public class ActionTests
 			fitted = drawn("Fitted");
 			Add<FitOnScreen>(fitted, a => { a.mesh = (MeshRenderer)fitted.renderer; a.widthRatio = a.heightRatio = 0.5f; });
 
-			GameObject camera = Make("Main Camera", null, 0f, 0f, -20f);
+			GameObject camera = TestWorld.GuiElement("Main Camera", null, 0f, 0f, -20f);
 			camera.tag = "MainCamera";
 			camera.AddComponent<Camera>().cullingMask = 1;
 			camera.AddComponent<CNR_Renderer>();
 			camera.AddComponent<PostFXManager>();
 
-			spark = Make("Spark");
+			spark = TestWorld.GuiElement("Spark");
 			Add<ParticleSystem>(spark, a => { a.loop = false; a.duration = 0.3f; });
 			spark.AddComponent<KillParticle>();
-			carrier = Make("Carrier", null, 2f, -2f);
+			carrier = TestWorld.GuiElement("Carrier", null, 2f, -2f);
 			carrier.transform.localScale = new Vector3(1f, 4f, 1f);
-			(locked = Make("Locked", carrier)).AddComponent<LockRotation>();
+			(locked = TestWorld.GuiElement("Locked", carrier)).AddComponent<LockRotation>();
 			badge = drawn("Badge");
 			badge.transform.parent = carrier.transform;
 			badge.transform.localScale = new Vector3(2f, 1f, 3f);
 			badge.AddComponent<ForceUniformScale>();
-			(centred = Make("Centred", null, 3f, 3f)).AddComponent<ForceVerticalCentering>();
-			stuck = Make("Stuck", carrier, 3f, 3f);
+			(centred = TestWorld.GuiElement("Centred", null, 3f, 3f)).AddComponent<ForceVerticalCentering>();
+			stuck = TestWorld.GuiElement("Stuck", carrier, 3f, 3f);
 			stuck.transform.localScale = new Vector3(5f, 5f, 5f);
 			stuck.AddComponent<StickToParent>();
 
-			Robber.m_leader = Host.Asset(Make("Leader", null, 5f, 0f)).AddComponent<Robber>();
-			(guard = Make("Guard")).AddComponent<RotateToPlayer>();
-			GameObject stack = Make("MoneyStack", null, -5f, 0f);
-			Add<RotateToMoneyStack>(stacker = Make("Stacker"), a => a.m_moneyStack = stack.transform);
-			Make("Quality").AddComponent<UpdateQuality>();
+			Robber.m_leader = Host.Asset(TestWorld.GuiElement("Leader", null, 5f)).AddComponent<Robber>();
+			(guard = TestWorld.GuiElement("Guard")).AddComponent<RotateToPlayer>();
+			GameObject stack = TestWorld.GuiElement("MoneyStack", null, -5f);
+			Add<RotateToMoneyStack>(stacker = TestWorld.GuiElement("Stacker"), a => a.m_moneyStack = stack.transform);
+			TestWorld.GuiElement("Quality").AddComponent<UpdateQuality>();
 
-			GameObject note = Make("Note", null, 0f, -3f);
+			GameObject note = TestWorld.GuiElement("Note", null, 0f, -3f);
 			note.AddComponent<MeshRenderer>().bounds = new Bounds(new Vector3(0f, -3f, 0f), new Vector3(10f, 1f, 0.1f));
 			text = Add<TextMesh>(note, t => { t.text = "Safe cracked"; t.anchor = TextAnchor.MiddleCenter; });
 			Add<FontBoundingBox>(note, f => f.BoundingBoxSize = new Vector2(8f, 2f));

@@ -1,4 +1,3 @@
-using System.IO;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -8,8 +7,7 @@ public class BootTests
 	[Fact]
 	public void TitleBootReadsTheDataAndTheSaveComesBackOnTheNextStart()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		TestWorld.FreshAtTitle();
 		Assert.Empty(Host.Exceptions);
 		Assert.Equal("0_Title", Application.loadedLevelName);
 		Assert.Equal(LevelSelection.LevelSelectState.UNLOCKED, MissionManager.Get().GetMissionState(StringTranslator.GetString("FIRST_LEVEL")));
@@ -20,7 +18,7 @@ public class BootTests
 
 		GameManager.Instance.m_showOpening = false;
 		SaveManager.Save();
-		JSONNode data = JSONNode.LoadFromStream(File.OpenRead(TestWorld.SaveFile))["data"];
+		JSONNode data = TestWorld.SavedData();
 		foreach (string key in new[] { "GameManager", "Missions", "LevelFailRecord", "AllRobberInfo", "Inventory", "PurchaseHistory", "AudioManager" })
 			Assert.True(data[key] != null, key);
 
@@ -31,8 +29,7 @@ public class BootTests
 	[Fact]
 	public void BackKeyOnTheTitleAsksToQuitAndYesEndsTheProgram()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		TestWorld.FreshAtTitle();
 		Host.PressKey(KeyCode.Escape);
 		GameObject popup = TestWorld.Popup();
 		Assert.Equal(StringTranslator.GetString("QUIT_MESSAGE_TITLE"), TestWorld.Text(popup, "Title"));

@@ -8,7 +8,7 @@ using Xunit;
 public class CityMapTests
 {
 	static readonly int GUI = LayerMask.NameToLayer("GUI"), FG = LayerMask.NameToLayer("FG");
-	static readonly Material Locked = new Material((Shader)null) { name = "Locked" }, Open = new Material((Shader)null) { name = "Unlocked" }, Done = new Material((Shader)null) { name = "Completed" };
+	static readonly Material Locked = TestWorld.NamedMaterial("Locked"), Open = TestWorld.NamedMaterial("Unlocked"), Done = TestWorld.NamedMaterial("Completed");
 	static readonly Texture2D DiamondOn = new Texture2D(1, 1) { name = "DiamondOn" }, DiamondOff = new Texture2D(1, 1) { name = "DiamondOff" };
 
 	// ---- the objects 2_Selection holds
@@ -45,14 +45,6 @@ public class CityMapTests
 		if (typed) go.AddComponent<TypewriteText>();
 		return t;
 	}
-	static T Tapped<T>(GameObject go, T action) where T : Action
-	{
-		InputAction input = go.AddComponent<InputAction>();
-		input.m_objectSelection = input.m_leftMouse = true;
-		input.m_touchType = InputAction.TouchType.TAP;
-		input.m_action = action;
-		return action;
-	}
 	static Relay Relay(GameObject go, params Action[] actions)
 	{
 		Relay r = go.AddComponent<Relay>();
@@ -64,9 +56,7 @@ public class CityMapTests
 	{
 		Map m = s_map = new Map();
 		Boot.GuiCamera().cullingMask |= 1 << FG;
-		Camera fg = Obj("FG_Camera").AddComponent<Camera>();
-		fg.orthographic = true;
-		fg.cullingMask = 0;
+		TestWorld.ForegroundCamera(0);
 		// the selected borough or mission moves to FG and is tapped again to go on
 		InputSelection.Instance.m_guiSelection.m_selectableLayers |= 1 << FG;
 
@@ -90,7 +80,7 @@ public class CityMapTests
 		select.m_goBoroughAction = selected;
 		select.m_goLevelAction = m.content.AddComponent<LoadActiveLevel>();
 		m.back = Solid("Back", null, 5, -4);
-		Tapped(m.back, m.back.AddComponent<BoroughUnselected>()).boroughInfo = select;
+		TestWorld.Tappable<BoroughUnselected>(m.back).boroughInfo = select;
 
 		// the borough panel (SetBoroughContent) and the briefing (SetMissionContent)
 		m.boroughInfo = Obj("BoroughInfo", null, 0, -4);
@@ -118,9 +108,9 @@ public class CityMapTests
 		c.m_accomplices = Obj("Crew", m.missionInfo);
 		c.m_accomplices.AddComponent<MeshRenderer>();
 		c.m_accPics = new Renderer[] { Obj("Crew1", m.missionInfo).AddComponent<MeshRenderer>(), Obj("Crew2", m.missionInfo).AddComponent<MeshRenderer>() };
-		c.m_hackerMat = new Material((Shader)null) { name = "Hacker" };
-		c.m_demomanMat = new Material((Shader)null) { name = "Demoman" };
-		c.m_driverMat = new Material((Shader)null) { name = "Driver" };
+		c.m_hackerMat = TestWorld.NamedMaterial("Hacker");
+		c.m_demomanMat = TestWorld.NamedMaterial("Demoman");
+		c.m_driverMat = TestWorld.NamedMaterial("Driver");
 		c.m_jailMeshObj = Host.Asset(Obj("JailMesh"));
 		c.m_freeItemPrefab = Host.Asset(Obj("FreeItem"));
 		RobberAndItems free = c.m_freeItemPrefab.AddComponent<RobberAndItems>();
@@ -133,7 +123,7 @@ public class CityMapTests
 		opt.m_itemIcon = Obj("Icon", c.m_optionalItemPrefab);
 		opt.m_itemIcon.AddComponent<MeshRenderer>();
 		GameObject buy = Solid("Buy", c.m_optionalItemPrefab, 0, 0);
-		Tapped(buy, buy.AddComponent<PuchasePromptAction>());
+		TestWorld.Tappable<PuchasePromptAction>(buy);
 		c.m_optionalItemPosition = new List<GameObject> { Obj("OptSlot1", m.missionInfo, -2, -3), Obj("OptSlot2", m.missionInfo, -1, -3) };
 		Obj("OptionalGear", m.missionInfo);
 		Obj("OptionalGearHighlight", m.missionInfo);
@@ -183,7 +173,7 @@ public class CityMapTests
 			TranslateHere here = centre.AddComponent<TranslateHere>();
 			here.m_transform = m.ring.transform;
 			sel.AddComponent<ConnectionLine>().startObject = centre;
-			Tapped(sel, Relay(sel, bs, here));
+			TestWorld.Tappable(sel, Relay(sel, bs, here));
 
 			GameObject lv = m.levels[name] = Obj(name);
 			Relay(lv, c);
@@ -200,7 +190,7 @@ public class CityMapTests
 				foreach (GameObject d in new[] { ls.m_bonusDiamond1, ls.m_bonusDiamond2, ls.m_bonusDiamond3 }) d.AddComponent<MeshRenderer>();
 				mission.AddComponent<ConnectionLine>();
 				mission.AddComponent<MissionLine>().lineStyle = style;
-				Tapped(mission, ls);
+				TestWorld.Tappable(mission, ls);
 			}
 			lv.SetActive(false);
 			select.m_boroughLevelHolder.Add(new BoroughSelect.BoroughInfo { levelsObject = lv, diamondsToUnlock = name == "BRONX" ? 6 : 0 });
@@ -215,16 +205,8 @@ public class CityMapTests
 		TestWorld.Fresh();
 		Host.Build(() =>
 		{
-			foreach (Dictionary<string, string> row in CSVReader.ReadCSVFile("TextAssets/StoreItems"))
-			{
-				GameObject item = new GameObject(row["ItemName"]);
-				item.AddComponent<BaseItem>().Name = row["ItemName"];
-				Host.Register("Prefabs/Items/" + item.name, item);
-			}
-			GameObject sound = new GameObject("sx_complete_text");
-			sound.AddComponent<AudioSource>();
-			sound.AddComponent<SetAudioClip>().randomizeFrom = new AudioClip[0];
-			Host.Register("Prefabs/Audio/" + sound.name, sound);
+			foreach (Dictionary<string, string> row in CSVReader.ReadCSVFile("TextAssets/StoreItems")) TestWorld.RegisterItemPrefab(row["ItemName"]);
+			TestWorld.RegisterSoundPrefab("sx_complete_text");
 		});
 		TestWorld.Title();
 	}
@@ -378,12 +360,10 @@ public class CityMapTests
 		{
 			if (s != "2_Selection") { Boot.BuildScene(s); return; }
 			Boot.GuiCamera();
-			GameObject cam = new GameObject("Main Camera");
-			cam.tag = "MainCamera";
-			Camera camera = cam.AddComponent<Camera>();
+			Camera camera = TestWorld.MainCamera(null);
 			camera.orthographic = true;
-			cam.transform.position = new Vector3(0, 0, -10);
-			cam.AddComponent<Animation>().AddClip(new AnimationClip { name = "Camera_Zoom", length = 0.5f }, "Camera_Zoom");
+			camera.transform.position = new Vector3(0, 0, -10);
+			camera.gameObject.AddComponent<Animation>().AddClip(new AnimationClip { name = "Camera_Zoom", length = 0.5f }, "Camera_Zoom");
 			GameObject mgmt = new GameObject("MGMT");
 			mgmt.tag = "MGMT";
 			mgmt.AddComponent<CNR_InputManager>();

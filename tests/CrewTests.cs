@@ -22,51 +22,24 @@ public class CrewTests
 	}
 	static Scene s;
 
-	static int Gui { get { return LayerMask.NameToLayer("GUI"); } }
-
-	static GameObject Obj(string name, GameObject parent, float x, float y)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null) { go.layer = parent.layer; go.transform.parent = parent.transform; }
-		go.transform.localPosition = new Vector3(x, y, 0f);
-		return go;
-	}
-	static GameObject Shown(string name, GameObject parent, float x, float y)
-	{
-		GameObject go = Obj(name, parent, x, y);
-		go.AddComponent<MeshRenderer>();
-		return go;
-	}
+	// A GUI text without a renderer of its own, as these panels' texts are built.
 	static TextMesh Text(string name, GameObject parent, float x, float y)
 	{
-		return Obj(name, parent, x, y).AddComponent<TextMesh>();
+		return TestWorld.GuiElement(name, parent, x, y).AddComponent<TextMesh>();
 	}
-	// A touchable object: a collider on the GUI layer and an InputAction that starts its action on a tap.
-	static T Touch<T>(GameObject go) where T : Action
-	{
-		go.AddComponent<BoxCollider>();
-		T action = go.AddComponent<T>();
-		InputAction input = go.AddComponent<InputAction>();
-		input.m_objectSelection = true;
-		input.m_leftMouse = true;
-		input.m_touchType = InputAction.TouchType.TAP;
-		input.m_action = action;
-		return action;
-	}
-	static Material Mat(string name) { Material m = new Material((Shader)null); m.name = name; return m; }
 
 	static Panel AddPanel<T>(PanelManager manager, GameObject tabs, string name, float tabY) where T : Panel
 	{
-		GameObject root = Obj(name, manager.gameObject, 0f, 0f);
+		GameObject root = TestWorld.GuiElement(name, manager.gameObject);
 		T panel = root.AddComponent<T>();
 		panel.m_offsetAnimOut = new Vector2(100f, 0f);
-		panel.m_infoHolder = Obj("Info", root, 0f, 0f);
-		GameObject tabParent = Obj(name + "TabParent", tabs, 0f, tabY);
-		GameObject tab = Shown(name + "Tab", tabParent, 0f, 0f);
-		TabSelected selected = Touch<TabSelected>(tab);
+		panel.m_infoHolder = TestWorld.GuiElement("Info", root);
+		GameObject tabParent = TestWorld.GuiElement(name + "TabParent", tabs, 0f, tabY);
+		GameObject tab = TestWorld.GuiMesh(name + "Tab", tabParent);
+		TabSelected selected = TestWorld.Tappable<TabSelected>(tab);
 		selected.m_panel = panel;
-		selected.m_leftArrow = Obj("Left", tab, -0.4f, 0f);
-		selected.m_rightArrow = Obj("Right", tab, 0.4f, 0f);
+		selected.m_leftArrow = TestWorld.GuiElement("Left", tab, -0.4f);
+		selected.m_rightArrow = TestWorld.GuiElement("Right", tab, 0.4f);
 		panel.m_tab = tab;
 		manager.m_panels.Add(root);
 		return panel;
@@ -76,30 +49,14 @@ public class CrewTests
 	{
 		if (scene == "0_Title") { Boot.BuildScene(scene); return; }
 		Boot.GuiCamera().gameObject.AddComponent<AccompliceTrackerCreator>();
-		if (scene == "2_Selection") { Map(); return; }
+		if (scene == "2_Selection") { TestWorld.BoroughMap("Tutorial_Pathing"); return; }
 		Mission();
-	}
-
-	// The borough map: BROOKLYN with its first job.
-	static void Map()
-	{
-		GameObject map = new GameObject("BoroughSelect");
-		BoroughSelect select = map.AddComponent<BoroughSelect>();
-		map.AddComponent<BoroughSelected>().boroughInfo = select;
-		BoroughSelect.BoroughInfo brooklyn = new BoroughSelect.BoroughInfo();
-		brooklyn.levelsObject = new GameObject("BROOKLYN");
-		Obj("Tutorial_Pathing", brooklyn.levelsObject, 0f, 0f);
-		select.m_boroughLevelHolder = new List<BoroughSelect.BoroughInfo> { brooklyn };
-		new GameObject("BROOKLYN").tag = "SELECT_BOROUGH";
 	}
 
 	static void Mission()
 	{
 		s = new Scene();
-		GameObject fg = new GameObject("FG_Camera");
-		Camera cam = fg.AddComponent<Camera>();
-		cam.orthographic = true;
-		cam.cullingMask = 0;
+		TestWorld.ForegroundCamera(0);
 
 		// The crew: a robber of each type stands in the mission; accomplices start hidden (as LevelBuilder.StartGame
 		// leaves them). No node map here, so their route setup (CNR_Init, run when bEnabled) is left off: the crew
@@ -112,7 +69,7 @@ public class CrewTests
 			go.layer = LayerMask.NameToLayer("Robbers");
 			go.transform.position = new Vector3(1000f + 10f * i, 0f, 0f);
 			go.AddComponent<BoxCollider>();
-			Shown("Mesh", go, 0f, 0f);
+			TestWorld.MeshChild(go, "Mesh");
 			Robber robber = go.AddComponent<Robber>();
 			robber.robberType = types[i];
 			robber.bEnabled = false;
@@ -126,14 +83,13 @@ public class CrewTests
 		s.cop.AddComponent<Navigator>().bEnabled = false;
 		Cop cop = s.cop.AddComponent<Cop>();
 		cop.bEnabled = false;
-		cop.m_visionObject = Shown("Vision", s.cop, 0f, 0f);
+		cop.m_visionObject = TestWorld.MeshChild(s.cop, "Vision");
 
 		// The panels and their tabs.
-		GameObject gui = new GameObject("GUI");
-		gui.layer = Gui;
-		PanelManager manager = Obj("PanelManager", gui, 0f, 0f).AddComponent<PanelManager>();
+		GameObject gui = TestWorld.GuiElement("GUI");
+		PanelManager manager = TestWorld.GuiElement("PanelManager", gui).AddComponent<PanelManager>();
 		manager.m_panels = new List<GameObject>();
-		manager.m_tabHolder = Obj("Tabs", gui, 0f, 0f);
+		manager.m_tabHolder = TestWorld.GuiElement("Tabs", gui);
 		manager.m_tabAnchor = new Vector2(-1f, 0f);
 		manager.m_tabOffset = new Vector2(0.6f, 0f);
 		AddPanel<Panel>(manager, manager.m_tabHolder, "BriefingPanel", 3f);
@@ -141,47 +97,46 @@ public class CrewTests
 		CrewPanel crew = (CrewPanel)AddPanel<CrewPanel>(manager, manager.m_tabHolder, "AccomplicePanel", -1f);
 		s.crewTab = crew.m_tab;
 
-		Store shop = Obj("StoreScript", store.gameObject, 0f, 0f).AddComponent<Store>();
+		Store shop = TestWorld.GuiElement("StoreScript", store.gameObject).AddComponent<Store>();
 		shop.m_storeSounds = new List<Store.StoreSounds>();
-		shop.m_backButton = Obj("StoreBack", store.gameObject, 0f, 4f);
-		shop.m_topRightIcon = Shown("TopRightIcon", store.gameObject, 6f, 4f);
-		shop.m_topRightInfo = Obj("TopRightInfo", store.gameObject, 4f, 4f);
+		shop.m_backButton = TestWorld.GuiElement("StoreBack", store.gameObject, 0f, 4f);
+		shop.m_topRightIcon = TestWorld.GuiMesh("TopRightIcon", store.gameObject, 6f, 4f);
+		shop.m_topRightInfo = TestWorld.GuiElement("TopRightInfo", store.gameObject, 4f, 4f);
 		s.storeInfo = Text("Text", shop.m_topRightInfo, 0f, 0f).gameObject;
-		GameObject prompt = Host.Asset(Obj("BuyPrompt", null, 0f, 0f));
-		prompt.layer = Gui;
+		GameObject prompt = Host.Asset(TestWorld.GuiElement("BuyPrompt"));
 		BuyPrompt buy = prompt.AddComponent<BuyPrompt>();
 		buy.m_itemName = Text("Name", prompt, 0f, 1f);
 		buy.m_itemCount = Text("Count", prompt, 0f, 0f);
 		buy.m_cost = Text("Cost", prompt, 0f, -1f);
-		buy.m_itemIcon = Shown("Icon", prompt, -2f, 0f);
-		Obj("IncCount", prompt, 2f, 0f);
-		Obj("DecCount", prompt, -2f, 0f);
+		buy.m_itemIcon = TestWorld.GuiMesh("Icon", prompt, -2f);
+		TestWorld.GuiElement("IncCount", prompt, 2f);
+		TestWorld.GuiElement("DecCount", prompt, -2f);
 		shop.m_buyPopup = prompt;
 
 		// The crew panel: the lineup, the back button and the detail tab.
 		GameObject root = crew.gameObject;
-		s.tabRoot = Obj("AccompliceTab", root, 0f, 0f);
+		s.tabRoot = TestWorld.GuiElement("AccompliceTab", root);
 		s.tab = s.tabRoot.AddComponent<AccompliceTabInfo>();
 		crew.m_accompliceTabInfo = s.tab;
-		s.lineup = Obj("CrewLineUp", root, 0f, 3f);
+		s.lineup = TestWorld.GuiElement("CrewLineUp", root, 0f, 3f);
 		CrewLineUp lineup = s.lineup.AddComponent<CrewLineUp>();
-		lineup.m_lineupHolder = Obj("Holder", s.lineup, 0f, 0f);
+		lineup.m_lineupHolder = TestWorld.GuiElement("Holder", s.lineup);
 		TYPE[] order = { TYPE.LEADER, TYPE.DEMOLITION, TYPE.HACKER, TYPE.WHEEL_MAN };
 		for (int i = 0; i < order.Length; i++)
 		{
-			GameObject slot = Obj("Slot" + i, lineup.m_lineupHolder, -6f + 3f * i, 0f);
+			GameObject slot = TestWorld.GuiElement("Slot" + i, lineup.m_lineupHolder, -6f + 3f * i);
 			RobberSelect select = slot.AddComponent<RobberSelect>();
 			select.m_name = Text("Name", slot, 0f, -0.6f);
-			select.m_icon = Shown("Icon", slot, 0f, 0f);
-			select.m_backGround = Shown("Background", slot, 0f, 0f);
-			select.m_jailHolder = Obj("Jail", slot, 0f, 0.6f);
+			select.m_icon = TestWorld.GuiMesh("Icon", slot);
+			select.m_backGround = TestWorld.GuiMesh("Background", slot);
+			select.m_jailHolder = TestWorld.GuiElement("Jail", slot, 0f, 0.6f);
 			select.m_jailTime = Text("Time", select.m_jailHolder, 0f, 0f);
 			select.m_accompliceTab = s.tabRoot;
-			Touch<RobberLineupSelected>(slot);
+			TestWorld.Tappable<RobberLineupSelected>(slot);
 			s.slots[order[i]] = slot;
 		}
-		s.back = Obj("Back", root, 7f, 3f);
-		FindAndBroadcast back = Touch<FindAndBroadcast>(s.back);
+		s.back = TestWorld.GuiElement("Back", root, 7f, 3f);
+		FindAndBroadcast back = TestWorld.Tappable<FindAndBroadcast>(s.back);
 		back.m_gameObjectName = "AccompliceTab";
 		back.m_methodName = "Back";
 		s.tab.m_crewLineup = s.lineup;
@@ -190,56 +145,56 @@ public class CrewTests
 		GameObject tabRoot = s.tabRoot;
 		s.tab.Name = Text("Name", tabRoot, 0f, 1.5f).gameObject;
 		s.tab.Bio = Text("Bio", tabRoot, 0f, 0.5f).gameObject;
-		s.tab.Image = Shown("Image", tabRoot, -5f, 1f);
-		s.tab.JailOverlay = Shown("JailOverlay", tabRoot, -5f, 1f);
+		s.tab.Image = TestWorld.GuiMesh("Image", tabRoot, -5f, 1f);
+		s.tab.JailOverlay = TestWorld.GuiMesh("JailOverlay", tabRoot, -5f, 1f);
 		s.tab.JailTime = Text("JailTime", tabRoot, -5f, 0f).gameObject;
 		s.tab.ItemIcons = new List<GameObject>();
 		for (int i = 0; i < RobberInfo.GetMaxItemSlots(); i++)
 		{
-			GameObject icon = Shown("Item" + i, tabRoot, -5f + 2f * i, -1.5f);
+			GameObject icon = TestWorld.GuiMesh("Item" + i, tabRoot, -5f + 2f * i, -1.5f);
 			Text("Count", icon, 0.5f, -0.5f).gameObject.AddComponent<ItemCount>();
-			AssignItemAction assign = Touch<AssignItemAction>(icon);
+			AssignItemAction assign = TestWorld.Tappable<AssignItemAction>(icon);
 			assign.slotIndex = i;
 			assign.m_robberTab = tabRoot;
-			assign.m_selectionRing = Shown("Ring", icon, 0f, 0f);
+			assign.m_selectionRing = TestWorld.GuiMesh("Ring", icon);
 			s.tab.ItemIcons.Add(icon);
 		}
-		s.action = Obj("ActionButton", tabRoot, 0f, -3.5f);
+		s.action = TestWorld.GuiElement("ActionButton", tabRoot, 0f, -3.5f);
 		GenericButton button = s.action.AddComponent<GenericButton>();
-		button.m_backGround = Shown("Background", s.action, 0f, 0f);
+		button.m_backGround = TestWorld.GuiMesh("Background", s.action);
 		button.m_text = Text("Text", s.action, 0f, 0f);
-		button.m_goodMat = Mat("Good");
-		button.m_neutralMat = Mat("Neutral");
-		button.m_badMat = Mat("Bad");
-		Touch<HireAccomplice>(s.action).AccompliceTab = tabRoot;
+		button.m_goodMat = TestWorld.NamedMaterial("Good");
+		button.m_neutralMat = TestWorld.NamedMaterial("Neutral");
+		button.m_badMat = TestWorld.NamedMaterial("Bad");
+		TestWorld.Tappable<HireAccomplice>(s.action).AccompliceTab = tabRoot;
 		s.tab.actionButton = button;
-		s.next = Obj("Next", tabRoot, 6f, -3.5f);
-		Touch<ChangeAccomplice>(s.next).AccompliceTab = tabRoot;
-		s.prev = Obj("Prev", tabRoot, -6f, -3.5f);
-		ChangeAccomplice prev = Touch<ChangeAccomplice>(s.prev);
+		s.next = TestWorld.GuiElement("Next", tabRoot, 6f, -3.5f);
+		TestWorld.Tappable<ChangeAccomplice>(s.next).AccompliceTab = tabRoot;
+		s.prev = TestWorld.GuiElement("Prev", tabRoot, -6f, -3.5f);
+		ChangeAccomplice prev = TestWorld.Tappable<ChangeAccomplice>(s.prev);
 		prev.AccompliceTab = tabRoot;
 		prev.nextAccomplice = false;
 
 		// The description window beside the lineup, and the store's item choice for a crew slot.
-		GameObject desc = Obj("RobberDesc", root, 0f, -4.5f);
+		GameObject desc = TestWorld.GuiElement("RobberDesc", root, 0f, -4.5f);
 		s.desc = desc.AddComponent<RobberDescWindow>();
 		s.desc.m_name = Text("Name", desc, 0f, 1f);
 		s.desc.m_bio = Text("Bio", desc, 0f, 0f);
 		s.desc.m_time = Text("Time", desc, 0f, -1f);
 		s.desc.m_jailText = Text("JailText", desc, 0f, -2f);
 		s.desc.m_bailCostText = Text("BailCost", desc, 0f, -3f);
-		s.desc.m_bg = Shown("Background", desc, 0f, 0f);
-		s.desc.m_jailHeader = Obj("JailHeader", desc, 0f, 2f);
+		s.desc.m_bg = TestWorld.GuiMesh("Background", desc);
+		s.desc.m_jailHeader = TestWorld.GuiElement("JailHeader", desc, 0f, 2f);
 		for (int i = 0; i < RobberInfo.GetMaxItemSlots(); i++)
 		{
-			GameObject choice = Obj("EquipItem" + i, store.gameObject, 0f, 0f);
+			GameObject choice = TestWorld.GuiElement("EquipItem" + i, store.gameObject);
 			EquipItemSelection equip = choice.AddComponent<EquipItemSelection>();
 			equip.m_itemCount = Text("Count", choice, 0f, 0f);
 			equip.m_itemInfo = Text("Info", choice, 0f, 0f);
 			equip.m_itemName = Text("Name", choice, 0f, 0f);
-			equip.m_itemIcon = Shown("Icon", choice, 0f, 0f);
+			equip.m_itemIcon = TestWorld.GuiMesh("Icon", choice);
 			equip.m_lockedText = Text("Locked", choice, 0f, 0f);
-			equip.m_infoIcon = Obj("InfoIcon", choice, 0f, 0f);
+			equip.m_infoIcon = TestWorld.GuiElement("InfoIcon", choice);
 			equip.m_accompliceTab = tabRoot;
 			equip.tabIndex = i;
 			s.equip.Add(equip);
@@ -263,12 +218,7 @@ public class CrewTests
 		TestWorld.Title();
 		Host.Build(() =>
 		{
-			foreach (string item in new[] { "AlarmTool", "DoorTool", "EMP" })
-			{
-				GameObject prefab = new GameObject(item);
-				prefab.AddComponent<BaseItem>().Name = item;
-				Host.Register("Prefabs/Items/" + item, prefab);
-			}
+			foreach (string item in new[] { "AlarmTool", "DoorTool", "EMP" }) TestWorld.RegisterItemPrefab(item);
 		});
 		InventoryManager.Get().UnlockAccomplice("HACKER");
 		Store.SetItemCount("AlarmTool", 2);
@@ -407,9 +357,7 @@ public class CrewTests
 	// ---- 3. jail and bail
 	static JSONNode Saved(string name)
 	{
-		JSONNode data;
-		using (System.IO.FileStream f = System.IO.File.OpenRead(TestWorld.SaveFile)) data = JSONNode.LoadFromStream(f)["data"];
-		JSONArray robbers = data["AllRobberInfo"].AsArray;
+		JSONArray robbers = TestWorld.SavedData()["AllRobberInfo"].AsArray;
 		for (int i = 0; i < robbers.Count; i++) if (robbers[i]["name"] == name) return robbers[i];
 		return null;
 	}

@@ -28,7 +28,6 @@ public class HeistTests
 		LevelWorld.Tap(LevelWorld.GoButton);
 	}
 	static string Line(GameObject root, string path) { return TestWorld.Text(root, path); }
-	static JSONNode Saved() { using (FileStream f = File.OpenRead(TestWorld.SaveFile)) return JSONNode.LoadFromStream(f)["data"]; }
 	static void Sent(string call) { Assert.Contains(GooglePlay + "." + call, Host.AndroidCalls); }
 	static void TapButton(string name)
 	{
@@ -80,11 +79,11 @@ public class HeistTests
 		go.AddComponent<ActionButtonScript>().buttonType = type;
 		SendMessage press = go.AddComponent<SendMessage>();
 		press.m_functionName = "PerformAction";
-		LevelWorld.Tappable(go, press);
+		TestWorld.Tappable(go, press);
 		return go;
 	}
 	// the saved record's first int: this level (8th of the build list) has its low 4 bits, the 7 before it the rest
-	static int FailRecord() { return Saved()["LevelFailRecord"][0].AsInt; }
+	static int FailRecord() { return TestWorld.SavedData()["LevelFailRecord"][0].AsInt; }
 
 	// ---- 1. running the heist
 	[Fact]
@@ -162,11 +161,11 @@ public class HeistTests
 		{
 			NavNode node = LevelWorld.Nodes["NavNode2x2"];
 			node.nodeType = NavNode.NodeType.STOPPER;
-			crane = node.targetBuilding = LevelWorld.Child(node.gameObject, "CraneHolder");
+			crane = node.targetBuilding = TestWorld.Child(node.gameObject, "CraneHolder");
 			crane.AddComponent<Crane_Building>();
-			GameObject pivot = LevelWorld.Child(crane, "CranePivot");
+			GameObject pivot = TestWorld.Child(crane, "CranePivot");
 			pivot.AddComponent<Animation>().AddClip(new AnimationClip { name = "CranePivotDrop", length = 1f }, "CranePivotDrop");
-			LevelWorld.Child(crane, "Crane_Node");
+			TestWorld.Child(crane, "Crane_Node");
 			craneButton = ActionButton(ActionButtonScript.ButtonType.CRANE, -5f);
 			swapButton = ActionButton(ActionButtonScript.ButtonType.SWAP, 5f);
 			LevelWorld.Robbers[1].transform.position = At("3x0"); // the accomplice waits by the way out
@@ -323,7 +322,7 @@ public class HeistTests
 		{
 			NavNode wall = LevelWorld.Nodes["NavNode3x0"];
 			wall.nodeType = NavNode.NodeType.OBSTACLE;
-			wall.targetBuilding = LevelWorld.Child(wall.gameObject, "Wall");
+			wall.targetBuilding = TestWorld.Child(wall.gameObject, "Wall");
 			ObstacleBuilding obstacle = wall.targetBuilding.AddComponent<ObstacleBuilding>();
 			obstacle.itemReactions = new List<ObstacleBuilding.ObstacleReaction> { new ObstacleBuilding.ObstacleReaction { robberType = TYPE.DEMOLITION } };
 		};
@@ -364,7 +363,7 @@ public class HeistTests
 		Assert.Equal("Conclusion_Cinematic", Application.loadedLevelName);
 		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "2_Selection", 15f));
 		Assert.False(GameManager.ShouldShowConclusion());
-		Assert.False(Saved()["GameManager"]["showConclusion"].AsBool);
+		Assert.False(TestWorld.SavedData()["GameManager"]["showConclusion"].AsBool);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -374,20 +373,20 @@ public class HeistTests
 		List<SuccessBehavior> lines = new List<SuccessBehavior>();
 		LevelWorld.Extra = () =>
 		{
-			GameObject tally = LevelWorld.Child(LevelWorld.Gui, "Tally");
+			GameObject tally = TestWorld.Child(LevelWorld.Gui, "Tally");
 			tally.SetActive(false);
 			foreach (SuccessBehavior.SuccessState state in new[] { SuccessBehavior.SuccessState.TALLY_FIRST_BEAT,
 				SuccessBehavior.SuccessState.TALLY_TIME, SuccessBehavior.SuccessState.TALLY_DANGER_DIAMOND })
 			{
-				GameObject go = LevelWorld.Child(tally, state.ToString());
+				GameObject go = TestWorld.Child(tally, state.ToString());
 				go.AddComponent<TextMesh>();
 				SuccessBehavior line = go.AddComponent<SuccessBehavior>();
 				line.m_successState = state;
 				line.m_startOnEnable = true;
 				line.m_tallySpeed = 10f;
-				line.m_diamond = LevelWorld.Child(go, "Diamond").transform;
-				line.m_new = LevelWorld.Child(go, "New").transform;
-				line.m_bucksText = LevelWorld.Child(go, "Bucks").AddComponent<TextMesh>();
+				line.m_diamond = TestWorld.Child(go, "Diamond").transform;
+				line.m_new = TestWorld.Child(go, "New").transform;
+				line.m_bucksText = TestWorld.Child(go, "Bucks").AddComponent<TextMesh>();
 				lines.Add(line);
 			}
 			Enable show = LevelWorld.Gui.AddComponent<Enable>();
@@ -446,7 +445,7 @@ public class HeistTests
 		Bust();
 		Bust();
 		Assert.Equal(2, FailRecord());
-		Assert.Equal(0, Saved()["LevelFailRecord"][1].AsInt);
+		Assert.Equal(0, TestWorld.SavedData()["LevelFailRecord"][1].AsInt);
 
 		// nine failures before (a saved record), the tenth now, then a success: "no succeed" and a clean record
 		JSONNode root;
@@ -490,7 +489,7 @@ public class HeistTests
 				Assert.Equal(RobberInfo.ItemSlot.SLOT_STATE.EMPTY, robber.GetSlotState(1));
 				Assert.Equal(before + 3 > 20 ? RobberInfo.ItemSlot.SLOT_STATE.EMPTY : RobberInfo.ItemSlot.SLOT_STATE.LOCKED, robber.GetSlotState(2));
 			}
-			JSONNode leader = Saved()["AllRobberInfo"][0];
+			JSONNode leader = TestWorld.SavedData()["AllRobberInfo"][0];
 			Assert.Equal("EMPTY", (string)leader["itemSlots"][1]);
 			Assert.Empty(Host.Exceptions);
 		}

@@ -33,7 +33,7 @@ public class ItemTests
 	static void Turbo()
 	{
 		TurboTool turbo = Prefab<TurboTool>("Turbo", KIND.NONE, 10f, 3f);
-		turbo.turboRing = LevelWorld.Child(turbo.gameObject, "Ring");
+		turbo.turboRing = TestWorld.Child(turbo.gameObject, "Ring");
 		turbo.turboRing.AddComponent<MeshRenderer>();
 		turbo.turboRing.AddComponent<AnimateSprite>().m_atlasSheet = turbo.turboRing.AddComponent<DiskSheet>();
 	}
@@ -50,10 +50,7 @@ public class ItemTests
 		TestWorld.Fresh();
 		Host.Build(() =>
 		{
-			GameObject sound = new GameObject("sx_item");
-			sound.AddComponent<AudioSource>().clip = new AudioClip { name = "sx_item", length = 0.5f };
-			sound.AddComponent<SetAudioClip>().randomizeFrom = new AudioClip[0];
-			Host.Register("Prefabs/Audio/sx_item", sound);
+			TestWorld.RegisterSoundPrefab("sx_item", 0.5f);
 			prefabs();
 		});
 		TestWorld.Title();
@@ -76,8 +73,8 @@ public class ItemTests
 	static void Kit()
 	{
 		GameObject icon = Host.Asset(LevelWorld.GuiObject("ItemIcon", null, Vector3.zero));
-		LevelWorld.Tappable(icon, icon.AddComponent<UseItem>());
-		LevelWorld.Child(icon, "Count").AddComponent<TextMesh>();
+		TestWorld.Tappable(icon, icon.AddComponent<UseItem>());
+		TestWorld.Child(icon, "Count").AddComponent<TextMesh>();
 		InventoryGUIManager.Get().Icon = icon;
 		GameManager.Instance.transform.position = LevelWorld.GuiPlace;
 		InputSelection.Instance.m_worldSelection.m_selectableLayers = 1 << LevelWorld.Layer("Robbers");
@@ -88,7 +85,7 @@ public class ItemTests
 		foreach (GameObject slot in LevelWorld.TopDisplay.GetComponent<RobberAndItemsTopDisplay>().m_itemIcons)
 		{
 			slot.AddComponent<MeshRenderer>();
-			LevelWorld.Child(slot, "Count").AddComponent<TextMesh>();
+			TestWorld.Child(slot, "Count").AddComponent<TextMesh>();
 		}
 	}
 	static void Scene()
@@ -100,26 +97,26 @@ public class ItemTests
 			if (bank)
 			{
 				bank.waitDuration = 20f;
-				bank.diskAnimator = LevelWorld.Child(bank.gameObject, "Disk");
+				bank.diskAnimator = TestWorld.Child(bank.gameObject, "Disk");
 				bank.diskAnimator.AddComponent<MeshRenderer>();
 			}
 			Hideout_Building hideout = node.targetBuilding ? node.targetBuilding.GetComponent<Hideout_Building>() : null;
 			if (hideout)
 			{
-				hideout.m_particleSystem = LevelWorld.Child(hideout.gameObject, "Payout").transform;
-				hideout.m_moneyStack = LevelWorld.Child(hideout.gameObject, "MoneyStack").transform;
+				hideout.m_particleSystem = TestWorld.Child(hideout.gameObject, "Payout").transform;
+				hideout.m_moneyStack = TestWorld.Child(hideout.gameObject, "MoneyStack").transform;
 			}
 		}
 		// each robber: its car's exhaust, its sprint counter, and the swipes along (sprint) and against (sneak) its way
 		foreach (Robber robber in LevelWorld.Robbers)
 		{
-			robber.driveEmitters = LevelWorld.Child(robber.gameObject, "DriveEmitters");
-			LevelWorld.Child(robber.gameObject, "SprintCount").AddComponent<TextMesh>();
+			robber.driveEmitters = TestWorld.Child(robber.gameObject, "DriveEmitters");
+			TestWorld.Child(robber.gameObject, "SprintCount").AddComponent<TextMesh>();
 			foreach (bool slow in new[] { false, true })
 			{
 				RobberSwipe swipe = robber.gameObject.AddComponent<RobberSwipe>();
 				swipe.m_slowDown = slow;
-				InputAction input = LevelWorld.Tappable(robber.gameObject, swipe);
+				InputAction input = TestWorld.Tappable(robber.gameObject, swipe);
 				input.m_touchType = InputAction.TouchType.SWIPE;
 				input.m_direction = InputAction.Direction.ALL;
 			}
@@ -256,8 +253,6 @@ public class ItemTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	static Material Mat(string name) { return new Material(Shader.Find("Diffuse")) { name = name }; }
-
 	[Fact]
 	public void TheDoorToolShownAtALockedDoorOpensItAndTheHackerWalksThrough()
 	{
@@ -266,9 +261,9 @@ public class ItemTests
 			NavNode door = Node("2x2");
 			door.nodeType = NavNode.NodeType.OBSTACLE;
 			door.gameObject.AddComponent<MeshRenderer>();
-			door.targetBuilding = LevelWorld.Child(door.gameObject, "Door");
+			door.targetBuilding = TestWorld.Child(door.gameObject, "Door");
 			door.targetBuilding.AddComponent<ObstacleBuilding>().itemReactions = new List<ObstacleBuilding.ObstacleReaction> { new ObstacleBuilding.ObstacleReaction {
-				itemType = KIND.TRAVERSAL, robberType = TYPE.HACKER, blockMaterial = Mat("Locked"), unblockMaterial = Mat("Open") } };
+				itemType = KIND.TRAVERSAL, robberType = TYPE.HACKER, blockMaterial = TestWorld.NamedMaterial("Locked"), unblockMaterial = TestWorld.NamedMaterial("Open") } };
 			LevelWorld.AddRobber(TYPE.HACKER, "NavNode0x2");
 		};
 		Play(() => Prefab<TraversalTool>("DoorTool", KIND.TRAVERSAL, 1f, 0f), Level, new[] { "R.B.", "..H.", "...." }, new[] { TYPE.HACKER }, "DoorTool", 1);
@@ -299,7 +294,7 @@ public class ItemTests
 			alarm = LevelWorld.AddAlarm("2x2", "2x0", "2x0", "2x1", "2x2");
 			alarm.tag = "TARGET";
 			alarm.waitDuration = 30f;
-			alarm.hackingRing = LevelWorld.Child(alarm.gameObject, "HackingRing");
+			alarm.hackingRing = TestWorld.Child(alarm.gameObject, "HackingRing");
 			alarm.hackingRing.AddComponent<MeshRenderer>();
 			alarm.hackingRing.AddComponent<AnimateSprite>().m_atlasSheet = alarm.hackingRing.AddComponent<DiskSheet>();
 			alarm.hackingRing.GetComponent<AnimateSprite>().m_animDuration = 1500f;
@@ -330,9 +325,7 @@ public class ItemTests
 	{
 		Cop cop = LevelWorld.AddCop(route);
 		cop.m_visionObject.GetComponent<SphereCollider>().radius = sight;
-		cop.detectionParticle = LevelWorld.Child(cop.gameObject, "Ring");
-		cop.detectionParticle.AddComponent<ParticleSystem>();
-		cop.detectionParticle.AddComponent<MeshRenderer>();
+		LevelWorld.AddDetectionRing(cop);
 		return cop;
 	}
 
@@ -366,7 +359,7 @@ public class ItemTests
 		LevelWorld.Extra = () =>
 		{
 			cop = CopComing(TYPE.DEMOLITION);
-			LevelWorld.Child(GameObject.Find("GUICamera"), "SmokeBombEffect").SetActive(false);
+			TestWorld.Child(GameObject.Find("GUICamera"), "SmokeBombEffect").SetActive(false);
 		};
 		Play(() => Trap("SmokeBomb", BaseItem.DISABLE_TYPE.TEMP, 3f), Level, Map, new[] { TYPE.DEMOLITION }, "SmokeBomb", 1);
 		Robber demolition = LevelWorld.Hire(TYPE.DEMOLITION);
@@ -427,7 +420,7 @@ public class ItemTests
 		{
 			DisguiseTool disguise = Prefab<DisguiseTool>("DisguiseTool", KIND.DEFENSE, 10f, 1f);
 			disguise.disguiseDuration = 5f;
-			disguise.gameObject.AddComponent<MeshRenderer>().material = Mat("CopUniform");
+			disguise.gameObject.AddComponent<MeshRenderer>().material = TestWorld.NamedMaterial("CopUniform");
 			disguise.gameObject.AddComponent<DiskSheet>();
 		}, Level, Map, new TYPE[0], "DisguiseTool", 1);
 		LevelWorld.Plan();
@@ -454,7 +447,7 @@ public class ItemTests
 		LevelWorld.Extra = () =>
 		{
 			button = LevelWorld.GuiObject("QuickTime", LevelWorld.Gui, new Vector3(-7f, -4f, 0f));
-			LevelWorld.Tappable(button, button.AddComponent<QuickTimeAction>()).enabled = true;
+			TestWorld.Tappable(button, button.AddComponent<QuickTimeAction>()).enabled = true;
 		};
 		Play(() => { }, Level, LevelWorld.Rows, new TYPE[0]);
 		LevelWorld.Plan();

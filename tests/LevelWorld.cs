@@ -16,7 +16,6 @@
 // To extend: set LevelWorld.Extra before Start/Load; it runs inside the scene build (on every reload of that
 // level) after the standard objects, and may call AddRobber, AddCop, AddAlarm, Node or read the handles below.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Vectrosity;
 
@@ -48,8 +47,7 @@ public static class LevelWorld
 	// A fresh program past its title: the start button loads the stored best routes (LoadLevel.DoLoad).
 	public static void Boot()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		TestWorld.FreshAtTitle();
 		Tap(GameObject.Find("LoadLevel"));
 		Host.Run(1f);
 	}
@@ -81,9 +79,9 @@ public static class LevelWorld
 		GamePlay.tag = "MGMT";
 		Game = GamePlay.AddComponent<CNR_GameManager>();
 		InputMgr = GamePlay.AddComponent<CNR_InputManager>();
-		MapFolder = Child(GamePlay, "Map");
-		Actors = Child(GamePlay, "Actors");
-		Lines = Child(GamePlay, "Lines");
+		MapFolder = TestWorld.Child(GamePlay, "Map");
+		Actors = TestWorld.Child(GamePlay, "Actors");
+		Lines = TestWorld.Child(GamePlay, "Lines");
 		Lines.AddComponent<CopPathRenderer>().lineStyle = Style(Lines);
 
 		GameObject ground = new GameObject("Ground");
@@ -111,15 +109,15 @@ public static class LevelWorld
 		NodeLinesManager lines = builderObj.AddComponent<NodeLinesManager>();
 		lines.levelBuilder = Builder;
 		Builder.gridSize = new Vector2(Map[0].Length, Map.Length);
-		Set(Builder, "gridStartPos", Position(0, 0));
-		Set(Builder, "nodeOffset", new Vector2(Spacing, Spacing));
-		Set(Builder, "nodesLineManager", lines);
-		Set(Builder, "levelFolder", Child(builderObj, "Level"));
-		Set(Builder, "gameplayFolder", GamePlay);
-		Set(Builder, "gameplayManager", GamePlay);
-		Set(Builder, "mapFolder", MapFolder);
-		Set(Builder, "actorsFolder", Actors);
-		Set(Builder, "linesFolder", Lines);
+		TestWorld.SetField(Builder, "gridStartPos", Position(0, 0));
+		TestWorld.SetField(Builder, "nodeOffset", new Vector2(Spacing, Spacing));
+		TestWorld.SetField(Builder, "nodesLineManager", lines);
+		TestWorld.SetField(Builder, "levelFolder", TestWorld.Child(builderObj, "Level"));
+		TestWorld.SetField(Builder, "gameplayFolder", GamePlay);
+		TestWorld.SetField(Builder, "gameplayManager", GamePlay);
+		TestWorld.SetField(Builder, "mapFolder", MapFolder);
+		TestWorld.SetField(Builder, "actorsFolder", Actors);
+		TestWorld.SetField(Builder, "linesFolder", Lines);
 		builderObj.AddComponent<StartGame>();
 
 		if (extra != null) extra();
@@ -139,26 +137,26 @@ public static class LevelWorld
 	// A node of the map, with its icon and, for a bank or a hideout, its building under it.
 	public static NavNode Node(int x, int y, char kind)
 	{
-		GameObject go = Child(MapFolder, "NavNode" + x + "x" + y);
+		GameObject go = TestWorld.Child(MapFolder, "NavNode" + x + "x" + y);
 		go.tag = "NAVNODE";
 		go.layer = Layer("NavNodes");
 		go.transform.position = Position(x, y);
 		go.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
 		NavNode node = go.AddComponent<NavNode>();
 		node.NodeObjects = new List<GameObject>();
-		node.m_iconRenderer = Child(go, "Icon").AddComponent<MeshRenderer>();
+		node.m_iconRenderer = TestWorld.Child(go, "Icon").AddComponent<MeshRenderer>();
 		if (kind == 'B')
 		{
 			node.nodeType = NavNode.NodeType.BANK;
-			node.targetBuilding = Child(go, "Bank");
+			node.targetBuilding = TestWorld.Child(go, "Bank");
 			node.targetBuilding.tag = "TARGET";
-			node.targetBuilding.AddComponent<Bank_Building>().guiIcon = Child(node.targetBuilding, "GuiIcon");
+			node.targetBuilding.AddComponent<Bank_Building>().guiIcon = TestWorld.Child(node.targetBuilding, "GuiIcon");
 		}
 		else if (kind == 'H')
 		{
 			node.nodeType = NavNode.NodeType.HIDEOUT;
-			node.targetBuilding = Child(go, "Hideout");
-			node.targetBuilding.AddComponent<Hideout_Building>().guiIcon = Child(node.targetBuilding, "GuiIcon");
+			node.targetBuilding = TestWorld.Child(go, "Hideout");
+			node.targetBuilding.AddComponent<Hideout_Building>().guiIcon = TestWorld.Child(node.targetBuilding, "GuiIcon");
 		}
 		Nodes[go.name] = node;
 		return node;
@@ -167,7 +165,7 @@ public static class LevelWorld
 	// A robber of the crew standing on a node, with its icon, glow ring, jailed mesh, line style and path line.
 	public static Robber AddRobber(RobberInfo.ACCOMPLICE_TYPE type, string node)
 	{
-		GameObject go = Child(Actors, "Robber" + type);
+		GameObject go = TestWorld.Child(Actors, "Robber" + type);
 		go.tag = "ROBBER";
 		go.layer = Layer("Robbers");
 		go.transform.position = Nodes[node].transform.position;
@@ -178,9 +176,9 @@ public static class LevelWorld
 		robber.autoNavigate = false;
 		robber.bWaitToRun = true;
 		robber.NavNodeObjList = new List<GameObject>();
-		Child(go, "Icon").AddComponent<MeshRenderer>();
-		robber.m_glowRing = Child(go, "Glow");
-		robber.m_jailedMesh = Child(go, "Jailed");
+		TestWorld.Child(go, "Icon").AddComponent<MeshRenderer>();
+		robber.m_glowRing = TestWorld.Child(go, "Glow");
+		robber.m_jailedMesh = TestWorld.Child(go, "Jailed");
 		robber.sndMoveStart = robber.sndMoveLoop = robber.sndMoveEnd = string.Empty;
 		LineStyle style = Style(go);
 		RobberPathRenderer path = Lines.AddComponent<RobberPathRenderer>();
@@ -193,7 +191,7 @@ public static class LevelWorld
 	// A cop patrolling the named nodes in a loop (it stands on the first), seeing a node's width around it.
 	public static Cop AddCop(params string[] route)
 	{
-		GameObject go = Child(Actors, "Cop");
+		GameObject go = TestWorld.Child(Actors, "Cop");
 		go.tag = "COP";
 		go.transform.position = Nodes["NavNode" + route[0]].transform.position;
 		go.AddComponent<BoxCollider>().isTrigger = true;
@@ -202,7 +200,7 @@ public static class LevelWorld
 		foreach (string node in route) nav.NavNodeObjList.Add(Nodes["NavNode" + node].gameObject);
 		nav.sndMoveStart = nav.sndMoveLoop = nav.sndMoveEnd = string.Empty;
 		Cop cop = go.AddComponent<Cop>();
-		cop.m_visionObject = Child(go, "Vision");
+		cop.m_visionObject = TestWorld.Child(go, "Vision");
 		cop.m_visionObject.AddComponent<MeshRenderer>();
 		cop.m_visionObject.AddComponent<SphereCollider>().radius = 1f;
 		return cop;
@@ -212,13 +210,13 @@ public static class LevelWorld
 	// the bank and the cop it keeps ready (a prefab). The node keeps the type its map char gave.
 	public static Security_Building AddAlarm(string node, string bank, params string[] pathToBank)
 	{
-		GameObject go = Child(Nodes["NavNode" + node].gameObject, "Alarm");
+		GameObject go = TestWorld.Child(Nodes["NavNode" + node].gameObject, "Alarm");
 		Nodes["NavNode" + node].targetBuilding = go;
 		Security_Building alarm = go.AddComponent<Security_Building>();
-		Set(alarm, "bankBuilding", Nodes["NavNode" + bank].targetBuilding);
+		TestWorld.SetField(alarm, "bankBuilding", Nodes["NavNode" + bank].targetBuilding);
 		alarm.pathToBank = new List<NavNode>();
 		foreach (string step in pathToBank) alarm.pathToBank.Add(Nodes["NavNode" + step]);
-		alarm.connectionLine = Child(go, "AlarmLine").AddComponent<PulsingLine>();
+		alarm.connectionLine = TestWorld.Child(go, "AlarmLine").AddComponent<PulsingLine>();
 		alarm.connectionLine.lineStyle = Style(alarm.connectionLine.gameObject);
 		alarm.copPrefab = Host.Asset(new GameObject("AlarmCop", typeof(Navigator), typeof(Cop)));
 		return alarm;
@@ -235,27 +233,25 @@ public static class LevelWorld
 	{
 		Rig = new GameObject("CameraHolder");
 		CamSystem = Rig.AddComponent<CameraSystem>();
-		GameObject cam = Child(Rig, "Main Camera");
-		cam.tag = "MainCamera";
-		CamSystem.m_camera = cam.AddComponent<UnityEngine.Camera>();
+		CamSystem.m_camera = TestWorld.MainCamera(Rig);
 		CamSystem.m_camera.cullingMask = ~(1 << Layer("GUI"));
-		CamSystem.m_farZoomPoint = Child(Rig, "FarZoomPoint").transform;
+		CamSystem.m_farZoomPoint = TestWorld.Child(Rig, "FarZoomPoint").transform;
 		CamSystem.m_farZoomPoint.position = new Vector3(0f, 40f, 0f);
-		CamSystem.m_nearZoomPoint = Child(Rig, "NearZoomPoint").transform;
+		CamSystem.m_nearZoomPoint = TestWorld.Child(Rig, "NearZoomPoint").transform;
 		CamSystem.m_nearZoomPoint.position = new Vector3(0f, 15f, 0f);
-		cam.transform.position = CamSystem.m_farZoomPoint.position;
-		cam.transform.localRotation = Quaternion.Euler(new Vector3(90f, 0f, 0f));
+		CamSystem.m_camera.transform.position = CamSystem.m_farZoomPoint.position;
+		CamSystem.m_camera.transform.localRotation = Quaternion.Euler(new Vector3(90f, 0f, 0f));
 
 		UnityEngine.Camera gui = global::Boot.GuiCamera();
 		gui.transform.position = GuiPlace + new Vector3(0f, 0f, -10f);
 		GameObject tracker = Host.Asset(GuiObject("AccompliceTracker", null, Vector3.zero));
 		tracker.transform.position = new Vector3(0f, 0f, 5f);
 		AccompliceTracker at = tracker.AddComponent<AccompliceTracker>();
-		at.m_rotateThing = Child(tracker, "Arrow");
+		at.m_rotateThing = TestWorld.Child(tracker, "Arrow");
 		at.m_rotateThing.AddComponent<MeshRenderer>();
-		at.m_collider = Child(tracker, "Collider");
-		at.m_jailedMesh = Child(tracker, "Jailed");
-		Tappable(tracker, tracker.AddComponent<CameraFocus>());
+		at.m_collider = TestWorld.Child(tracker, "Collider");
+		at.m_jailedMesh = TestWorld.Child(tracker, "Jailed");
+		TestWorld.Tappable(tracker, tracker.AddComponent<CameraFocus>());
 		gui.gameObject.AddComponent<AccompliceTrackerCreator>().AccompliceTrackerGO = tracker;
 	}
 
@@ -265,7 +261,7 @@ public static class LevelWorld
 		Gui.layer = Layer("GUI");
 		Gui.transform.position = GuiPlace;
 		Reveal = GuiObject("RevealPath", Gui, new Vector3(7f, -4f, 0f));
-		Tappable(Reveal, Reveal.AddComponent<RevealPath>());
+		TestWorld.Tappable(Reveal, Reveal.AddComponent<RevealPath>());
 
 		Planning = GuiObject("Planning", Gui, new Vector3(-7f, 4f, 0f));
 		PlanningManager planning = Planning.AddComponent<PlanningManager>();
@@ -277,34 +273,34 @@ public static class LevelWorld
 			element.name = step;
 			element.baseObj = GuiObject(step, Planning, new Vector3(0f, -1.5f * planning.elements.Count, 0f));
 			element.baseObj.AddComponent<Animation>();
-			element.incompleteObj = Child(element.baseObj, "Incomplete");
-			element.completeObj = Child(element.baseObj, "Complete");
+			element.incompleteObj = TestWorld.Child(element.baseObj, "Incomplete");
+			element.completeObj = TestWorld.Child(element.baseObj, "Complete");
 			planning.elements.Add(element);
 		}
 		GoButton = GuiObject("GoButton", planning.elements[2].baseObj, new Vector3(0f, 0f, -1f));
 		FindAndBroadcast go = GoButton.AddComponent<FindAndBroadcast>();
 		go.m_gameObjectName = "GamePlay";
 		go.m_methodName = "ActivateAllRobbers";
-		Tappable(GoButton, go).enabled = false;
+		TestWorld.Tappable(GoButton, go).enabled = false;
 
 		TopDisplay = GuiObject("RobberAndItem", Gui, new Vector3(0f, 4f, 0f));
 		RobberAndItemsTopDisplay top = TopDisplay.AddComponent<RobberAndItemsTopDisplay>();
-		top.m_robberIcon = Child(TopDisplay, "RobberIcon");
+		top.m_robberIcon = TestWorld.Child(TopDisplay, "RobberIcon");
 		top.m_robberIcon.AddComponent<MeshRenderer>();
 		top.m_itemIcons = new List<GameObject>();
-		for (int i = 0; i < 3; i++) top.m_itemIcons.Add(Child(TopDisplay, "ItemIcon" + i));
+		for (int i = 0; i < 3; i++) top.m_itemIcons.Add(TestWorld.Child(TopDisplay, "ItemIcon" + i));
 
 		ZoomOutButton = GuiObject("ZoomOut", Gui, new Vector3(7f, 4f, 0f));
-		Tappable(ZoomOutButton, ZoomOutButton.AddComponent<ZoomOut>());
+		TestWorld.Tappable(ZoomOutButton, ZoomOutButton.AddComponent<ZoomOut>());
 
 		// the level's store (its panel and pages are left out): purchases made from the level go through it
-		Child(Gui, "StoreHolder").AddComponent<Store>().m_storeSounds = new List<Store.StoreSounds>();
+		TestWorld.Child(Gui, "StoreHolder").AddComponent<Store>().m_storeSounds = new List<Store.StoreSounds>();
 	}
 
 	// A GUI element the GUI camera sees (a renderer and a collider on layer GUI), at a place under its parent.
 	public static GameObject GuiObject(string name, GameObject parent, Vector3 localPosition)
 	{
-		GameObject go = parent != null ? Child(parent, name) : new GameObject(name);
+		GameObject go = parent != null ? TestWorld.Child(parent, name) : new GameObject(name);
 		go.layer = Layer("GUI");
 		go.transform.localPosition = localPosition;
 		go.AddComponent<MeshRenderer>();
@@ -312,35 +308,6 @@ public static class LevelWorld
 		return go;
 	}
 
-	// The tap input (left mouse, object selection) that starts the object's action.
-	public static InputAction Tappable(GameObject go, Action action)
-	{
-		InputAction tap = go.AddComponent<InputAction>();
-		tap.m_objectSelection = true;
-		tap.m_leftMouse = true;
-		tap.m_touchType = InputAction.TouchType.TAP;
-		tap.m_action = action;
-		return tap;
-	}
-
-	public static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.layer = parent.layer;
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
-	// A serialized private field, as the scene's inspector holds it.
-	public static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
-	}
-	public static T Get<T>(object target, string field)
-	{
-		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-	}
 
 	// ---- input as the player gives it: the pointer comes over the object first, then presses
 	public static void Tap(GameObject go)
@@ -370,7 +337,7 @@ public static class LevelWorld
 	// The points a line draws: its VectorLine's points up to drawEnd; none when it is off or has no segment.
 	public static List<Vector3> Drawn(Component renderer)
 	{
-		VectorLine line = Get<VectorLine>(renderer, renderer is PulsingLine ? "line" : "navLine");
+		VectorLine line = TestWorld.GetField<VectorLine>(renderer, renderer is PulsingLine ? "line" : "navLine");
 		List<Vector3> points = new List<Vector3>();
 		if (line == null || !line.active) return points;
 		for (int i = 0; i <= line.drawEnd && i < line.points3.Length; i++) points.Add(line.points3[i]);
@@ -402,19 +369,8 @@ public static class LevelWorld
 		if (fresh) TestWorld.Fresh(); else TestWorld.Restart(false);
 		Host.Build(() =>
 		{
-			foreach (string name in new[] { "sx_tally_count_up", "sx_tally_count_down", "sx_complete_text" })
-			{
-				GameObject sound = new GameObject(name);
-				sound.AddComponent<AudioSource>().clip = new AudioClip { name = name, length = 0.5f };
-				sound.AddComponent<SetAudioClip>().randomizeFrom = new AudioClip[0];
-				Host.Register("Prefabs/Audio/" + name, sound);
-			}
-			foreach (string name in new[] { "SafeTool", "DoorTool" })
-			{
-				GameObject item = new GameObject(name);
-				item.AddComponent<BaseItem>().Name = name;
-				Host.Register("Prefabs/Items/" + name, item);
-			}
+			foreach (string name in new[] { "sx_tally_count_up", "sx_tally_count_down", "sx_complete_text" }) TestWorld.RegisterSoundPrefab(name, 0.5f);
+			foreach (string name in new[] { "SafeTool", "DoorTool" }) TestWorld.RegisterItemPrefab(name);
 		});
 		TestWorld.Title();
 		Tap(GameObject.Find("LoadLevel"));
@@ -422,13 +378,7 @@ public static class LevelWorld
 		Host.SceneBuilder = scene =>
 		{
 			global::Boot.BuildScene(scene);
-			if (scene != "2_Selection") return;
-			BoroughSelect select = new GameObject("BoroughSelect").AddComponent<BoroughSelect>();
-			select.gameObject.AddComponent<BoroughSelected>().boroughInfo = select;
-			BoroughSelect.BoroughInfo brooklyn = new BoroughSelect.BoroughInfo();
-			brooklyn.levelsObject = new GameObject("BROOKLYN");
-			select.m_boroughLevelHolder = new List<BoroughSelect.BoroughInfo> { brooklyn };
-			new GameObject("BROOKLYN").tag = "SELECT_BOROUGH";
+			if (scene == "2_Selection") TestWorld.BoroughMap();
 		};
 		Host.LoadScene("2_Selection");
 		Host.Run(0.5f);
@@ -450,14 +400,7 @@ public static class LevelWorld
 		return robber;
 	}
 
-	static GameObject Lit(GameObject parent, string name, float x, float y)
-	{
-		GameObject go = Child(parent, name);
-		go.transform.localPosition = new Vector3(x, y, 0f);
-		go.AddComponent<MeshRenderer>();
-		return go;
-	}
-	static TextMesh Label(GameObject parent, string name, float x, float y) { return Lit(parent, name, x, y).AddComponent<TextMesh>(); }
+	static TextMesh Label(GameObject parent, string name, float x, float y) { return TestWorld.MeshChild(parent, name, x, y).AddComponent<TextMesh>(); }
 	static GameObject Hidden(GameObject go) { go.SetActive(false); return go; }
 	// An action on the (always active) GUI root that shows or hides a screen.
 	static T ScreenAction<T>(GameObject screen) where T : Action
@@ -474,7 +417,7 @@ public static class LevelWorld
 		// the bank's safe (its disk turns red when the alarm goes off) and its alarm building
 		HeistBank = Nodes["NavNode2x0"].targetBuilding.GetComponent<Bank_Building>();
 		HeistBank.waitDuration = 2f;
-		HeistBank.diskAnimator = Child(HeistBank.gameObject, "Disk");
+		HeistBank.diskAnimator = TestWorld.Child(HeistBank.gameObject, "Disk");
 		HeistBank.diskAnimator.AddComponent<MeshRenderer>();
 		HeistAlarm = AddAlarm("0x1", "2x0", "2x0", "2x1", "1x1", "0x1");
 		HeistAlarm.waitDuration = 3f;
@@ -486,22 +429,22 @@ public static class LevelWorld
 
 		// the hideout's payout: money piles up by the door
 		Hideout_Building hideout = Nodes["NavNode3x1"].targetBuilding.GetComponent<Hideout_Building>();
-		hideout.m_particleSystem = Hidden(Child(hideout.gameObject, "Payout")).transform;
-		MoneyStack = Hidden(Child(hideout.gameObject, "MoneyStack"));
+		hideout.m_particleSystem = Hidden(TestWorld.Child(hideout.gameObject, "Payout")).transform;
+		MoneyStack = Hidden(TestWorld.Child(hideout.gameObject, "MoneyStack"));
 		MoneyStack.AddComponent<SpawnStack>().m_spawnTime = 300f;
-		for (int i = 0; i < 3; i++) Hidden(Child(MoneyStack, "Cash" + i));
+		for (int i = 0; i < 3; i++) Hidden(TestWorld.Child(MoneyStack, "Cash" + i));
 		hideout.m_moneyStack = MoneyStack.transform;
 
 		AddRobber(RobberInfo.ACCOMPLICE_TYPE.DEMOLITION, "NavNode0x2");
 		PatrolCop = AddCop("3x2", "2x2", "1x2", "2x2");
-		Ring(PatrolCop);
+		AddDetectionRing(PatrolCop);
 		BuildEndScreens();
 	}
 
 	// A cop's detection ring (particles); the alarm building's cop is a whole cop prefab.
-	static void Ring(Cop cop)
+	public static void AddDetectionRing(Cop cop)
 	{
-		cop.detectionParticle = Child(cop.gameObject, "Ring");
+		cop.detectionParticle = TestWorld.Child(cop.gameObject, "Ring");
 		cop.detectionParticle.AddComponent<ParticleSystem>();
 		cop.detectionParticle.AddComponent<MeshRenderer>();
 	}
@@ -514,10 +457,10 @@ public static class LevelWorld
 		nav.sndMoveStart = nav.sndMoveLoop = nav.sndMoveEnd = string.Empty;
 		Cop cop = go.AddComponent<Cop>();
 		cop.isAlarm = true;
-		cop.m_visionObject = Child(go, "Vision");
+		cop.m_visionObject = TestWorld.Child(go, "Vision");
 		cop.m_visionObject.AddComponent<MeshRenderer>();
 		cop.m_visionObject.AddComponent<SphereCollider>().radius = 1f;
-		Ring(cop);
+		AddDetectionRing(cop);
 		return go;
 	}
 
@@ -536,8 +479,8 @@ public static class LevelWorld
 		counter.diamondsTotal = Label(FatBucks, "Diamonds", 1f, 0f);
 
 		// the summary: one line a stage (cash for the job, the three diamonds and their bucks, the sum)
-		Success = Child(gui, "Success");
-		Summary = Hidden(Child(Success, "Summary"));
+		Success = TestWorld.Child(gui, "Success");
+		Summary = Hidden(TestWorld.Child(Success, "Summary"));
 		SuccessScreen summary = Summary.AddComponent<SuccessScreen>();
 		summary.startWait = 0.5f;
 		summary.stepWait = 1f;
@@ -549,19 +492,19 @@ public static class LevelWorld
 		{
 			SuccessScreen.SuccessElement e = summary.elements[i] = new SuccessScreen.SuccessElement();
 			e.kind = kinds[i];
-			e.gameObj = Hidden(Lit(Summary, kinds[i].ToString(), 0f, 3f - i));
+			e.gameObj = Hidden(TestWorld.MeshChild(Summary, kinds[i].ToString(), 0f, 3f - i));
 			e.title = Label(e.gameObj, "Title", -1f, 0f);
 			e.bucks = Label(e.gameObj, "Bucks", 2f, 0f);
 			if (kinds[i] == SuccessScreen.SuccessState.FINAL_SUM) e.bucks.gameObject.AddComponent<LerpTransform>();
 			else if (i > 0)
 			{
-				e.diamond = Lit(e.gameObj, "Diamond", 3f, 0f);
+				e.diamond = TestWorld.MeshChild(e.gameObj, "Diamond", 3f);
 				e.diamond.AddComponent<Animation>().clip = new AnimationClip { name = "DiamondSpin", length = 1f };
-				Lit(e.diamond, "RotatingBackground", 0f, 0f);
-				Lit(e.diamond, "Content", 0f, 0f);
+				TestWorld.MeshChild(e.diamond, "RotatingBackground");
+				TestWorld.MeshChild(e.diamond, "Content");
 			}
 		}
-		ScoreContent = Hidden(Child(Success, "ScoreContent"));
+		ScoreContent = Hidden(TestWorld.Child(Success, "ScoreContent"));
 		ScoreContent.AddComponent<Animation>();
 		summary.endButtons = ScoreContent;
 		EndButton<LoadLevel>("0_Map", -3f).m_nextLevel = "2_Selection";
@@ -569,7 +512,7 @@ public static class LevelWorld
 		EndButton<LoadLevel>("2_Next", 3f).m_goToNextMission = true;
 
 		// the rewards, slid in when there are some
-		Rewards = Hidden(Child(Success, "RewardScreen"));
+		Rewards = Hidden(TestWorld.Child(Success, "RewardScreen"));
 		RewardScreen rewards = Rewards.AddComponent<RewardScreen>();
 		PlayAnim slideIn = Rewards.AddComponent<PlayAnim>();
 		slideIn.animClip = new AnimationClip { name = "RewardsIn", length = 0.5f };
@@ -579,8 +522,8 @@ public static class LevelWorld
 		for (int i = 0; i < 4; i++)
 		{
 			RewardScreen.RewardElement r = new RewardScreen.RewardElement();
-			r.m_gameObj = Hidden(Lit(Rewards, "Reward" + i, 0f, 3f - i));
-			r.m_icon = Lit(r.m_gameObj, "Icon", -2f, 0f);
+			r.m_gameObj = Hidden(TestWorld.MeshChild(Rewards, "Reward" + i, 0f, 3f - i));
+			r.m_icon = TestWorld.MeshChild(r.m_gameObj, "Icon", -2f);
 			r.m_text = Label(r.m_gameObj, "Text", 0f, 0f);
 			rewards.m_rewards.Add(r);
 		}
@@ -591,29 +534,27 @@ public static class LevelWorld
 		summary.m_animateOut = slideOut;
 		Game.m_successAction = ScreenAction<Enable>(Summary);
 
-		Busted = Hidden(Child(gui, "Busted"));
-		Failed = Hidden(Child(gui, "Failed"));
+		Busted = Hidden(TestWorld.Child(gui, "Busted"));
+		Failed = Hidden(TestWorld.Child(gui, "Failed"));
 		InputMgr.m_bustedAction = ScreenAction<Enable>(Busted);
 		InputMgr.m_failedAction = ScreenAction<Enable>(Failed);
 		InputMgr.failReason = Label(Failed, "Reason", 0f, 0f);
-		Jailed = Hidden(Child(gui, "Jailed"));
+		Jailed = Hidden(TestWorld.Child(gui, "Jailed"));
 		Jailed.AddComponent<Jailed>();
 		Game.m_playerJailAction = ScreenAction<Enable>(Jailed);
 
 		// the panels (none in this level) and the foreground camera their tabs line up with
-		UnityEngine.Camera fg = new GameObject("FG_Camera").AddComponent<UnityEngine.Camera>();
-		fg.orthographic = true;
-		fg.cullingMask = 0;
-		PanelManager panels = Child(gui, "PanelManager").AddComponent<PanelManager>();
+		TestWorld.ForegroundCamera(0);
+		PanelManager panels = TestWorld.Child(gui, "PanelManager").AddComponent<PanelManager>();
 		panels.m_panels = new List<GameObject>();
-		panels.m_tabHolder = Child(panels.gameObject, "Tabs");
+		panels.m_tabHolder = TestWorld.Child(panels.gameObject, "Tabs");
 	}
 
 	static T EndButton<T>(string name, float x) where T : Action
 	{
 		GameObject go = GuiObject(name, ScoreContent, new Vector3(x, -3f, 0f));
 		T action = go.AddComponent<T>();
-		Tappable(go, action);
+		TestWorld.Tappable(go, action);
 		return action;
 	}
 }

@@ -8,39 +8,22 @@ using Xunit;
 public class PanelTests
 {
 	const string Level = "Tutorial_Pathing";
+	const int DefaultLayer = 0; // the layer of the world's objects
 	static readonly string[] PanelNames = { "BriefingPanel", "StorePanel", "AccomplicePanel", "PausePanel" };
 	static Dictionary<string, GameObject> s_panels = new Dictionary<string, GameObject>(), s_tabs = new Dictionary<string, GameObject>();
 	static GameObject s_guiBar, s_close;
 	static Menu s_menu;
 	static TutorialManager s_tutorial;
 
-	static GameObject Make(string name, GameObject parent, float x, float y, int layer = -1)
-	{
-		GameObject go = new GameObject(name);
-		go.layer = layer >= 0 ? layer : LayerMask.NameToLayer("GUI");
-		if (parent != null) go.transform.parent = parent.transform;
-		go.transform.localPosition = new Vector3(x, y, 0f);
-		return go;
-	}
-	static TextMesh Text(string name, GameObject parent)
-	{
-		GameObject go = Make(name, parent, 0, 0);
-		go.AddComponent<MeshRenderer>();
-		return go.AddComponent<TextMesh>();
-	}
-	// a touchable GUI object starting its action on a tap
-	static T Tappable<T>(GameObject go, float width = 3f) where T : Action
+	// a button of this width (a button's height) starting its action on a tap
+	static T Button<T>(GameObject go, float width = 3f) where T : Action
 	{
 		go.AddComponent<BoxCollider>().size = new Vector3(width, 0.8f, 0.2f);
-		T action = go.AddComponent<T>();
-		InputAction input = go.AddComponent<InputAction>();
-		input.m_objectSelection = input.m_leftMouse = true;
-		input.m_action = action;
-		return action;
+		return TestWorld.Tappable<T>(go);
 	}
 	static Camera Cam(string name, int layer)
 	{
-		Camera camera = Make(name, null, 0, 0, layer).AddComponent<Camera>();
+		Camera camera = TestWorld.SceneObject(name, null, 0, 0, 0, layer).AddComponent<Camera>();
 		camera.orthographic = true;
 		camera.cullingMask = 1 << layer;
 		camera.transform.position = new Vector3(0, 0, -10);
@@ -48,11 +31,10 @@ public class PanelTests
 	}
 	static MenuButton MenuEntry(GameObject holder, int i)
 	{
-		GameObject b = Make("Button" + (i + 1), holder, 0, 3.5f - i);
-		b.AddComponent<MeshRenderer>();
-		MenuButton button = Tappable<MenuButton>(b);
-		button.m_text = Text("Text", b);
-		button.m_longStringText = Text("LongText", b);
+		GameObject b = TestWorld.GuiMesh("Button" + (i + 1), holder, 0, 3.5f - i);
+		MenuButton button = Button<MenuButton>(b);
+		button.m_text = TestWorld.GuiText("Text", b);
+		button.m_longStringText = TestWorld.GuiText("LongText", b);
 		return button;
 	}
 	static string Label(GameObject button)
@@ -66,56 +48,50 @@ public class PanelTests
 	static void BuildLevel()
 	{
 		Cam("FG_Camera", LayerMask.NameToLayer("FG"));
-		s_guiBar = Make("GUIBar", null, 0, -4.5f);
-		GameObject gamePlay = Make("GamePlay", null, 0, 0, 0);
+		s_guiBar = TestWorld.GuiElement("GUIBar", null, 0, -4.5f);
+		GameObject gamePlay = TestWorld.SceneObject("GamePlay", null, 0, 0, 0, DefaultLayer);
 		gamePlay.AddComponent<CNR_GameManager>();
 		// the map camera (its own job is elsewhere): only its plan state is read here
-		Camera main = Make("Main Camera", null, 0, 20, 0).AddComponent<Camera>();
+		Camera main = TestWorld.SceneObject("Main Camera", null, 0, 20, 0, DefaultLayer).AddComponent<Camera>();
 		main.tag = "MainCamera";
 		main.enabled = false;
 		main.gameObject.AddComponent<CameraSystem>().enabled = false;
 
-		PanelManager manager = Make("PanelManager", null, 0, 0).AddComponent<PanelManager>();
-		manager.m_tabHolder = Make("Tabs", manager.gameObject, 0, 0);
+		PanelManager manager = TestWorld.GuiElement("PanelManager").AddComponent<PanelManager>();
+		manager.m_tabHolder = TestWorld.GuiElement("Tabs", manager.gameObject);
 		manager.m_panels = new List<GameObject>();
 		for (int i = 0; i < PanelNames.Length; i++)
 		{
 			string name = PanelNames[i];
-			GameObject panel = Make(name, null, 0, 0);
+			GameObject panel = TestWorld.GuiElement(name);
 			Panel script = name == "PausePanel" ? panel.AddComponent<PauseMenuPanel>() : panel.AddComponent<Panel>();
 			script.m_offsetAnimOut = new Vector2(40, 0);
-			script.m_infoHolder = Make("Info", panel, 0, 0);
-			GameObject tabParent = Make("TabParent" + name, manager.m_tabHolder, 7.5f, 3f - 2f * i);
+			script.m_infoHolder = TestWorld.GuiElement("Info", panel);
+			GameObject tabParent = TestWorld.GuiElement("TabParent" + name, manager.m_tabHolder, 7.5f, 3f - 2f * i);
 			tabParent.AddComponent<Tab>();
-			GameObject tab = Make("Tab" + name, tabParent, 0, 0);
-			tab.AddComponent<MeshRenderer>();
-			TabSelected selected = Tappable<TabSelected>(tab, 1.5f);
+			GameObject tab = TestWorld.GuiMesh("Tab" + name, tabParent);
+			TabSelected selected = Button<TabSelected>(tab, 1.5f);
 			selected.m_panel = script;
-			selected.m_leftArrow = Make("LeftArrow", tab, -1, 0);
-			selected.m_rightArrow = Make("RightArrow", tab, 1, 0);
+			selected.m_leftArrow = TestWorld.GuiElement("LeftArrow", tab, -1);
+			selected.m_rightArrow = TestWorld.GuiElement("RightArrow", tab, 1);
 			script.m_tab = tab;
 			manager.m_panels.Add(panel);
 			s_panels[name] = panel;
 			s_tabs[name] = tab;
 		}
-		s_close = Make("Close", s_panels["AccomplicePanel"], 5, 4);
-		Tappable<ClosePanel>(s_close, 1f).m_panel = s_panels["AccomplicePanel"].GetComponent<Panel>();
+		s_close = TestWorld.GuiElement("Close", s_panels["AccomplicePanel"], 5, 4);
+		Button<ClosePanel>(s_close, 1f).m_panel = s_panels["AccomplicePanel"].GetComponent<Panel>();
 
-		GameObject content = Make("PauseContent", s_panels["PausePanel"], 0, 0);
+		GameObject content = TestWorld.GuiElement("PauseContent", s_panels["PausePanel"]);
 		s_menu = content.AddComponent<Menu>();
-		s_menu.m_mainButtonHolder = Make("Main", content, 0, 0);
-		s_menu.m_settingsButtonHolder = Make("Settings", content, -3, 0);
+		s_menu.m_mainButtonHolder = TestWorld.GuiElement("Main", content);
+		s_menu.m_settingsButtonHolder = TestWorld.GuiElement("Settings", content, -3);
 		s_menu.m_buttons = new List<GameObject>();
 		s_menu.m_settingsButtons = new List<GameObject>();
 		for (int i = 0; i < 4; i++) s_menu.m_buttons.Add(MenuEntry(s_menu.m_mainButtonHolder, i).gameObject);
 		for (int i = 0; i < 8; i++) s_menu.m_settingsButtons.Add(MenuEntry(s_menu.m_settingsButtonHolder, i).gameObject);
 	}
 
-	static void Fresh()
-	{
-		TestWorld.Fresh();
-		TestWorld.Title();
-	}
 	static void Open(string scene, System.Action build, float seconds = 1.5f)
 	{
 		Host.SceneBuilder = name => { Boot.BuildScene(name); if (name == scene) build(); };
@@ -138,7 +114,7 @@ public class PanelTests
 	[Fact]
 	public void FirstVisitShowsTheBriefingAndClosingItStartsThePlanThenTabsSwitchPanels()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		Open(Level, BuildLevel, 0.1f);
 		Tap(s_tabs["AccomplicePanel"]);
 		Assert.True(Open("BriefingPanel"));
@@ -174,18 +150,18 @@ public class PanelTests
 	[Fact]
 	public void PauseTabPausesTheGameAndItsMenuResumesRestartsAndQuitsTheJob()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		ParticleSystem smoke = null;
 		Animation siren = null, window = null;
 		AnimationClip outOver = new AnimationClip { name = "SlideWindowOutOver", length = 0.2f };
 		Open(Level, () =>
 		{
 			BuildLevel();
-			window = Make("BriefingWindow", null, 0, 0, 0).AddComponent<Animation>();
+			window = TestWorld.SceneObject("BriefingWindow", null, 0, 0, 0, DefaultLayer).AddComponent<Animation>();
 			window.gameObject.AddComponent<PlayNextAnim>().animClips = new[] { new AnimationClip { name = outOver.name }, new AnimationClip { name = "SlideWindowIn" } };
 			window.gameObject.AddComponent<AnimationNormalizer>().m_clips = new[] { outOver };
 			GameObject.Find("GamePlay").GetComponent<CNR_GameManager>().briefingWindow = window.gameObject;
-			GameObject fx = Make("Siren", null, 0, 0, 0);
+			GameObject fx = TestWorld.SceneObject("Siren", null, 0, 0, 0, DefaultLayer);
 			fx.AddComponent<PauseEffects>();
 			smoke = fx.AddComponent<ParticleSystem>();
 			siren = fx.AddComponent<Animation>();
@@ -228,24 +204,24 @@ public class PanelTests
 	static void BuildLegal()
 	{
 		BuildLevel();
-		GameObject legal = s_menu.m_legalScreen = Host.Asset(Make("Legal", null, 0, 0));
+		GameObject legal = s_menu.m_legalScreen = Host.Asset(TestWorld.GuiElement("Legal"));
 		legal.AddComponent<SupportScreenBehavior>();
-		Tappable<KillParent>(Make("Close", legal, 4, -4), 1f);
+		Button<KillParent>(TestWorld.GuiElement("Close", legal, 4, -4), 1f);
 	}
 
 	[Fact]
 	public void SettingsToggleSoundSignInAndLanguageAreSavedAndReachResetRestoreAndLegal()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		Open(Level, () =>
 		{
 			BuildLegal();
-			Make("StoreManager", null, 0, 0).AddComponent<Store>();
-			ResetGame reset = (s_menu.m_restartGamePopup = Host.Asset(Make("ResetGamePopup", null, 0, 0))).AddComponent<ResetGame>();
-			reset.m_title = Text("Title", reset.gameObject);
-			reset.m_message = Text("Message", reset.gameObject);
-			GameObject languages = Make("LanguageSelectionMenu", null, 0, 0);
-			Tappable<ChangeLanguage>(Make("French", languages, 0, -2)).Language = Language.French;
+			TestWorld.GuiElement("StoreManager").AddComponent<Store>();
+			ResetGame reset = (s_menu.m_restartGamePopup = Host.Asset(TestWorld.GuiElement("ResetGamePopup"))).AddComponent<ResetGame>();
+			reset.m_title = TestWorld.GuiText("Title", reset.gameObject);
+			reset.m_message = TestWorld.GuiText("Message", reset.gameObject);
+			GameObject languages = TestWorld.GuiElement("LanguageSelectionMenu");
+			Button<ChangeLanguage>(TestWorld.GuiElement("French", languages, 0, -2)).Language = Language.French;
 			Host.Register("Prefabs/Menus/LanguageSelectionMenu", languages);
 		});
 		Back();
@@ -300,7 +276,7 @@ public class PanelTests
 	}
 	static GameObject PauseButtonAt(PauseButton.PauseType type, GameObject parent, float y, string name = null)
 	{
-		GameObject b = Make(name ?? type.ToString(), parent, 7, y, 0);
+		GameObject b = TestWorld.SceneObject(name ?? type.ToString(), parent, 7, y, 0, DefaultLayer);
 		b.tag = "PAUSE_MENU";
 		b.AddComponent<BoxCollider>();
 		b.AddComponent<PauseButton>().pauseType = type;
@@ -316,18 +292,18 @@ public class PanelTests
 	[Fact]
 	public void OlderPauseButtonsPauseBriefResumeRestartAndExit()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		Dictionary<string, GameObject> hud = new Dictionary<string, GameObject>();
 		Open(Level, () =>
 		{
 			Cam("Main Camera", 0).tag = "MainCamera";
-			GameObject gamePlay = Make("GamePlay", null, 0, 0, 0);
+			GameObject gamePlay = TestWorld.SceneObject("GamePlay", null, 0, 0, 0, DefaultLayer);
 			gamePlay.tag = "MGMT";
 			gamePlay.AddComponent<CNR_GameManager>();
 			gamePlay.AddComponent<CNR_InputManager>();
 			hud["Icon"] = Slides(PauseButtonAt(PauseButton.PauseType.PAUSE, null, 4, "PauseIcon"), "PauseIcon_Slide_In", "PauseIcon_Slide_Out");
-			GameObject menu = hud["Menu"] = Slides(Make("PauseMenu", null, -7, 0, 0), "PauseMenu_Slide_In", "PauseMenu_Slide_Out");
-			hud["Brief"] = Slides(Make("BriefingPanel", null, 0, 0, 0), "SlideIn", "SlideOut");
+			GameObject menu = hud["Menu"] = Slides(TestWorld.SceneObject("PauseMenu", null, -7, 0, 0, DefaultLayer), "PauseMenu_Slide_In", "PauseMenu_Slide_Out");
+			hud["Brief"] = Slides(TestWorld.SceneObject("BriefingPanel", null, 0, 0, 0, DefaultLayer), "SlideIn", "SlideOut");
 			float y = 3f;
 			foreach (PauseButton.PauseType t in new[] { PauseButton.PauseType.RESUME, PauseButton.PauseType.BRIEF, PauseButton.PauseType.RESTART, PauseButton.PauseType.EXIT })
 				hud[t.ToString()] = PauseButtonAt(t, menu, y -= 1.5f);
@@ -355,12 +331,12 @@ public class PanelTests
 	// ---- 4. tutorial
 	static TutorialTip Tip(string name, string text, string learn, params GameObject[] focus)
 	{
-		GameObject tip = Make(name, s_tutorial.gameObject, 0, 2);
+		GameObject tip = TestWorld.GuiElement(name, s_tutorial.gameObject, 0, 2);
 		TutorialTip script = tip.AddComponent<TutorialTip>();
 		script.focusObjects = new List<GameObject>(focus);
 		script.showLine = script.showCircle = false;
 		script.learnEvent = learn;
-		TextMesh mesh = Text("TipText", Make("TipContent", tip, 0, 0));
+		TextMesh mesh = TestWorld.GuiText("TipText", TestWorld.GuiElement("TipContent", tip));
 		mesh.text = text;
 		mesh.gameObject.AddComponent<TranslateText>();
 		s_tutorial.tipList.Add(script);
@@ -377,8 +353,8 @@ public class PanelTests
 	static bool Shows(int tip) { return s_tutorial.tipList[tip].gameObject.activeSelf; }
 	static GameObject EventButton(string name, string eventName, float x, GameObject parent)
 	{
-		GameObject b = Make(name, parent, x, 0);
-		Tappable<SendTutorialEvent>(b, 1f).eventName = eventName;
+		GameObject b = TestWorld.GuiElement(name, parent, x);
+		Button<SendTutorialEvent>(b, 1f).eventName = eventName;
 		return b;
 	}
 	static string Clip()
@@ -389,16 +365,15 @@ public class PanelTests
 	static void BuildTutorial()
 	{
 		BuildLevel();
-		GameObject root = Make("Tutorial", null, 0, 0);
+		GameObject root = TestWorld.GuiElement("Tutorial");
 		root.tag = "TUTORIAL";
 		s_tutorial = root.AddComponent<TutorialManager>();
-		GameObject cursor = Make("Cursor", root, 0, 0);
+		GameObject cursor = TestWorld.GuiElement("Cursor", root);
 		CursorBehavior hand = cursor.AddComponent<CursorBehavior>();
 		hand.m_moveClip = new AnimationClip { name = "Move" };
 		hand.m_waitClip = new AnimationClip { name = "Wait" };
 		hand.m_stopClip = new AnimationClip { name = "Stop" };
-		GameObject handMesh = Make("Hand", cursor, 0, 0);
-		handMesh.AddComponent<MeshRenderer>();
+		GameObject handMesh = TestWorld.GuiMesh("Hand", cursor);
 		handMesh.AddComponent<Animation>();
 		s_tutorial.defaultCursor = cursor;
 	}
@@ -406,18 +381,18 @@ public class PanelTests
 	[Fact]
 	public void TutorialStartsWithThePlanAndItsCursorLeadsThroughTipsUntilCompletionIsRecorded()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		GameObject go = null, crew1 = null, crew2 = null;
 		Open(Level, () =>
 		{
 			BuildTutorial();
 			go = EventButton("GoButton", "TappedGo", 0, s_guiBar);
-			crew1 = Make("Crew1", null, -6, 3);
-			crew2 = Make("Crew2", null, 6, 3);
+			crew1 = TestWorld.GuiElement("Crew1", null, -6, 3);
+			crew2 = TestWorld.GuiElement("Crew2", null, 6, 3);
 			Tip("TipGo", "TIP_GO", "TappedGo", go);
 			Tip("TipCrew", "TIP_PATHING", null, crew1, crew2).cycleMode = TutorialTip.CycleMode.ONCE;
 			PopupTip(go);
-			Make("Finger", null, 0, 0).AddComponent<ReplaceTutorialFinger>();
+			TestWorld.GuiElement("Finger").AddComponent<ReplaceTutorialFinger>();
 		});
 		Assert.Null(GameObject.Find("Finger"));
 		GameObject first = s_tutorial.tipList[0].gameObject;
@@ -450,10 +425,10 @@ public class PanelTests
 	// ---- 3. notifications and popups
 	static GameObject Notice(string name)
 	{
-		GameObject n = Make(name, null, 0, 0);
+		GameObject n = TestWorld.GuiElement(name);
 		n.AddComponent<NotificationBehavior>();
-		Text("Message", n).text = name;
-		Tappable<KillParent>(Make("SingleButton", n, 0, -1));
+		TestWorld.GuiText("Message", n).text = name;
+		Button<KillParent>(TestWorld.GuiElement("SingleButton", n, 0, -1));
 		return n;
 	}
 	static bool Shown(GameObject notice) { return notice != null && notice.activeInHierarchy && notice.transform.Find("Message").gameObject.activeSelf; }
@@ -461,10 +436,10 @@ public class PanelTests
 	[Fact]
 	public void NoticesQueueAfterTheLoadingScreenOneAtATimeAndHidePopupsWhileShown()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		GameObject play = null;
 		GameObject[] notices = new GameObject[3];
-		Open("2_Selection", () => Tappable<LoadLevel>(play = Make("Play", null, 0, 0)).m_nextLevel = Level);
+		Open("2_Selection", () => Button<LoadLevel>(play = TestWorld.GuiElement("Play")).m_nextLevel = Level);
 		Host.SceneBuilder = name => { Boot.BuildScene(name); for (int i = 0; i < 3; i++) notices[i] = Notice("Notice" + i); };
 		Tap(play, 0.3f);
 		Assert.Equal(Level, Application.loadedLevelName);
@@ -511,24 +486,18 @@ public class PanelTests
 	public void OpeningTypesItsLinesUntilTheStartAndTheConclusionClearsItsFlagOnTheWayToTheNextJob()
 	{
 		TestWorld.Fresh();
-		Host.Build(() => // the typing sound, an asset under Prefabs/Audio
-		{
-			GameObject sound = Make("sx_complete_text", null, 0, 0);
-			sound.AddComponent<AudioSource>();
-			sound.AddComponent<SetAudioClip>().randomizeFrom = new AudioClip[0];
-			Host.Register("Prefabs/Audio/" + sound.name, sound);
-		});
+		Host.Build(() => TestWorld.RegisterSoundPrefab("sx_complete_text")); // the typing sound
 		TestWorld.Title();
 		GameObject next = null;
 		Host.SceneBuilder = name =>
 		{
 			Boot.BuildScene(name);
-			if (name == Level) Tappable<LoadLevel>(next = Make("2_Next", null, 0, 0)).m_goToNextMission = true;
+			if (name == Level) Button<LoadLevel>(next = TestWorld.GuiElement("2_Next")).m_goToNextMission = true;
 			if (!name.EndsWith("_Cinematic")) return;
-			Make("VirtualController", null, 0, 0).AddComponent<VirtualController>();
-			s_typewriter = Text("Line", null).gameObject.AddComponent<TypewriteText>();
-			if (name == "Opening_Cinematic") Make("Cinematic", null, 0, 0).AddComponent<OpeningCinematic>().m_typewriteText = s_typewriter;
-			else Make("Cinematic", null, 0, 0).AddComponent<ConclusionCinematic>().m_typewriteText = s_typewriter;
+			TestWorld.GuiElement("VirtualController").AddComponent<VirtualController>();
+			s_typewriter = TestWorld.GuiText("Line", null).gameObject.AddComponent<TypewriteText>();
+			if (name == "Opening_Cinematic") TestWorld.GuiElement("Cinematic").AddComponent<OpeningCinematic>().m_typewriteText = s_typewriter;
+			else TestWorld.GuiElement("Cinematic").AddComponent<ConclusionCinematic>().m_typewriteText = s_typewriter;
 		};
 		Tap(GameObject.Find("LoadLevel"), 0.3f);
 		Assert.Equal("Opening_Cinematic", Application.loadedLevelName);
@@ -556,7 +525,7 @@ public class PanelTests
 		Host.Run(1f);
 		Assert.Equal("Generic_Cops_SquareAndAlleys", Application.loadedLevelName);
 		Assert.False(GameManager.ShouldShowConclusion());
-		Assert.False(SimpleJSON.JSONNode.LoadFromStream(System.IO.File.OpenRead(TestWorld.SaveFile))["data"]["GameManager"]["showConclusion"].AsBool);
+		Assert.False(TestWorld.SavedData()["GameManager"]["showConclusion"].AsBool);
 		Assert.Empty(Host.Exceptions);
 	}
 
@@ -571,12 +540,12 @@ public class PanelTests
 	[Fact]
 	public void GamepadStickAndCrossMoveThroughTheTabs()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		Open(Level, () =>
 		{
 			BuildLevel();
-			Make("VirtualController", null, 0, 0).AddComponent<VirtualController>();
-			Make("TabNavigator", null, 0, 0).AddComponent<TabNavigator>().m_gameMenuItems = new[] { s_tabs["StorePanel"], s_tabs["AccomplicePanel"], s_tabs["PausePanel"] };
+			TestWorld.GuiElement("VirtualController").AddComponent<VirtualController>();
+			TestWorld.GuiElement("TabNavigator").AddComponent<TabNavigator>().m_gameMenuItems = new[] { s_tabs["StorePanel"], s_tabs["AccomplicePanel"], s_tabs["PausePanel"] };
 		});
 		Back();
 		Stick(-1f);
@@ -595,10 +564,10 @@ public class PanelTests
 		Dictionary<string, GameObject> ads = new Dictionary<string, GameObject>();
 		Open(level, () =>
 		{
-			Tappable<FetchAd>(ads["Fetch"] = Make("Fetch", null, -4, 0));
-			Tappable<ShowAd>(ads["Show"] = Make("Show", null, 0, 0));
-			Tappable<ShowBannerAd>(ads["Banner"] = Make("ShowBanner", null, 4, 0));
-			Make("BannerAdPosition", Make("FrameBottom", null, 0, 0), 0, -4);
+			Button<FetchAd>(ads["Fetch"] = TestWorld.GuiElement("Fetch", null, -4));
+			Button<ShowAd>(ads["Show"] = TestWorld.GuiElement("Show"));
+			Button<ShowBannerAd>(ads["Banner"] = TestWorld.GuiElement("ShowBanner", null, 4));
+			TestWorld.GuiElement("BannerAdPosition", TestWorld.GuiElement("FrameBottom"), 0, -4);
 		});
 		ads["Ad"] = GameObject.Find("BannerAd(Clone)");
 		return ads;
@@ -609,7 +578,7 @@ public class PanelTests
 	[Fact]
 	public void AchievementsReachGooglePlayOnceSignedInAndAdsAreFetchedShownAndBannered()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		TimeExtensions.SetTimeScale(0.2f, 1f); // a robber's slow motion, as Robber starts it
 		Host.Run(1.5f);
 		Assert.Equal(0, Calls("Achievement"));
@@ -643,7 +612,7 @@ public class PanelTests
 	[Fact]
 	public void AdsWaitForALaterJobAndThreeMinutesAfterTheLastOneClosed()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		Tap(AdScene(Level)["Show"]);
 		Assert.Equal(0, Calls("DisplayInterstitialAd"));
 		Dictionary<string, GameObject> ads = AdScene("Generic_Cop_FollowPath");
@@ -661,7 +630,7 @@ public class PanelTests
 	[Fact]
 	public void BackKeyAnswersOnlyTheNewestContext()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		Open(Level, BuildLegal);
 		Back();
 		Assert.False(PanelManager.IsPanelOpen("BriefingPanel"));
@@ -688,7 +657,7 @@ public class PanelTests
 	[Fact]
 	public void PopupsShowOneAtATimeTheNextWaitingHidden()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		Open(Level, () =>
 		{
 			BuildTutorial();
@@ -712,12 +681,12 @@ public class PanelTests
 	[Fact]
 	public void TipsFollowTheirOrderAnEventSkipsAheadButNeverBack()
 	{
-		Fresh();
+		TestWorld.FreshAtTitle();
 		GameObject[] buttons = new GameObject[3];
 		Open(Level, () =>
 		{
 			BuildTutorial();
-			GameObject events = Make("Events", null, 0, 2);
+			GameObject events = TestWorld.GuiElement("Events", null, 0, 2);
 			for (int i = 0; i < 3; i++)
 			{
 				string name = "Event" + i;

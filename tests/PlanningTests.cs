@@ -354,9 +354,9 @@ public class PlanningTests
 	{
 		GameObject go = LevelWorld.GuiObject("AlarmNodeTracker", GameObject.Find("GUICamera"), Vector3.zero);
 		AlarmNodeTracker tracker = go.AddComponent<AlarmNodeTracker>();
-		tracker.m_rotateThing = LevelWorld.Child(go, "Arrow");
+		tracker.m_rotateThing = TestWorld.Child(go, "Arrow");
 		tracker.m_rotateThing.AddComponent<MeshRenderer>();
-		LevelWorld.Tappable(go, go.AddComponent<GeneralPurposeCameraFocus>());
+		TestWorld.Tappable(go, go.AddComponent<GeneralPurposeCameraFocus>());
 		tracker.m_AlarmNode = Node(node).gameObject;
 		return tracker;
 	}
@@ -394,22 +394,19 @@ public class PlanningTests
 
 		PulsingLine alarmLine = Node("1x1").GetComponentInChildren<PulsingLine>();
 		Assert.Equal(new List<Vector3> { Node("1x1").transform.position, Node("1x0").transform.position, Node("2x0").transform.position }, LevelWorld.Drawn(alarmLine));
-		Assert.Equal(LevelWorld.Layer("NavNodes"), LevelWorld.Get<Vectrosity.VectorLine>(alarmLine, "line").layer);
-		Assert.Equal(LevelWorld.Layer("NavNodes"), LevelWorld.Get<Vectrosity.VectorLine>(copLines, "navLine").layer);
+		Assert.Equal(LevelWorld.Layer("NavNodes"), TestWorld.GetField<Vectrosity.VectorLine>(alarmLine, "line").layer);
+		Assert.Equal(LevelWorld.Layer("NavNodes"), TestWorld.GetField<Vectrosity.VectorLine>(copLines, "navLine").layer);
 		Assert.Empty(Host.Exceptions);
 	}
 
 	[Fact]
 	public void SpaceSwitchesTheCameraToTheFieldCameraAndBack()
 	{
-		TestWorld.Fresh();
-		TestWorld.Title();
+		TestWorld.FreshAtTitle();
 		Host.SceneBuilder = scene =>
 		{
 			GameObject holder = new GameObject("CameraHolder");
-			GameObject cam = LevelWorld.Child(holder, "Main Camera");
-			cam.tag = "MainCamera";
-			cam.AddComponent<Camera>();
+			GameObject cam = TestWorld.MainCamera(holder).gameObject;
 			cam.transform.position = new Vector3(0f, 40f, 0f);
 			GameObject field = new GameObject("FieldCamera");
 			field.transform.position = new Vector3(20f, 10f, -20f);

@@ -11,7 +11,6 @@ public class SaveTests
 	static LevelSelection.LevelSelectState State(string mission) { return MissionManager.Get().GetMissionState(mission); }
 	static Store.StoreItem Item(string name) { return Store.GetItemWithName(name); }
 	static RobberInfo Hacker() { return InventoryManager.Get().GetRobberInfo("HACKER_NAME"); }
-	static JSONNode SavedData() { return JSONNode.LoadFromStream(File.OpenRead(TestWorld.SaveFile))["data"]; }
 
 	// A start of the program with the assets the title loads (item and sound prefabs), and the city map scene.
 	static void Start(bool fresh)
@@ -19,16 +18,8 @@ public class SaveTests
 		if (fresh) TestWorld.Fresh(); else TestWorld.Restart(false);
 		Host.Build(() =>
 		{
-			GameObject safeTool = new GameObject("SafeTool");
-			safeTool.AddComponent<BaseItem>().Name = "SafeTool";
-			Host.Register("Prefabs/Items/SafeTool", safeTool);
-			foreach (string sound in new[] { "mx_theme", "sx_complete_text" })
-			{
-				GameObject source = new GameObject(sound);
-				source.AddComponent<AudioSource>();
-				source.AddComponent<SetAudioClip>().randomizeFrom = new AudioClip[0];
-				Host.Register("Prefabs/Audio/" + sound, source);
-			}
+			TestWorld.RegisterItemPrefab("SafeTool");
+			foreach (string sound in new[] { "mx_theme", "sx_complete_text" }) TestWorld.RegisterSoundPrefab(sound);
 		});
 		Host.SceneBuilder = CityMap;
 		TestWorld.Title();
@@ -71,15 +62,6 @@ public class SaveTests
 		go.transform.position = new Vector3(x, y, parent != null ? parent.position.z : 0f);
 		return go;
 	}
-	static void Tappable(GameObject go, Action action)
-	{
-		go.AddComponent<BoxCollider>();
-		InputAction tap = go.AddComponent<InputAction>();
-		tap.m_objectSelection = true;
-		tap.m_leftMouse = true;
-		tap.m_touchType = InputAction.TouchType.TAP;
-		tap.m_action = action;
-	}
 	static TextMesh Label(string name, Transform parent, string text)
 	{
 		TextMesh mesh = Gui(name, parent, parent != null ? parent.position.x : 0f, 0f).AddComponent<TextMesh>();
@@ -95,7 +77,7 @@ public class SaveTests
 			MenuButton button = go.AddComponent<MenuButton>();
 			button.m_text = Label("Text", go.transform, "");
 			button.m_longStringText = Label("LongText", go.transform, "");
-			Tappable(go, button);
+			TestWorld.Tappable(go, button);
 			buttons.Add(go);
 		}
 		return buttons;
@@ -121,7 +103,7 @@ public class SaveTests
 			b.AddComponent<MeshRenderer>();
 			ResetGameItem item = b.AddComponent<ResetGameItem>();
 			item.m_index = i;
-			Tappable(b, item);
+			TestWorld.Tappable(b, item);
 		}
 
 		GameObject languages = Gui("LanguageSelectionMenu", null, 5f, 0f);
@@ -131,7 +113,7 @@ public class SaveTests
 			GameObject b = Gui(language.ToString(), languages.transform, 5f, language == Language.English ? 1f : -1f);
 			ChangeLanguage change = b.AddComponent<ChangeLanguage>();
 			change.Language = language;
-			Tappable(b, change);
+			TestWorld.Tappable(b, change);
 		}
 		Host.Register("Prefabs/Menus/LanguageSelectionMenu", languages);
 
@@ -146,19 +128,12 @@ public class SaveTests
 		menu.m_restartGamePopup = s_withResetPopup ? popup : null;
 
 		new GameObject("StorePanel").AddComponent<Store>();
-		GameObject fg = new GameObject("FG_Camera");
-		fg.AddComponent<Camera>().cullingMask = 0;
+		TestWorld.ForegroundCamera(0);
 		PanelManager panels = new GameObject("PanelManager").AddComponent<PanelManager>();
 		panels.m_panels = new List<GameObject>();
 		panels.m_tabHolder = new GameObject("Tabs");
 
-		GameObject map = new GameObject("BoroughSelect");
-		BoroughSelect boroughs = map.AddComponent<BoroughSelect>();
-		GameObject brooklyn = new GameObject("BROOKLYN");
-		new GameObject("Tutorial_Pathing").transform.parent = brooklyn.transform;
-		new GameObject("BROOKLYN").tag = "SELECT_BOROUGH";
-		boroughs.m_boroughLevelHolder = new List<BoroughSelect.BoroughInfo> { new BoroughSelect.BoroughInfo { levelsObject = brooklyn } };
-		map.AddComponent<BoroughSelected>().boroughInfo = boroughs;
+		GameObject map = TestWorld.BoroughMap("Tutorial_Pathing").gameObject;
 
 		GameObject panel = Gui("BoroughContent", null, 6f, 4f);
 		SetBoroughContent boroughContent = s_content = panel.AddComponent<SetBoroughContent>();
@@ -256,7 +231,7 @@ public class SaveTests
 		Assert.Equal("0", (string)CNR_GameManager.SaveFailRecord()[0]);
 		Assert.False(GameManager.ShouldShowConclusion());
 		Assert.False(AchievementsManager.Instance.AddAchievementProgress(Achievements.Ids.LevelOne));
-		Assert.Equal(0, SavedData()["Inventory"]["fatBucks"].AsInt);
+		Assert.Equal(0, TestWorld.SavedData()["Inventory"]["fatBucks"].AsInt);
 
 		Start(false);
 		AssertFirstRun();
@@ -285,7 +260,7 @@ public class SaveTests
 		Assert.Equal("New York", Text("ZoneName"));
 
 		Tap("PauseMenu/PauseContent/SettingsButtons/Button6");
-		Assert.Equal("french", (string)SavedData()["GameManager"]["language"]);
+		Assert.Equal("french", (string)TestWorld.SavedData()["GameManager"]["language"]);
 	}
 
 	// ---- rules

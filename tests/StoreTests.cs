@@ -2,7 +2,6 @@
 // The selection scene is built here with the store panel as a scene would hold it: the panel and its tab, the
 // store with its display (rows of slots, page dots, page arrows, back button), the buy prompt prefab and a menu.
 using System.Collections.Generic;
-using System.IO;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -17,77 +16,45 @@ public class StoreTests
 	static readonly Texture2D s_filled = new Texture2D(1, 1), s_empty = new Texture2D(1, 1);
 
 	// ---- scene building
-	static GameObject Obj(string name, GameObject parent, float x = 0f, float y = 0f, float z = 0f)
-	{
-		GameObject go = new GameObject(name);
-		go.layer = LayerMask.NameToLayer("GUI");
-		if (parent != null) go.transform.parent = parent.transform;
-		go.transform.localPosition = new Vector3(x, y, z);
-		return go;
-	}
-	static GameObject Mesh(string name, GameObject parent, float x = 0f, float y = 0f)
-	{
-		GameObject go = Obj(name, parent, x, y);
-		go.AddComponent<MeshRenderer>();
-		return go;
-	}
-	static TextMesh Text(string name, GameObject parent) { return Mesh(name, parent).AddComponent<TextMesh>(); }
-	// A touch button: collider, renderer and an InputAction that starts the given action.
-	static T Button<T>(string name, GameObject parent, float x, float y) where T : Action
-	{
-		GameObject go = Mesh(name, parent, x, y);
-		go.AddComponent<BoxCollider>();
-		T action = go.AddComponent<T>();
-		InputAction input = go.AddComponent<InputAction>();
-		input.m_objectSelection = true;
-		input.m_leftMouse = true;
-		input.m_touchType = InputAction.TouchType.TAP;
-		input.m_action = action;
-		return action;
-	}
+	// A button of the buy prompt that sends its method up to the prompt.
 	static void Upwards(string name, GameObject parent, float x, float y, string method)
 	{
-		Button<SendMessageUpwardsAction>(name, parent, x, y).methodName = method;
+		TestWorld.Tappable<SendMessageUpwardsAction>(TestWorld.GuiMesh(name, parent, x, y)).methodName = method;
 	}
 
 	static StoreItemSelection Slot(GameObject row, float x)
 	{
 		// Each slot sits on its own anchor, where the page slide puts it back.
-		GameObject go = Mesh("Slot", Obj("Anchor", row, x));
+		GameObject go = TestWorld.GuiMesh("Slot", TestWorld.GuiElement("Anchor", row, x));
 		go.transform.localScale = new Vector3(1.8f, 1.8f, 0.1f);
-		go.AddComponent<BoxCollider>();
-		InputAction input = go.AddComponent<InputAction>();
-		input.m_objectSelection = true;
-		input.m_leftMouse = true;
-		input.m_touchType = InputAction.TouchType.TAP;
 		SendMessage buy = go.AddComponent<SendMessage>();
 		buy.m_functionName = "Buy";
-		input.m_action = buy;
+		TestWorld.Tappable(go, buy);
 		StoreItemSelection s = go.AddComponent<StoreItemSelection>();
 		s.m_background = go;
-		s.m_itemHolder = Obj("Item", go);
-		s.m_itemName = Text("Name", s.m_itemHolder);
-		s.m_itemCount = Text("Count", s.m_itemHolder);
-		s.m_itemCostValue = Text("Cost", s.m_itemHolder);
-		s.m_itemInfo = Text("Info", s.m_itemHolder);
-		s.m_itemIcon = Mesh("Icon", s.m_itemHolder);
-		s.m_costBox = Obj("CostBox", s.m_itemHolder);
-		s.m_fatBucksIcon = Obj("FatBucks", s.m_itemHolder);
-		s.m_lockedIcon = Mesh("Lock", s.m_itemHolder);
-		s.m_itemInfoButton = Obj("InfoButton", s.m_itemHolder);
-		s.m_nonItemHolder = Obj("NonItem", go);
-		s.m_nonItemName = Text("Name", s.m_nonItemHolder);
-		s.m_nonItemNameLong = Text("LongName", s.m_nonItemHolder);
-		s.m_nonItemIcon = Mesh("Icon", s.m_nonItemHolder);
-		s.m_nonItemLockedIcon = Obj("Lock", s.m_nonItemHolder);
-		s.m_robberInfoHolder = Obj("Robber", go);
-		s.m_robberIcon = Mesh("Icon", s.m_robberInfoHolder);
-		s.m_robberName = Text("Name", s.m_robberInfoHolder);
-		s.m_jailTimeBG = Obj("JailTime", s.m_robberInfoHolder);
-		s.m_jailOverlay = Obj("JailOverlay", s.m_robberInfoHolder);
-		s.m_statusBg = Mesh("StatusBg", go);
-		s.m_statusName = Text("Status", go);
-		s.m_robberNA = Obj("NA", go);
+		s.m_itemHolder = TestWorld.GuiElement("Item", go);
+		s.m_itemName = TestWorld.GuiText("Name", s.m_itemHolder);
+		s.m_itemCount = TestWorld.GuiText("Count", s.m_itemHolder);
+		s.m_itemCostValue = TestWorld.GuiText("Cost", s.m_itemHolder);
+		s.m_itemInfo = TestWorld.GuiText("Info", s.m_itemHolder);
+		s.m_itemIcon = TestWorld.GuiMesh("Icon", s.m_itemHolder);
+		s.m_costBox = TestWorld.GuiElement("CostBox", s.m_itemHolder);
+		s.m_fatBucksIcon = TestWorld.GuiElement("FatBucks", s.m_itemHolder);
+		s.m_lockedIcon = TestWorld.GuiMesh("Lock", s.m_itemHolder);
+		s.m_itemInfoButton = TestWorld.GuiElement("InfoButton", s.m_itemHolder);
+		s.m_nonItemHolder = TestWorld.GuiElement("NonItem", go);
+		s.m_nonItemName = TestWorld.GuiText("Name", s.m_nonItemHolder);
+		s.m_nonItemNameLong = TestWorld.GuiText("LongName", s.m_nonItemHolder);
+		s.m_nonItemIcon = TestWorld.GuiMesh("Icon", s.m_nonItemHolder);
+		s.m_nonItemLockedIcon = TestWorld.GuiElement("Lock", s.m_nonItemHolder);
+		s.m_robberInfoHolder = TestWorld.GuiElement("Robber", go);
+		s.m_robberIcon = TestWorld.GuiMesh("Icon", s.m_robberInfoHolder);
+		s.m_robberName = TestWorld.GuiText("Name", s.m_robberInfoHolder);
+		s.m_jailTimeBG = TestWorld.GuiElement("JailTime", s.m_robberInfoHolder);
+		s.m_jailOverlay = TestWorld.GuiElement("JailOverlay", s.m_robberInfoHolder);
+		s.m_statusBg = TestWorld.GuiMesh("StatusBg", go);
+		s.m_statusName = TestWorld.GuiText("Status", go);
+		s.m_robberNA = TestWorld.GuiElement("NA", go);
 		return s;
 	}
 
@@ -95,51 +62,43 @@ public class StoreTests
 	static void BuildStoreScene()
 	{
 		Boot.GuiCamera();
-		Camera fg = new GameObject("FG_Camera").AddComponent<Camera>();
-		fg.orthographic = true;
-		fg.cullingMask = 1 << LayerMask.NameToLayer("FG");
+		TestWorld.ForegroundCamera(1 << LayerMask.NameToLayer("FG"));
 
-		GameObject panelObj = Obj("StorePanel", null);
+		GameObject panelObj = TestWorld.GuiElement("StorePanel");
 		StorePanel panel = panelObj.AddComponent<StorePanel>();
-		panel.m_infoHolder = Obj("Info", panelObj);
-		GameObject tabs = Obj("Tabs", null, -7f, 4f);
-		s_tab = Mesh("StoreTab", tabs);
-		s_tab.AddComponent<BoxCollider>();
-		TabSelected tab = s_tab.AddComponent<TabSelected>();
+		panel.m_infoHolder = TestWorld.GuiElement("Info", panelObj);
+		GameObject tabs = TestWorld.GuiElement("Tabs", null, -7f, 4f);
+		s_tab = TestWorld.GuiMesh("StoreTab", tabs);
+		TabSelected tab = TestWorld.Tappable<TabSelected>(s_tab);
 		tab.m_panel = panel;
-		tab.m_leftArrow = Obj("TabLeft", s_tab);
-		tab.m_rightArrow = Obj("TabRight", s_tab);
-		InputAction tabInput = s_tab.AddComponent<InputAction>();
-		tabInput.m_objectSelection = true;
-		tabInput.m_leftMouse = true;
-		tabInput.m_touchType = InputAction.TouchType.TAP;
-		tabInput.m_action = tab;
+		tab.m_leftArrow = TestWorld.GuiElement("TabLeft", s_tab);
+		tab.m_rightArrow = TestWorld.GuiElement("TabRight", s_tab);
 		panel.m_tab = s_tab;
 		PanelManager panels = new GameObject("PanelManager").AddComponent<PanelManager>();
 		panels.m_panels = new List<GameObject> { panelObj };
 		panels.m_tabHolder = tabs;
 
-		GameObject holder = Obj("StoreHolder", panelObj);
+		GameObject holder = TestWorld.GuiElement("StoreHolder", panelObj);
 		s_store = holder.AddComponent<Store>();
 		s_store.m_storeSounds = new List<Store.StoreSounds>();
-		s_store.m_backButton = Mesh("BackButton", holder, -6f, 4f);
+		s_store.m_backButton = TestWorld.GuiMesh("BackButton", holder, -6f, 4f);
 		s_store.m_backButton.AddComponent<BoxCollider>();
-		s_topRight = Obj("TopRightInfo", holder, 5f, 4f);
-		Text("Text", s_topRight);
+		s_topRight = TestWorld.GuiElement("TopRightInfo", holder, 5f, 4f);
+		TestWorld.GuiText("Text", s_topRight);
 		s_store.m_topRightInfo = s_topRight;
-		s_store.m_topRightIcon = Mesh("TopRightIcon", holder, 7f, 4f);
+		s_store.m_topRightIcon = TestWorld.GuiMesh("TopRightIcon", holder, 7f, 4f);
 
 		// Three rows of three slots: a page is one row.
-		s_display = Obj("StoreDisplay", holder).AddComponent<StoreDisplay>();
+		s_display = TestWorld.GuiElement("StoreDisplay", holder).AddComponent<StoreDisplay>();
 		s_display.forIphone = true;
 		s_display.rows = new List<StoreRow>();
 		for (int r = 0; r < 3; r++)
 		{
-			GameObject row = Obj("Row" + r, s_display.gameObject);
+			GameObject row = TestWorld.GuiElement("Row" + r, s_display.gameObject);
 			for (int i = 0; i < 3; i++) Slot(row, -3f + 3f * i);
 			s_display.rows.Add(row.AddComponent<StoreRow>());
 		}
-		s_dots = Obj("PageIndicator", holder, 0f, -3f).AddComponent<PageIndicator>();
+		s_dots = TestWorld.GuiElement("PageIndicator", holder, 0f, -3f).AddComponent<PageIndicator>();
 		GameObject dot = Host.Asset(new GameObject("PageDot"));
 		dot.AddComponent<MeshRenderer>();
 		s_dots.m_pageIconPrefab = dot;
@@ -147,21 +106,21 @@ public class StoreTests
 		s_dots.m_emptyTexture = s_empty;
 		s_display.pageIndicator = s_dots;
 		s_store.m_storeDisplayIphone = s_display;
-		Page left = Button<Page>("ScrollPageLeft", holder, -5.5f, 0f);
+		Page left = TestWorld.Tappable<Page>(TestWorld.GuiMesh("ScrollPageLeft", holder, -5.5f));
 		left.store = holder;
 		left.direction = -1;
-		Page right = Button<Page>("ScrollPageRight", holder, 5.5f, 0f);
+		Page right = TestWorld.Tappable<Page>(TestWorld.GuiMesh("ScrollPageRight", holder, 5.5f));
 		right.store = holder;
 		s_left = left.gameObject;
 		s_right = right.gameObject;
 
 		// The buy prompt prefab, in front of the slots.
-		GameObject prompt = Host.Asset(Obj("BuyPrompt", null, 0f, 0f, -3f));
+		GameObject prompt = Host.Asset(TestWorld.GuiElement("BuyPrompt", null, 0f, 0f, -3f));
 		BuyPrompt buy = prompt.AddComponent<BuyPrompt>();
-		buy.m_itemName = Text("ItemName", prompt);
-		buy.m_itemCount = Text("Count", prompt);
-		buy.m_cost = Text("Cost", prompt);
-		buy.m_itemIcon = Mesh("Icon", prompt);
+		buy.m_itemName = TestWorld.GuiText("ItemName", prompt);
+		buy.m_itemCount = TestWorld.GuiText("Count", prompt);
+		buy.m_cost = TestWorld.GuiText("Cost", prompt);
+		buy.m_itemIcon = TestWorld.GuiMesh("Icon", prompt);
 		Upwards("IncCount", prompt, 2f, 1f, "IncrementItemCount");
 		Upwards("DecCount", prompt, -2f, 1f, "DecrementItemCount");
 		Upwards("Buy", prompt, -2f, -2f, "BuyItem");
@@ -169,17 +128,18 @@ public class StoreTests
 		s_store.m_buyPopup = prompt;
 
 		// The pause menu: three main buttons and eight settings buttons.
-		GameObject menuObj = Obj("Menu", null, 7.7f, 0f, 5f);
+		GameObject menuObj = TestWorld.GuiElement("Menu", null, 7.7f, 0f, 5f);
 		s_menu = menuObj.AddComponent<Menu>();
-		s_menu.m_mainButtonHolder = Obj("Main", menuObj);
-		s_menu.m_settingsButtonHolder = Obj("Settings", menuObj);
+		s_menu.m_mainButtonHolder = TestWorld.GuiElement("Main", menuObj);
+		s_menu.m_settingsButtonHolder = TestWorld.GuiElement("Settings", menuObj);
 		s_menu.m_buttons = new List<GameObject>();
 		s_menu.m_settingsButtons = new List<GameObject>();
 		for (int i = 0; i < 11; i++)
 		{
-			MenuButton b = Button<MenuButton>("MenuButton" + i, i < 3 ? s_menu.m_mainButtonHolder : s_menu.m_settingsButtonHolder, 0f, 4f - (i < 3 ? i : i - 3));
-			b.m_text = Text("Text", b.gameObject);
-			b.m_longStringText = Text("LongText", b.gameObject);
+			GameObject buttonHolder = i < 3 ? s_menu.m_mainButtonHolder : s_menu.m_settingsButtonHolder;
+			MenuButton b = TestWorld.Tappable<MenuButton>(TestWorld.GuiMesh("MenuButton" + i, buttonHolder, 0f, 4f - (i < 3 ? i : i - 3)));
+			b.m_text = TestWorld.GuiText("Text", b.gameObject);
+			b.m_longStringText = TestWorld.GuiText("LongText", b.gameObject);
 			(i < 3 ? s_menu.m_buttons : s_menu.m_settingsButtons).Add(b.gameObject);
 		}
 	}
@@ -191,12 +151,7 @@ public class StoreTests
 		// The item prefabs (engine assets) that equipping an item loads.
 		Host.Build(() =>
 		{
-			foreach (Dictionary<string, string> row in CSVReader.ReadCSVFile("TextAssets/StoreItems"))
-			{
-				GameObject prefab = new GameObject(row["ItemName"]);
-				prefab.AddComponent<BaseItem>().Name = row["ItemName"];
-				Host.Register("Prefabs/Items/" + row["ItemName"], prefab);
-			}
+			foreach (Dictionary<string, string> row in CSVReader.ReadCSVFile("TextAssets/StoreItems")) TestWorld.RegisterItemPrefab(row["ItemName"]);
 		});
 		TestWorld.Title();
 		Host.SceneBuilder = s => { if (s == "2_Selection") BuildStoreScene(); else Boot.BuildScene(s); };
@@ -234,7 +189,6 @@ public class StoreTests
 	}
 	static BuyPrompt Prompt() { return Object.FindObjectOfType<BuyPrompt>(); }
 	static string PopupTitle() { GameObject p = TestWorld.Popup(); return p == null ? null : TestWorld.Text(p, "Title"); }
-	static JSONNode Saved(string key) { return JSONNode.LoadFromStream(File.OpenRead(TestWorld.SaveFile))["data"][key]; }
 	static int Fat() { return InventoryManager.Get().GetFatBucks(); }
 	static int Count(string item) { return Store.GetItemWithName(item).count; }
 	static string S(string key) { return StringTranslator.GetString(key); }
@@ -295,16 +249,12 @@ public class StoreTests
 		GameObject button = null;
 		Host.Build(() =>
 		{
-			button = Mesh("ExchangeButton", null, 0f, -4f);
+			button = TestWorld.GuiMesh("ExchangeButton", null, 0f, -4f);
 			button.AddComponent<MeshCollider>();
 			SwitchToExchange exchange = button.AddComponent<SwitchToExchange>();
 			exchange.m_buttonRenderer = button.GetComponent<MeshRenderer>();
-			exchange.m_buttonText = Mesh("Text", button).GetComponent<MeshRenderer>();
-			InputAction input = button.AddComponent<InputAction>();
-			input.m_objectSelection = true;
-			input.m_leftMouse = true;
-			input.m_touchType = InputAction.TouchType.TAP;
-			input.m_action = exchange;
+			exchange.m_buttonText = TestWorld.GuiMesh("Text", button).GetComponent<MeshRenderer>();
+			TestWorld.Tappable(button, exchange);
 		});
 		Host.Run(0.2f);
 		Assert.False(button.GetComponent<MeshCollider>().enabled);
@@ -340,8 +290,8 @@ public class StoreTests
 		Assert.Null(Prompt());
 		Assert.Equal(80, Fat());
 		Assert.Equal("2/∞", SlotNamed(S("SafeTool_NAME")).m_itemCount.text);
-		Assert.Equal(80, Saved("Inventory")["fatBucks"].AsInt);
-		JSONNode items = Saved("Inventory")["Items"];
+		Assert.Equal(80, TestWorld.SavedData()["Inventory"]["fatBucks"].AsInt);
+		JSONNode items = TestWorld.SavedData()["Inventory"]["Items"];
 		for (int i = 0; i < items.Count; i++)
 			if (items[i]["name"] == "SafeTool") Assert.Equal(2, items[i]["count"].AsInt);
 		Assert.Empty(Host.Exceptions);
@@ -413,10 +363,10 @@ public class StoreTests
 		GameObject menu = null, icon = null;
 		Host.Build(() =>
 		{
-			menu = Obj("HintSelectionMenu(Clone)", null, 0f, 0f, -4f);
-			GameObject item = Obj("Item1", menu);
-			Text("Name", item).text = "SafeTool";
-			icon = Button<HintItemSelected>("Icon", item, 0f, 0f).gameObject;
+			menu = TestWorld.GuiElement("HintSelectionMenu(Clone)", null, 0f, 0f, -4f);
+			GameObject item = TestWorld.GuiElement("Item1", menu);
+			TestWorld.GuiText("Name", item).text = "SafeTool";
+			icon = TestWorld.Tappable<HintItemSelected>(TestWorld.GuiMesh("Icon", item)).gameObject;
 		});
 		Tap(icon);
 		Assert.Null(GameObject.Find("HintSelectionMenu(Clone)"));
@@ -456,7 +406,7 @@ public class StoreTests
 		Host.Run(0.5f);
 		Assert.Equal(S("IAP_SUCCEEDED_TITLE"), PopupTitle());
 		Assert.Equal(500, Fat());
-		Assert.Equal(500, Saved("Inventory")["fatBucks"].AsInt);
+		Assert.Equal(500, TestWorld.SavedData()["Inventory"]["fatBucks"].AsInt);
 		Tap(TestWorld.Popup().transform.Find("SingleButton").gameObject);
 
 		// The leader's bundle, on the second page of the leader's items.
@@ -483,10 +433,10 @@ public class StoreTests
 		GameObject buy = null;
 		Host.Build(() =>
 		{
-			OptionalItems offer = Obj("BoroughOffer", null, 0f, -4f, -4f).AddComponent<OptionalItems>();
-			offer.m_itemIcon = Mesh("Icon", offer.gameObject);
+			OptionalItems offer = TestWorld.GuiElement("BoroughOffer", null, 0f, -4f, -4f).AddComponent<OptionalItems>();
+			offer.m_itemIcon = TestWorld.GuiMesh("Icon", offer.gameObject);
 			offer.m_item = "UNLOCK_BRONX";
-			buy = Button<PuchasePromptAction>("Purchase", offer.gameObject, 0f, 0f).gameObject;
+			buy = TestWorld.Tappable<PuchasePromptAction>(TestWorld.GuiMesh("Purchase", offer.gameObject)).gameObject;
 		});
 		Tap(buy);
 		Host.Run(0.5f);
@@ -506,7 +456,7 @@ public class StoreTests
 		List<string> slots = new List<string>();
 		for (int i = 0; i < 3; i++) slots.Add(leader.GetItemName(i));
 		Assert.Equal(new List<string> { "SafeTool", "DisguiseTool", "SneakSprint" }, slots);
-		Assert.Equal(1, Saved("PurchaseHistory")["PurchaseHistory"].AsInt);
+		Assert.Equal(1, TestWorld.SavedData()["PurchaseHistory"]["PurchaseHistory"].AsInt);
 
 		TestWorld.Restart();
 		Host.SceneBuilder = s => { if (s == "2_Selection") BuildStoreScene(); else Boot.BuildScene(s); };

@@ -24,11 +24,9 @@ public static class ApmetrixStatic
 
 public class Apmetrix
 {
-	// One call as it was made: "logEvent" (type and data) or "inApPurchase" (its arguments as text).
+	// One call as it was made: a logEvent's data, or an inApPurchase's arguments as text.
 	public class LoggedEvent
 	{
-		public string call;
-		public int type;
 		public string[] data;
 	}
 
@@ -68,8 +66,6 @@ public class Apmetrix
 	public int logEvent(int type, params string[] data)
 	{
 		LoggedEvent e = new LoggedEvent();
-		e.call = "logEvent";
-		e.type = type;
 		e.data = data ?? new string[0];
 		loggedEvents.Add(e);
 		return 0;
@@ -88,7 +84,6 @@ public class Apmetrix
 	public int inApPurchase(int quantity, string itemName, string levelName, float cost, string extra1, string extra2)
 	{
 		LoggedEvent e = new LoggedEvent();
-		e.call = "inApPurchase";
 		e.data = new string[] { quantity.ToString(), itemName, levelName, cost.ToString(System.Globalization.CultureInfo.InvariantCulture), extra1, extra2 };
 		loggedEvents.Add(e);
 		return 0;

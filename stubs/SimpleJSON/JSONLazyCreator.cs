@@ -15,13 +15,8 @@ namespace SimpleJSON
 		// The node created through this one, so further writes reach it.
 		private JSONNode m_Created;
 
-		public JSONLazyCreator(JSONNode aNode)
-		{
-			m_Node = aNode;
-			m_Key = null;
-		}
-
-		public JSONLazyCreator(JSONNode aNode, string aKey)
+		// Without a key, what is assigned through it is appended to aNode.
+		public JSONLazyCreator(JSONNode aNode, string aKey = null)
 		{
 			m_Node = aNode;
 			m_Key = aKey;

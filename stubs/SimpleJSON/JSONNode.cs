@@ -109,27 +109,22 @@ namespace SimpleJSON
 
 		internal abstract void WriteText(StringBuilder sb);
 
+		// The characters written as a backslash and a letter, and those letters (the reader reads them back).
+		internal const string Escaped = "\"\\\n\r\t\b\f";
+		internal const string EscapeLetters = "\"\\nrtbf";
+
 		internal static void WriteString(StringBuilder sb, string s)
 		{
 			sb.Append('"');
 			foreach (char c in s)
 			{
-				switch (c)
-				{
-					case '"': sb.Append("\\\""); break;
-					case '\\': sb.Append("\\\\"); break;
-					case '\n': sb.Append("\\n"); break;
-					case '\r': sb.Append("\\r"); break;
-					case '\t': sb.Append("\\t"); break;
-					case '\b': sb.Append("\\b"); break;
-					case '\f': sb.Append("\\f"); break;
-					default:
-						if (c < ' ')
-							sb.Append("\\u").Append(((int)c).ToString("x4"));
-						else
-							sb.Append(c);
-						break;
-				}
+				int e = Escaped.IndexOf(c);
+				if (e >= 0)
+					sb.Append('\\').Append(EscapeLetters[e]);
+				else if (c < ' ')
+					sb.Append("\\u").Append(((int)c).ToString("x4"));
+				else
+					sb.Append(c);
 			}
 			sb.Append('"');
 		}
@@ -140,9 +135,7 @@ namespace SimpleJSON
 		/// </summary>
 		public static JSONNode Parse(string aJSON)
 		{
-			JSONTextReader reader = new JSONTextReader(aJSON);
-			JSONNode node = reader.ReadDocument();
-			return node;
+			return new JSONTextReader(aJSON).ReadDocument();
 		}
 
 		// ---- binary form: a JSONBinaryTag byte, then the count and children or the value

@@ -73,13 +73,7 @@ namespace SimpleJSON
 		{
 			JSONClass obj = new JSONClass();
 			Expect('{');
-			SkipWhite();
-			if (Peek() == '}')
-			{
-				m_Pos++;
-				return obj;
-			}
-			while (true)
+			ReadItems('}', delegate
 			{
 				SkipWhite();
 				if (Peek() != '"')
@@ -89,36 +83,37 @@ namespace SimpleJSON
 				JSONNode val = ReadValue();
 				if ((object)val != null)
 					obj.Add(key, val);
-				SkipWhite();
-				char c = Peek();
-				m_Pos++;
-				if (c == '}')
-					return obj;
-				if (c != ',')
-					throw Error("expected ',' or '}'");
-			}
+			});
+			return obj;
 		}
 
 		private JSONArray ReadArray()
 		{
 			JSONArray arr = new JSONArray();
 			Expect('[');
+			ReadItems(']', delegate { arr.Add(ReadValue()); });
+			return arr;
+		}
+
+		// The comma-separated items of an object or array, up to and past its closing bracket.
+		private void ReadItems(char close, System.Action readItem)
+		{
 			SkipWhite();
-			if (Peek() == ']')
+			if (Peek() == close)
 			{
 				m_Pos++;
-				return arr;
+				return;
 			}
 			while (true)
 			{
-				arr.Add(ReadValue());
+				readItem();
 				SkipWhite();
 				char c = Peek();
 				m_Pos++;
-				if (c == ']')
-					return arr;
+				if (c == close)
+					return;
 				if (c != ',')
-					throw Error("expected ',' or ']'");
+					throw Error("expected ',' or '" + close + "'");
 			}
 		}
 
@@ -139,25 +134,20 @@ namespace SimpleJSON
 				}
 				char e = Peek();
 				m_Pos++;
-				switch (e)
+				int k = JSONNode.EscapeLetters.IndexOf(e);
+				if (k >= 0)
+					sb.Append(JSONNode.Escaped[k]);
+				else if (e == '/')
+					sb.Append('/');
+				else if (e == 'u')
 				{
-					case '"': sb.Append('"'); break;
-					case '\\': sb.Append('\\'); break;
-					case '/': sb.Append('/'); break;
-					case 'b': sb.Append('\b'); break;
-					case 'f': sb.Append('\f'); break;
-					case 'n': sb.Append('\n'); break;
-					case 'r': sb.Append('\r'); break;
-					case 't': sb.Append('\t'); break;
-					case 'u':
-						if (m_Pos + 4 > m_Text.Length)
-							throw Error("bad \\u escape");
-						sb.Append((char)int.Parse(m_Text.Substring(m_Pos, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture));
-						m_Pos += 4;
-						break;
-					default:
-						throw Error("bad escape '\\" + e + "'");
+					if (m_Pos + 4 > m_Text.Length)
+						throw Error("bad \\u escape");
+					sb.Append((char)int.Parse(m_Text.Substring(m_Pos, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture));
+					m_Pos += 4;
 				}
+				else
+					throw Error("bad escape '\\" + e + "'");
 			}
 		}
 

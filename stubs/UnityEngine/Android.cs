@@ -8,12 +8,6 @@ namespace UnityEngine
 #pragma warning disable CS8981 // the engine's own lower-case name
 	public struct jvalue
 	{
-		public bool z;
-		public int i;
-		public long j;
-		public float f;
-		public double d;
-		public IntPtr l;
 	}
 #pragma warning restore CS8981
 
@@ -26,7 +20,6 @@ namespace UnityEngine
 		public void Call(string methodName, params object[] args) { Note(methodName, args); }
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { Note(methodName, args); return Result<ReturnType>(methodName); }
 		public void CallStatic(string methodName, params object[] args) { Note(methodName, args); }
-		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { Note(methodName, args); return Result<ReturnType>(methodName); }
 		public FieldType Get<FieldType>(string fieldName) { return Result<FieldType>(fieldName); }
 		public FieldType GetStatic<FieldType>(string fieldName) { return Result<FieldType>(fieldName); }
 

@@ -19,24 +19,16 @@ namespace UnityEngine
 		public Collider collider { get { return m_gameObject.collider; } }
 		public Camera camera { get { return m_gameObject.camera; } }
 		public AudioSource audio { get { return m_gameObject.audio; } }
-		public ParticleSystem particleSystem { get { return m_gameObject.particleSystem; } }
 
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
-		public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return m_gameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() where T : Component { return m_gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return m_gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return m_gameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 
-		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
 		public void BroadcastMessage(string methodName) { m_gameObject.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object value) { m_gameObject.BroadcastMessage(methodName, value); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, options); }
 		public void SendMessageUpwards(string methodName) { m_gameObject.SendMessageUpwards(methodName); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessageUpwards(methodName, value, options); }
 
 		internal override void DestroyNow()
 		{
@@ -55,9 +47,8 @@ namespace UnityEngine
 			set
 			{
 				if (m_enabled == value) return;
-				bool wasLive = World.IsLive(this);
 				m_enabled = value;
-				World.EnabledChanged(this, wasLive);
+				World.EnabledChanged(this);
 			}
 		}
 	}
@@ -84,7 +75,6 @@ namespace UnityEngine
 	{
 		internal bool m_done;
 		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : 0f; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -103,12 +93,7 @@ namespace UnityEngine
 			World.Step(co);
 			return co;
 		}
-		public Coroutine StartCoroutine(string methodName)
-		{
-			System.Reflection.MethodInfo m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-			return StartCoroutine((IEnumerator)m.Invoke(this, null));
-		}
-		public void StopAllCoroutines()
+		internal void StopAllCoroutines()
 		{
 			foreach (Coroutine co in m_coroutines) co.m_done = true;
 			m_coroutines.Clear();

@@ -20,7 +20,7 @@ namespace UnityEngine
 		public static int frameCount { get { return s_frameCount; } }
 	}
 
-	public enum SystemLanguage { English, French, German, Italian, Spanish, Portuguese, Japanese, Korean, Chinese, Russian, Unknown }
+	public enum SystemLanguage { English }
 
 	public static class Application
 	{
@@ -75,17 +75,10 @@ namespace UnityEngine
 	{
 		public static bool isDebugBuild { get { return false; } }
 		public static void Log(object message) { Host.Write("" + message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Host.Write("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Host.Write("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 	}
 
 	public static class PlayerPrefs
@@ -117,8 +110,7 @@ namespace UnityEngine
 		}
 		internal static void Forget() { s_values = null; }
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { int v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
+		public static int GetInt(string key) { int v; return Values.TryGetValue(key, out v) ? v : 0; }
 		public static void SetInt(string key, int value) { Values[key] = value; Save(); }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteAll() { Values.Clear(); Save(); }

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-
 	public sealed class GameObject : Object
 	{
 		internal List<Component> m_components = new List<Component>();
@@ -57,9 +55,8 @@ namespace UnityEngine
 		public void SetActive(bool value)
 		{
 			if (m_activeSelf == value) return;
-			List<Behaviour> before = World.LiveBehaviours(this);
 			m_activeSelf = value;
-			World.ActivationChanged(this, before);
+			World.ActivationChanged(this);
 		}
 
 		// ---- components
@@ -72,7 +69,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) { return AddComponent(World.FindType(className)); }
 
 		public Component GetComponent(Type type)
 		{
@@ -81,12 +77,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_components)
-				if (c.GetType().Name == type) return c;
-			return null;
-		}
 		public T[] GetComponents<T>() where T : Component
 		{
 			List<T> list = new List<T>();
@@ -125,7 +115,7 @@ namespace UnityEngine
 			if (name.Contains("/"))
 			{
 				string[] parts = name.Trim('/').Split(new char[] { '/' }, 2);
-				foreach (GameObject go in World.AllObjects())
+				foreach (GameObject go in World.s_objects)
 				{
 					if (go.m_transform.m_parent != null || go.name != parts[0]) continue;
 					Transform t = parts.Length > 1 ? go.m_transform.Find(parts[1]) : go.m_transform;
@@ -133,11 +123,10 @@ namespace UnityEngine
 				}
 				return null;
 			}
-			foreach (GameObject go in World.AllObjects())
+			foreach (GameObject go in World.s_objects)
 				if (go.name == name && go.activeInHierarchy) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			GameObject[] all = FindGameObjectsWithTag(tag);
@@ -146,7 +135,7 @@ namespace UnityEngine
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			List<GameObject> list = new List<GameObject>();
-			foreach (GameObject go in World.AllObjects())
+			foreach (GameObject go in World.s_objects)
 				if (go.tag == tag && go.activeInHierarchy) list.Add(go);
 			return list.ToArray();
 		}
@@ -159,38 +148,27 @@ namespace UnityEngine
 			return go;
 		}
 
-		// ---- messages
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		// ---- messages (a receiver is required, as by default)
+		public void SendMessage(string methodName)
 		{
 			if (!activeInHierarchy) return;
-			bool received = World.Send(this, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+			if (!World.Send(this, methodName, null)) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
+		public void BroadcastMessage(string methodName)
 		{
 			if (!activeInHierarchy) return;
 			bool received = false;
 			foreach (Transform t in m_transform.SelfAndDescendants())
-				if (t.gameObject.activeInHierarchy) received |= World.Send(t.gameObject, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+				if (t.gameObject.activeInHierarchy) received |= World.Send(t.gameObject, methodName, null);
+			if (!received) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		public void SendMessageUpwards(string methodName)
 		{
 			if (!activeInHierarchy) return;
 			bool received = false;
 			for (Transform t = m_transform; t != null; t = t.m_parent)
-				received |= World.Send(t.gameObject, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
+				received |= World.Send(t.gameObject, methodName, null);
+			if (!received) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 
 		internal override void DestroyNow()

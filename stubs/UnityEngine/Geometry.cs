@@ -1,7 +1,6 @@
 // Stand-in for the UnityEngine engine API: Rect, Ray and Bounds (real geometry; Bounds.IntersectRay serves
 // the stand-in's raycasts).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -13,11 +12,6 @@ namespace UnityEngine
 		public float height;
 
 		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
-		}
 	}
 
 	public struct Ray
@@ -27,12 +21,8 @@ namespace UnityEngine
 
 		public Ray(Vector3 origin, Vector3 direction) { m_origin = origin; m_direction = direction.normalized; }
 
-		public Vector3 origin { get { return m_origin; } set { m_origin = value; } }
-		public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
-
-		public Vector3 GetPoint(float distance) { return m_origin + m_direction * distance; }
-
-		public override string ToString() { return string.Format("Origin: {0}, Dir: {1}", m_origin, m_direction); }
+		public Vector3 origin { get { return m_origin; } }
+		public Vector3 direction { get { return m_direction; } }
 	}
 
 	public struct Bounds
@@ -42,42 +32,15 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { m_center = center; m_extents = size * 0.5f; }
 
-		public Vector3 center { get { return m_center; } set { m_center = value; } }
-		public Vector3 extents { get { return m_extents; } set { m_extents = value; } }
-		public Vector3 size { get { return m_extents * 2f; } set { m_extents = value * 0.5f; } }
-		public Vector3 min
-		{
-			get { return m_center - m_extents; }
-			set { SetMinMax(value, max); }
-		}
-		public Vector3 max
-		{
-			get { return m_center + m_extents; }
-			set { SetMinMax(min, value); }
-		}
-
-		private void SetMinMax(Vector3 lo, Vector3 hi)
-		{
-			m_extents = (hi - lo) * 0.5f;
-			m_center = lo + m_extents;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
+		public Vector3 center { get { return m_center; } }
+		public Vector3 extents { get { return m_extents; } }
+		public Vector3 min { get { return m_center - m_extents; } }
+		public Vector3 max { get { return m_center + m_extents; } }
 
 		public bool Intersects(Bounds other)
 		{
 			Vector3 lo = min, hi = max, olo = other.min, ohi = other.max;
 			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-		}
-
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
 		}
 
 		/// <summary>
@@ -111,7 +74,5 @@ namespace UnityEngine
 			tmax = Math.Min(tmax, t2);
 			return tmin <= tmax;
 		}
-
-		public override string ToString() { return string.Format("Center: {0}, Extents: {1}", m_center, m_extents); }
 	}
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		public static List<string> BuildList = new List<string>();
 		public static Action<string> SceneBuilder;
-		public static Dictionary<string, Object> Assets = new Dictionary<string, Object>();
+		internal static Dictionary<string, Object> Assets = new Dictionary<string, Object>();
 		public static List<string> Log = new List<string>();
 		public static List<Exception> Exceptions = new List<Exception>();
 		public static bool QuitRequested;
@@ -20,7 +20,7 @@ namespace UnityEngine
 		public static List<string> AndroidCalls = new List<string>();
 		public static Dictionary<string, object> AndroidAnswers = new Dictionary<string, object>();
 
-		public static void Write(string line)
+		internal static void Write(string line)
 		{
 			Log.Add(line);
 			if (Echo) Console.WriteLine(line);

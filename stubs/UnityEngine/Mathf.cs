@@ -19,7 +19,6 @@ namespace UnityEngine
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
@@ -47,8 +46,6 @@ namespace UnityEngine
 	public static class Random
 	{
 		private static System.Random s_random = new System.Random();
-
-		public static float Range(float min, float max) { return min + (float)s_random.NextDouble() * (max - min); }
 
 		public static int Range(int min, int max) { return max > min ? s_random.Next(min, max) : min; }
 	}

@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, NotEditable = 8, HideAndDontSave = 13 }
 
 	public class Object
 	{
@@ -35,17 +35,13 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 
 		// ---- destruction
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t)
+		public static void Destroy(Object obj)
 		{
-			if (IsNull(obj)) return;
-			World.s_pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+			if (!IsNull(obj)) World.s_pendingDestroy.Add(obj);
 		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		public static void DestroyImmediate(Object obj)
 		{
-			if (IsNull(obj)) return;
-			obj.DestroyNow();
+			if (!IsNull(obj)) obj.DestroyNow();
 		}
 		internal virtual void DestroyNow() { m_destroyed = true; }
 
@@ -57,15 +53,10 @@ namespace UnityEngine
 		}
 
 		// ---- finding
-		public static Object FindObjectOfType(Type type)
-		{
-			Object[] all = FindObjectsOfType(type);
-			return all.Length > 0 ? all[0] : null;
-		}
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			List<Object> result = new List<Object>();
-			foreach (GameObject go in World.AllObjects())
+			foreach (GameObject go in World.s_objects)
 			{
 				if (!go.activeInHierarchy) continue;
 				if (type.IsAssignableFrom(typeof(GameObject))) { result.Add(go); continue; }
@@ -77,7 +68,11 @@ namespace UnityEngine
 			result.CopyTo(typed);
 			return typed;
 		}
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+		public static T FindObjectOfType<T>() where T : Object
+		{
+			Object[] all = FindObjectsOfType(typeof(T));
+			return all.Length > 0 ? (T)all[0] : null;
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);

@@ -6,7 +6,6 @@ namespace UnityEngine
 	{
 		public struct Particle
 		{
-			public Vector3 position;
 			public Color32 color;
 		}
 

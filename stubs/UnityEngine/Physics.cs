@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, Color = 2, Nothing = 4 }
 
 	public class Camera : Behaviour
 	{
@@ -13,15 +13,13 @@ namespace UnityEngine
 		public float orthographicSize = 5f;
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public float depth;
 		public int cullingMask = -1;
 		public Color backgroundColor = Color.black;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture;
-		float m_aspect = -1f;
 
-		public float aspect { get { return m_aspect > 0f ? m_aspect : (float)pixelWidth / pixelHeight; } set { m_aspect = value; } }
+		public float aspect { get { return (float)pixelWidth / pixelHeight; } }
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
 
@@ -49,8 +47,8 @@ namespace UnityEngine
 		public void CopyFrom(Camera other)
 		{
 			orthographic = other.orthographic; orthographicSize = other.orthographicSize; fieldOfView = other.fieldOfView;
-			nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane; depth = other.depth; cullingMask = other.cullingMask;
-			backgroundColor = other.backgroundColor; clearFlags = other.clearFlags; m_aspect = other.m_aspect;
+			nearClipPlane = other.nearClipPlane; depth = other.depth; cullingMask = other.cullingMask;
+			backgroundColor = other.backgroundColor; clearFlags = other.clearFlags;
 			transform.position = other.transform.position; transform.rotation = other.transform.rotation;
 		}
 		public void RenderWithShader(Shader shader, string replacementTag) { }
@@ -138,7 +136,7 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = ~(1 << 2);
+		const int DefaultRaycastLayers = ~(1 << 2);
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }

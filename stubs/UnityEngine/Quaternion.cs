@@ -1,7 +1,6 @@
 // Stand-in for the UnityEngine engine API: Quaternion (real rotation math with Unity's conventions:
 // Euler applies z, then x, then y; == compares by dot product).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -51,7 +50,6 @@ namespace UnityEngine
 				}
 				return new Vector3(Wrap((float)(ex * 180.0 / Math.PI)), Wrap((float)(ey * 180.0 / Math.PI)), Wrap((float)(ez * 180.0 / Math.PI)));
 			}
-			set { this = Euler(value); }
 		}
 
 		private static float Wrap(float angle)
@@ -120,8 +118,6 @@ namespace UnityEngine
 			return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
 		}
 
-		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
 		{
 			Vector3 f = forward.normalized;
@@ -178,6 +174,5 @@ namespace UnityEngine
 			return x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
 		}
 		public override int GetHashCode() { return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1); }
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 	}
 }

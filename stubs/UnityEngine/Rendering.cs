@@ -58,12 +58,6 @@ namespace UnityEngine
 
 		public Material[] materials
 		{
-			get
-			{
-				if (OwnMaterials().Length == 0)
-					return new Material[] { material };
-				return (Material[])m_materials.Clone();
-			}
 			set
 			{
 				m_materials = value == null ? new Material[0] : (Material[])value.Clone();
@@ -81,8 +75,7 @@ namespace UnityEngine
 			{
 				if (m_hasBounds)
 					return m_bounds;
-				Vector3 s = transform.lossyScale;
-				return new Bounds(transform.position, new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)));
+				return new Bounds(transform.position, Collider.Abs(transform.lossyScale));
 			}
 			set
 			{

@@ -37,7 +37,6 @@ namespace UnityEngine
 			}
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { m_localRotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value, Vector3.up); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
@@ -58,7 +57,6 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 eulers) { m_localRotation = m_localRotation * Quaternion.Euler(eulers); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void LookAt(Transform target) { LookAt(target.position); }
 		public void LookAt(Vector3 worldPosition)
 		{
 			Vector3 dir = worldPosition - position;
@@ -81,11 +79,10 @@ namespace UnityEngine
 		internal void SetParentLocal(Transform value)
 		{
 			if (m_parent == value) return;
-			List<Behaviour> before = World.LiveBehaviours(gameObject);
 			if (m_parent != null) m_parent.m_children.Remove(this);
 			m_parent = value;
 			if (value != null) value.m_children.Add(this);
-			World.ActivationChanged(gameObject, before);
+			World.ActivationChanged(gameObject);
 		}
 		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 		public int childCount { get { return m_children.Count; } }
@@ -106,11 +103,6 @@ namespace UnityEngine
 			return t;
 		}
 		public Transform FindChild(string name) { return Find(name); }
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.m_parent) if (t == parent) return true;
-			return false;
-		}
 		public IEnumerator GetEnumerator() { return new List<Transform>(m_children).GetEnumerator(); }
 
 		internal IEnumerable<Transform> SelfAndDescendants()

@@ -11,14 +11,14 @@ namespace UnityEngine
 	internal static class World
 	{
 		internal static List<GameObject> s_objects = new List<GameObject>();
-		internal static List<KeyValuePair<Object, float>> s_pendingDestroy = new List<KeyValuePair<Object, float>>();
+		internal static List<Object> s_pendingDestroy = new List<Object>();
 		internal static int s_buildDepth;
 		static List<MonoBehaviour> s_pendingAwake = new List<MonoBehaviour>();
 		static HashSet<MonoBehaviour> s_pendingSet = new HashSet<MonoBehaviour>();
 		static HashSet<long> s_overlaps = new HashSet<long>();
 		internal static string s_pendingLevel;
 		internal static AsyncOperation s_pendingOp;
-		static Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+		static Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
 
 		internal static void Reset()
 		{
@@ -35,19 +35,8 @@ namespace UnityEngine
 		internal static void Register(GameObject go) { s_objects.Add(go); }
 		internal static List<GameObject> AllObjects() { return new List<GameObject>(s_objects); }
 
-		internal static Type FindType(string name)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(name);
-				if (t != null) return t;
-			}
-			return null;
-		}
-
 		// ---- lifecycle state
 		internal static bool IsLive(Behaviour b) { return b.enabled && !b.m_destroyed && b.gameObject.activeInHierarchy; }
-		internal static List<Behaviour> LiveBehaviours(GameObject go) { return null; }
 
 		internal static void ComponentAdded(Component c)
 		{
@@ -64,13 +53,13 @@ namespace UnityEngine
 			s_pendingSet.Clear();
 			foreach (MonoBehaviour mb in list) Refresh(mb);
 		}
-		internal static void ActivationChanged(GameObject go, List<Behaviour> before)
+		internal static void ActivationChanged(GameObject go)
 		{
 			foreach (Transform t in go.transform.SelfAndDescendants())
 				foreach (Component c in new List<Component>(t.gameObject.m_components))
 					if (c is MonoBehaviour) Refresh((MonoBehaviour)c);
 		}
-		internal static void EnabledChanged(Behaviour b, bool wasLive)
+		internal static void EnabledChanged(Behaviour b)
 		{
 			if (b is MonoBehaviour) Refresh((MonoBehaviour)b);
 		}
@@ -127,7 +116,7 @@ namespace UnityEngine
 		// ---- messages by reflection
 		static MethodInfo Find(Type type, string name, int argCount)
 		{
-			string key = type.FullName + "." + name + "/" + argCount;
+			(Type, string, int) key = (type, name, argCount);
 			MethodInfo found;
 			if (s_methods.TryGetValue(key, out found)) return found;
 			for (Type t = type; t != null && found == null; t = t.BaseType)
@@ -172,31 +161,36 @@ namespace UnityEngine
 			return received;
 		}
 
-		static List<MonoBehaviour> LiveScripts()
+		// Every script in the world, in world order (objects as created, each with its components in order).
+		static List<MonoBehaviour> Scripts()
 		{
 			List<MonoBehaviour> list = new List<MonoBehaviour>();
-			foreach (GameObject go in AllObjects())
-			{
-				if (!go.activeInHierarchy) continue;
+			foreach (GameObject go in s_objects)
 				foreach (Component c in go.m_components)
-					if (c is MonoBehaviour && ((MonoBehaviour)c).enabled && !s_pendingSet.Contains((MonoBehaviour)c)) list.Add((MonoBehaviour)c);
-			}
+					if (c is MonoBehaviour) list.Add((MonoBehaviour)c);
 			return list;
+		}
+		// Those of them that get messages now: enabled, on an active object, and woken.
+		static List<MonoBehaviour> Live(List<MonoBehaviour> scripts)
+		{
+			return scripts.FindAll(mb => IsLive(mb) && !s_pendingSet.Contains(mb));
 		}
 
 		internal static void SendToAll(string name, object arg)
 		{
-			foreach (MonoBehaviour mb in LiveScripts())
+			foreach (MonoBehaviour mb in Live(Scripts()))
 				if (!mb.m_destroyed && mb.gameObject.activeInHierarchy) Call(mb, name, arg);
 		}
 
 		// ---- one frame
 		internal static void Frame()
 		{
+			// Start before the first Update: what a Start creates starts in the same frame
+			List<MonoBehaviour> scripts = Scripts();
 			for (int pass = 0; pass < 10; pass++)
 			{
 				bool any = false;
-				foreach (MonoBehaviour mb in LiveScripts())
+				foreach (MonoBehaviour mb in Live(scripts))
 				{
 					if (mb.m_started || !IsLive(mb)) continue;
 					mb.m_started = true;
@@ -204,9 +198,12 @@ namespace UnityEngine
 					Call(mb, "Start", null);
 				}
 				if (!any) break;
+				scripts = Scripts();
 			}
-			foreach (MonoBehaviour mb in LiveScripts())
-				if (mb.m_started && IsLive(mb)) Call(mb, "Update", null);
+			// nothing starts again this frame: the same started scripts get Update and LateUpdate
+			List<MonoBehaviour> started = scripts.FindAll(mb => mb.m_started);
+			foreach (MonoBehaviour mb in Live(started))
+				if (IsLive(mb)) Call(mb, "Update", null);
 			foreach (GameObject go in AllObjects())
 				foreach (Component c in go.m_components.ToArray())
 				{
@@ -216,8 +213,8 @@ namespace UnityEngine
 						if (!co.m_done && co.m_frame != Time.frameCount && Ready(co)) Step(co);
 					mb.m_coroutines.RemoveAll(co => co.m_done);
 				}
-			foreach (MonoBehaviour mb in LiveScripts())
-				if (mb.m_started && IsLive(mb)) Call(mb, "LateUpdate", null);
+			foreach (MonoBehaviour mb in Live(started))
+				if (IsLive(mb)) Call(mb, "LateUpdate", null);
 			Render();
 			Overlaps();
 			EndOfFrame();
@@ -243,12 +240,11 @@ namespace UnityEngine
 
 		internal static void EndOfFrame()
 		{
-			foreach (KeyValuePair<Object, float> pair in s_pendingDestroy.ToArray())
-			{
-				if (pair.Value > Time.time) continue;
-				s_pendingDestroy.Remove(pair);
-				if (pair.Key) pair.Key.DestroyNow();
-			}
+			// what these destroy in turn waits for the next end of frame
+			Object[] due = s_pendingDestroy.ToArray();
+			s_pendingDestroy.Clear();
+			foreach (Object obj in due)
+				if (obj) obj.DestroyNow();
 			// what the new scene's Awake destroys is gone before its first Update, as in the engine
 			if (s_pendingLevel != null) { LoadNow(); EndOfFrame(); }
 		}
@@ -285,16 +281,20 @@ namespace UnityEngine
 		static void Overlaps()
 		{
 			List<Collider> colliders = new List<Collider>();
-			foreach (GameObject go in AllObjects())
+			foreach (GameObject go in s_objects)
 				if (go.activeInHierarchy)
 					foreach (Component c in go.m_components)
 						if (c is Collider && ((Collider)c).enabled) colliders.Add((Collider)c);
 			HashSet<long> now = new HashSet<long>();
+			// each collider's bounds, taken once and again only after a message (it may move or destroy things)
+			Bounds[] bounds = null;
 			for (int i = 0; i < colliders.Count; i++)
 				for (int j = i + 1; j < colliders.Count; j++)
 				{
 					Collider a = colliders[i], b = colliders[j];
-					if (a.gameObject == b.gameObject || !a.bounds.Intersects(b.bounds)) continue;
+					if (a.gameObject == b.gameObject) continue;
+					if (bounds == null) bounds = colliders.ConvertAll(c => c.bounds).ToArray();
+					if (!bounds[i].Intersects(bounds[j])) continue;
 					long key = ((long)a.GetInstanceID() << 32) | (uint)b.GetInstanceID();
 					now.Add(key);
 					if (s_overlaps.Contains(key)) continue;
@@ -308,6 +308,7 @@ namespace UnityEngine
 						Send(a.gameObject, "OnCollisionEnter", new Collision(b.gameObject));
 						Send(b.gameObject, "OnCollisionEnter", new Collision(a.gameObject));
 					}
+					bounds = null;
 				}
 			s_overlaps = now;
 		}

@@ -1,6 +1,7 @@
 // Stand-in for the Vectrosity line-drawing library (VectorLine and its enums). A renderer, so a plain
-// stand-in: a line keeps its points, material, widths, colour, flags and a GameObject (vectorObject,
-// named after the line, with a MeshRenderer holding the line's material); drawing does nothing.
+// stand-in: a line keeps its points, material, widths, flags and a GameObject (vectorObject, named after
+// the line, with a MeshRenderer holding the line's material); drawing does nothing, so the camera, texture
+// scale, joins and colour it is given are not kept.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,65 +9,52 @@ namespace Vectrosity
 {
 	public enum LineType { Continuous, Discrete }
 
-	public enum Joins { Fill, Weld, None }
+	public enum Joins { Weld = 1, None }
 
-	public enum EndCap { Front, Back, Both, Mirror, None }
+	public enum EndCap { Both = 2, None = 4 }
 
 	public class VectorLine
 	{
 		// ---- library-wide settings
-		private static Camera m_camera;
-		private static Camera m_camera3D;
-		private static Dictionary<string, Material> m_endCaps = new Dictionary<string, Material>();
+		private static HashSet<string> m_endCaps = new HashSet<string>();
 
 		// Defaults for the static MakeLine, set by SetLineParameters.
-		private static Color m_defaultColor = Color.white;
 		private static Material m_defaultMaterial;
 		private static float m_defaultWidth = 1.0f;
-		private static float m_defaultCapLength;
 		private static int m_defaultDepth;
 		private static LineType m_defaultLineType = LineType.Continuous;
-		private static Joins m_defaultJoins = Joins.None;
 
 		// ---- the line
 		public Vector2[] points2;
 		public Vector3[] points3;
-		public Color color = Color.white;
 		public int depth;
 		public int drawEnd;
 		public bool continuousTexture;
 		public bool smoothWidth;
 
-		private string m_name;
 		private GameObject m_vectorObject;
 		private Material m_material;
 		private float[] m_widths;
 		private LineType m_lineType;
-		private Joins m_joins;
 		private bool m_active = true;
 		private int m_layer;
 		private string m_endCap;
-		private float m_textureScale;
-		private float m_textureOffset;
-		private float m_capLength;
 
 		public VectorLine(string name, Vector2[] points, Material material, float width, LineType lineType, Joins joins)
 		{
 			points2 = points;
-			Setup(name, material, width, lineType, joins);
+			Setup(name, material, width, lineType);
 		}
 
 		public VectorLine(string name, Vector3[] points, Material material, float width, LineType lineType, Joins joins)
 		{
 			points3 = points;
-			Setup(name, material, width, lineType, joins);
+			Setup(name, material, width, lineType);
 		}
 
-		private void Setup(string name, Material material, float width, LineType lineType, Joins joins)
+		private void Setup(string name, Material material, float width, LineType lineType)
 		{
-			m_name = name;
 			m_lineType = lineType;
-			m_joins = joins;
 			m_vectorObject = new GameObject(name);
 			m_vectorObject.AddComponent<MeshRenderer>();
 			this.material = material;
@@ -78,8 +66,6 @@ namespace Vectrosity
 		}
 
 		public GameObject vectorObject { get { return m_vectorObject; } }
-		// The width of each segment, as given to the constructor or SetWidths.
-		public float[] widths { get { return m_widths; } }
 
 		public Material material
 		{
@@ -121,7 +107,7 @@ namespace Vectrosity
 			get { return m_endCap; }
 			set
 			{
-				if (!string.IsNullOrEmpty(value) && !m_endCaps.ContainsKey(value))
+				if (!string.IsNullOrEmpty(value) && !m_endCaps.Contains(value))
 					Debug.LogError("End cap \"" + value + "\" is not set up");
 				m_endCap = value;
 			}
@@ -145,12 +131,10 @@ namespace Vectrosity
 		// ---- library-wide calls
 		public static void SetCamera(Camera thisCamera)
 		{
-			m_camera = thisCamera;
 		}
 
 		public static void SetCamera3D(Camera thisCamera)
 		{
-			m_camera3D = thisCamera;
 		}
 
 		public static void SetEndCap(string name, EndCap capType, Material material, params Texture2D[] textures)
@@ -160,26 +144,21 @@ namespace Vectrosity
 				m_endCaps.Remove(name);
 				return;
 			}
-			m_endCaps[name] = material;
+			m_endCaps.Add(name);
 		}
 
 		public static void SetLineParameters(Color color, Material material, float width, float capLength, int depth, LineType lineType, Joins joins)
 		{
-			m_defaultColor = color;
 			m_defaultMaterial = material;
 			m_defaultWidth = width;
-			m_defaultCapLength = capLength;
 			m_defaultDepth = depth;
 			m_defaultLineType = lineType;
-			m_defaultJoins = joins;
 		}
 
 		// Makes a line with the settings given to SetLineParameters.
 		public static VectorLine MakeLine(string name, Vector3[] points)
 		{
-			VectorLine line = new VectorLine(name, points, m_defaultMaterial, m_defaultWidth, m_defaultLineType, m_defaultJoins);
-			line.color = m_defaultColor;
-			line.m_capLength = m_defaultCapLength;
+			VectorLine line = new VectorLine(name, points, m_defaultMaterial, m_defaultWidth, m_defaultLineType, Joins.None);
 			line.depth = m_defaultDepth;
 			return line;
 		}
@@ -289,13 +268,10 @@ namespace Vectrosity
 
 		public void SetTextureScale(float textureScale)
 		{
-			SetTextureScale(textureScale, 0f);
 		}
 
 		public void SetTextureScale(float textureScale, float offset)
 		{
-			m_textureScale = textureScale;
-			m_textureOffset = offset;
 		}
 
 		// Drawing is the renderer's work: nothing is drawn here.
