@@ -121,6 +121,52 @@ public class LevelBuilder : EditBlock
 	#region EventResponses
 	public override void Create()
 	{
+		// The editor-only folder (cursor and node lines, hidden by StartGame) and the level the game reads.
+		levelFolder = AddFolder("Level", gameObject);
+		cursor = AddInstance(toolkit.cursor, "Cursor", levelFolder).GetComponent<LevelCursor>();
+		cursor.levelBuilder = this;
+		nodesLineManager = AddFolder("NodeLines", levelFolder).AddComponent<NodeLinesManager>();
+		nodesLineManager.levelBuilder = this;
+		nodesLineManager.Create();
+
+		AddInstance(toolkit.gameManager, "GameManager", null);
+		gameplayManager = gameplayFolder = AddInstance(toolkit.gameplay, "GamePlay", null);
+		mapFolder = AddFolder("Map", gameplayFolder);
+		actorsFolder = AddFolder("Actors", gameplayFolder);
+		linesFolder = AddFolder("Lines", gameplayFolder);
+		cameraAndControls = AddInstance(toolkit.cameraAndControls, "CameraAndControls", null);
+		thePlane = AddInstance(toolkit.groundPlane, "Ground", null);
+		AddInstance(toolkit.scenery, "Scenery", null);
+
+		// Nodes stand two node widths apart, leaving room for the half-step nodes of PopulateHalf, in a
+		// grid centred on the builder.
+		Vector3 nodeExtents = toolkit.basicNode.collider.bounds.extents;
+		nodeOffset = new Vector2(nodeExtents.x * 4f, nodeExtents.z * 4f);
+		gridStartPos = transform.position - new Vector3((gridSize.x - 1) * nodeOffset.x, 0f, (gridSize.y - 1) * nodeOffset.y) / 2f;
+
+		base.Create();
+		PopulateGrid();
+		UpdateMap();
+	}
+
+	private GameObject AddFolder(string name, GameObject parent)
+	{
+		GameObject folder = new GameObject(name);
+		folder.transform.parent = parent.transform;
+		objects.Add(folder);
+		return folder;
+	}
+
+	private GameObject AddInstance(GameObject prefab, string name, GameObject parent)
+	{
+		GameObject obj = (GameObject)Instantiate(prefab);
+		obj.name = name;
+		if(parent)
+		{
+			obj.transform.parent = parent.transform;
+		}
+		objects.Add(obj);
+		return obj;
 	}
 	
 	private void CreateNodes(float startX, float startY, float endX, float endY)
@@ -151,41 +197,46 @@ public class LevelBuilder : EditBlock
 			// the end is left alone.
 			if(gridX >= startX && gridX < endX && gridY >= startY && gridY < endY)
 			{
-				// Actors on a removed node and the node itself go to the hidden "Old" folder
-				// instead of being destroyed, so UpdateMap can dispose of them together.
-				GameObject[] actorsAtNode = GetNavigatorsAt(node.transform.position);
-				foreach(GameObject actor in actorsAtNode)
-				{
-					if(actor)
-						AddToOld(actor);
-				}
-
-				// Back links are cut from both neighbours and navigators, so that no list keeps a
-				// reference to a node that is about to be destroyed.
-				foreach(GameObject adjNodeObj in node.NodeObjects)
-				{
-					if(!adjNodeObj) continue;
-
-					NavNode adjNode = adjNodeObj.GetComponent<NavNode>();
-					if(adjNode)
-					{
-						adjNode.NodeObjects.Remove(node.gameObject);
-					}
-				}
-
-				Navigator[] navs = actorsFolder.GetComponentsInChildren<Navigator>();
-
-				foreach(Navigator nav in navs)
-				{
-					if(nav)
-					{
-						nav.NavNodeObjList.Remove(node.gameObject);
-					}
-				}
-
-				AddToOld(node.gameObject);
+				RemoveFromMap(node);
 			}
 		}
+	}
+	
+	public void RemoveFromMap(NavNode node)
+	{
+		// Actors on a removed node and the node itself go to the hidden "Old" folder
+		// instead of being destroyed, so UpdateMap can dispose of them together.
+		GameObject[] actorsAtNode = GetNavigatorsAt(node.transform.position);
+		foreach(GameObject actor in actorsAtNode)
+		{
+			if(actor)
+				AddToOld(actor);
+		}
+
+		// Back links are cut from both neighbours and navigators, so that no list keeps a
+		// reference to a node that is about to be destroyed.
+		foreach(GameObject adjNodeObj in node.NodeObjects)
+		{
+			if(!adjNodeObj) continue;
+
+			NavNode adjNode = adjNodeObj.GetComponent<NavNode>();
+			if(adjNode)
+			{
+				adjNode.NodeObjects.Remove(node.gameObject);
+			}
+		}
+
+		Navigator[] navs = actorsFolder.GetComponentsInChildren<Navigator>();
+
+		foreach(Navigator nav in navs)
+		{
+			if(nav)
+			{
+				nav.NavNodeObjList.Remove(node.gameObject);
+			}
+		}
+
+		AddToOld(node.gameObject);
 	}
 	
 	public GameObject CreateNode(Vector3 position)
@@ -1075,7 +1126,7 @@ public class LevelBuilder : EditBlock
 
 		// The last argument is false, and it is passed as is to SaveManager.Save.
 		SaveManager.Save("OptimalPaths",
-		                 Application.dataPath + "/Resources/TextAssets/OptimalPaths", 
+		                 Application.dataPath + "/Resources/TextAssets/OptimalPaths.bytes", 
 		                 SaveOptimalPaths, false);
 	}
 

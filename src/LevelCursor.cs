@@ -405,6 +405,31 @@ public class LevelCursor : EditBlock {
      * Method called upon pressing the interaction key.
      */
     private void Execute() {
+        NavNode node = GetSnappedNode();
+        if (!node || currentMode == (int)SpecialModes.DEFAULT) {
+            return;
+        }
+
+        if (currentMode == (int)SpecialModes.ERASER) {
+            // Take the node and what stands on it off the map
+            levelBuilder.RemoveFromMap(node);
+            levelBuilder.UpdateNodeLines();
+            return;
+        }
+
+        GameObject prefab = GetCursorPrefab(currentMode);
+        if (prefab.GetComponentInChildren<NavNode>()) {
+            // Node types replace the snapped node, undoable like a connection
+            LevelEvent op = new LevelEventReplaceNode(levelBuilder, node.gameObject, prefab, currentCursor.transform.rotation);
+            op.DoEvent();
+
+            undoneStack.Clear();
+            eventStack.Push(op);
+        } else {
+            // Accomplices and cops are placed on the node
+            levelBuilder.AddToActors((GameObject)Instantiate(prefab, node.transform.position, currentCursor.transform.rotation));
+            levelBuilder.UpdateNodeLines();
+        }
     }
 
     /**

@@ -35,10 +35,27 @@ public class LevelEventReplaceNode : LevelEvent {
         if (!Done) {
             base.DoEvent();
 
-            // DoEvent leaves objInstance null, so NewObject stays null and UndoEvent's instance
-            // check skips the revert.
-            objInstance = null;
-            return;
+            if (oldObject && objPrefab) {
+                // place the new node where the old one stands, taking its parent, flags and name
+                objInstance = (GameObject)UnityEngine.Object.Instantiate(objPrefab, oldObject.transform.position, rotation);
+                objInstance.transform.parent = oldObject.transform.parent;
+                objInstance.hideFlags = oldObject.hideFlags;
+                objInstance.name = oldObject.name;
+
+                // the new node takes over the old node's connections and joins the map
+                NavNode newNode = objInstance.GetComponent<NavNode>();
+                if (node && newNode) {
+                    builder.ReplaceNode(node, newNode);
+                    builder.AddToMap(objInstance);
+                }
+
+                // hide the old node, kept for undo until the map is updated
+                builder.AddToOld(oldObject);
+                oldObject.hideFlags = HideFlags.HideInHierarchy;
+
+                builder.DirtyEverything(objInstance);
+                builder.UpdateNodeLines();
+            }
         }
     }
 

@@ -9,7 +9,7 @@
 //   ' ' no node. Default: Rows.
 // Hierarchy: "GamePlay" (tag MGMT: CNR_GameManager, CNR_InputManager) > "Map" (nodes, buildings under their
 // node), "Actors" (robbers), "Lines" (RobberPathRenderer per robber, CopPathRenderer); "LevelBuilder"
-// (LevelBuilder, StartGame, NodeLinesManager) > "Level"; "CameraHolder" (CameraSystem) > "Main Camera",
+// (LevelBuilder, StartGame, NodeLinesManager) > "Level" > "LineBox"; "CameraHolder" (CameraSystem) > "Main Camera",
 // "FarZoomPoint", "NearZoomPoint"; "GUICamera" (AccompliceTrackerCreator); "Ground"; "Scenery" (DoScaling);
 // "GUI" (layer GUI) > "RevealPath", "Planning" (PlanningManager: APPROACH, ESCAPE, GO > "GoButton": ActivateAllRobbers),
 // "RobberAndItem" (RobberAndItemsTopDisplay), "ZoomOut", "StoreHolder" (Store, without its panel).
@@ -108,11 +108,15 @@ public static class LevelWorld
 		Builder = builderObj.AddComponent<LevelBuilder>();
 		NodeLinesManager lines = builderObj.AddComponent<NodeLinesManager>();
 		lines.levelBuilder = Builder;
+		// the level as the editor's builder made and saved it
+		Builder.created = lines.created = true;
 		Builder.gridSize = new Vector2(Map[0].Length, Map.Length);
 		TestWorld.SetField(Builder, "gridStartPos", Position(0, 0));
 		TestWorld.SetField(Builder, "nodeOffset", new Vector2(Spacing, Spacing));
 		TestWorld.SetField(Builder, "nodesLineManager", lines);
-		TestWorld.SetField(Builder, "levelFolder", TestWorld.Child(builderObj, "Level"));
+		GameObject level = TestWorld.Child(builderObj, "Level");
+		lines.lineBox = TestWorld.Child(level, "LineBox");
+		TestWorld.SetField(Builder, "levelFolder", level);
 		TestWorld.SetField(Builder, "gameplayFolder", GamePlay);
 		TestWorld.SetField(Builder, "gameplayManager", GamePlay);
 		TestWorld.SetField(Builder, "mapFolder", MapFolder);

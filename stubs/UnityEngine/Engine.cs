@@ -33,7 +33,7 @@ namespace UnityEngine
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
 		public static int loadedLevel { get { return s_loadedLevel; } }
 		public static int levelCount { get { return Host.BuildList.Count; } }
-		public static bool isPlaying { get { return true; } }
+		public static bool isPlaying { get { return !Host.EditMode; } }
 		public static string dataPath { get { return s_dataPath; } }
 		public static string persistentDataPath
 		{
@@ -133,7 +133,8 @@ namespace UnityEngine
 			string dir = Path.GetDirectoryName(Path.Combine(Folder, path));
 			if (!Directory.Exists(dir)) return null;
 			foreach (string f in Directory.GetFiles(dir, Path.GetFileName(path) + ".*"))
-				if (Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path)) return f;
+				// an asset has its file's type in its extension; a file without one is not imported
+				if (Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path) && Path.HasExtension(f)) return f;
 			return null;
 		}
 

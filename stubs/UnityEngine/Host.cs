@@ -14,6 +14,8 @@ namespace UnityEngine
 		public static List<string> Log = new List<string>();
 		public static List<Exception> Exceptions = new List<Exception>();
 		public static bool QuitRequested;
+		// The editor's edit mode: only [ExecuteInEditMode] behaviours get messages; Application.isPlaying is false.
+		public static bool EditMode;
 		public static bool Echo = true;
 		public static float FrameTime = 1f / 30f;
 		// The device behind the Android bridge: the calls made through it, and its answers by "<class>.<member>".
@@ -41,7 +43,7 @@ namespace UnityEngine
 			Exceptions.Clear();
 			AndroidCalls.Clear();
 			AndroidAnswers.Clear();
-			QuitRequested = false;
+			QuitRequested = EditMode = false;
 			Time.s_time = Time.s_deltaTime = Time.s_realtime = Time.s_timeSinceLevelLoad = 0f;
 			Time.s_frameCount = 0;
 			Time.timeScale = 1f;

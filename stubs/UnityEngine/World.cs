@@ -129,6 +129,7 @@ namespace UnityEngine
 		// Calls a message on one behaviour; returns false when it has no such method.
 		internal static bool Call(MonoBehaviour mb, string name, object arg)
 		{
+			if (Host.EditMode && !mb.GetType().IsDefined(typeof(ExecuteInEditMode), true)) return false;
 			MethodInfo m = arg != null ? Find(mb.GetType(), name, 1) : null;
 			object[] args = null;
 			if (m != null) args = new object[] { arg };
