@@ -508,14 +508,15 @@ public class CityMapTests
 		Map m = OpenMap(() => Won("Tutorial_Pathing", 2));
 		Assert.Equal("5%", Shown(m.selectable["BROOKLYN"].GetComponent<BoroughSelection>().textCompleted));
 		Assert.Equal("2 / 39", Shown(m.borough.m_diamondStash));
-		// the game's own figures find the borough's jobs by their level names: 12 of 13 not won yet
-		Assert.Equal(12, MissionManager.Get().GetMissionsSkipped("Bronx_Pawnshop"));
+		// the game's own figures find the borough's jobs by their level names: 12 of 13 not won yet, and the
+		// one job each of Staten Island and Queens, which the game counts before the Bronx
+		Assert.Equal(14, MissionManager.Get().GetMissionsSkipped("Bronx_Pawnshop"));
 
 		// every job won with every goal: 100% and the completed look
 		m = OpenMap(() => { foreach (string job in LevelsIn("BROOKLYN")) Won(job, 3); });
 		Assert.Equal("100%", Shown(m.selectable["BROOKLYN"].GetComponent<BoroughSelection>().textCompleted));
 		Assert.Equal("Completed", m.shape["BROOKLYN"].renderer.material.name);
-		Assert.Equal(0, MissionManager.Get().GetMissionsSkipped("Bronx_Pawnshop"));
+		Assert.Equal(2, MissionManager.Get().GetMissionsSkipped("Bronx_Pawnshop"));
 		Assert.Empty(Host.Exceptions);
 	}
 	static List<string> LevelsIn(string location)

@@ -285,6 +285,41 @@ public class HeistTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// the achievements the bridge was asked to unlock
+	static List<string> Achieved()
+	{
+		string unlock = GooglePlay + ".UnlockAchievement(ACHIEVEMENT_ID_";
+		return Host.AndroidCalls.FindAll(c => c.StartsWith(unlock)).ConvertAll(c => c.Substring(unlock.Length).TrimEnd(')'));
+	}
+
+	[Fact]
+	public void AWinSendsOnlyTheAchievementsItEarnsAndABoroughsLastJobDoneSendsItsCompletion()
+	{
+		LevelWorld.Heist();
+		Host.AndroidAnswers[GooglePlay + ".signedIn"] = true;
+		LevelWorld.Plan();
+		Succeed(Clean);
+		Assert.Equal(new[] { "ProperVillian", "Fast", "SmashnGrab" }, Achieved()); // all three diamonds, under half the time goal, the alarm's cop chasing
+
+		// a save with every Staten Island job won, then one more win
+		JSONNode root;
+		using (FileStream f = File.OpenRead(TestWorld.SaveFile)) root = JSONNode.LoadFromStream(f);
+		JSONArray missions = root["data"]["Missions"].AsArray;
+		for (int i = 0; i < missions.Count; i++)
+			if (MissionManager.Get().GetLocation(missions[i]["name"]) == "STATEN")
+			{
+				missions[i]["levelState"] = STATE.COMPLETED_0.ToString();
+				missions[i]["timesBeaten"].AsInt = 1;
+			}
+		using (FileStream f = File.Create(TestWorld.SaveFile)) root.SaveToStream(f);
+		LevelWorld.Heist(false);
+		Host.AndroidAnswers[GooglePlay + ".signedIn"] = true;
+		LevelWorld.Plan();
+		Succeed(Clean);
+		Assert.Equal(new[] { "CompleteStaten", "Fast", "SmashnGrab" }, Achieved()); // a replay: no new diamonds
+		Assert.Empty(Host.Exceptions);
+	}
+
 	[Fact]
 	public void BustsReloadTheLevelTheFourthInARowOffersAHintAndTheFifthJailsTheLeaderBackToTheStart()
 	{
