@@ -130,6 +130,14 @@ public class InputAction : MonoBehaviour
 
     void ProcessGamePad()
     {
+        if (ActivateWhenButtonIsHeld)
+        {
+            UpdateHeldButtons();
+        }
+        else
+        {
+            UpdatePressedButtons();
+        }
     }
 
     void ProcessInput()

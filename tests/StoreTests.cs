@@ -318,6 +318,36 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void GamepadButtonsAnswerTheBuyPromptAndAHeldIncreaseRepeats()
+	{
+		Selection(5000);
+		Host.Build(() => new GameObject("VirtualController").AddComponent<VirtualController>());
+		// the buy prompt prefab's gamepad buttons: R1 held raises the count, Cross buys
+		InputAction inc = s_store.m_buyPopup.transform.Find("IncCount").GetComponent<InputAction>();
+		InputAction buy = s_store.m_buyPopup.transform.Find("Buy").GetComponent<InputAction>();
+		inc.m_gamePadSelection = buy.m_gamePadSelection = inc.ActivateWhenButtonIsHeld = true;
+		inc.m_gamePadButton = VirtualController.Button.R1;
+		buy.m_gamePadButton = VirtualController.Button.Cross;
+		Store.UnlockItem("SafeTool", false, null);
+		OpenStore();
+		Tap(SlotNamed(S("LEADER_NAME")).gameObject);
+		Tap(SlotNamed(S("SafeTool_NAME")).gameObject);
+		Host.PressButton("R1", true);
+		Host.Run(1.5f);
+		Host.PressButton("R1", false);
+		Host.Run(0.5f);
+		Assert.Equal("6", Prompt().m_itemCount.text); // one more every 0.3 s of the 1.5 s held
+		Host.PressButton("Cross", true);
+		Host.Step();
+		Host.PressButton("Cross", false);
+		Host.Run(0.5f);
+		Assert.Null(Prompt());
+		Assert.Equal(4940, Fat());
+		Assert.Equal(6, Count("SafeTool"));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void ALockedItemCannotBeBought()
 	{
 		Selection(100);
