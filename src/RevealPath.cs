@@ -39,8 +39,7 @@ public class RevealPath : Action {
 				// Decremented on every grant, including paid ones, so a paid reveal also consumes
 				// a free use.
 				freeCount--;
-				if(FreeUsesAvailable())
-					SaveManager.Save();
+				SaveManager.Save();
 			}
 		}
 	}

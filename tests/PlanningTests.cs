@@ -143,6 +143,22 @@ public class PlanningTests
 	}
 
 	[Fact]
+	public void TheLastFreePlanIsSavedToo()
+	{
+		LevelWorld.Start(Level);
+		LevelWorld.Plan();
+		RevealPath.freeCount = 1; // two free plans spent on other jobs
+		LevelWorld.Tap(LevelWorld.Reveal);
+		Assert.Equal(StringTranslator.GetString("POPUP_NO_REVEAL_FREE_1"), TestWorld.Text(TestWorld.Popup(), "Message"));
+		TapPopupButton("Button1");
+		Assert.Equal(4, Leader.NavNodeList.Count);
+
+		TestWorld.Restart();
+		Assert.Equal(0, RevealPath.freeCount);
+		Assert.True(MissionManager.Get().IsMissionRevealed(Level));
+	}
+
+	[Fact]
 	public void ARevealedRouteTogglesForFreeAndABoughtPlanIsSpentBeforeTheFreeOnes()
 	{
 		LevelWorld.Start(Level);
