@@ -53,6 +53,9 @@ public class Security_Building : CNR_Building
 	protected override void CNR_Init()
 	{
 		base.CNR_Init();
+		// The scene links the building to its tracker; the tracker is handed this alarm to follow.
+		if(nodeTracker)
+			nodeTracker.m_AlarmNode = gameObject;
 
 		interestValue = 1;
 		waitTimer = 0.0f;

@@ -366,6 +366,7 @@ public class PlanningTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// the alarm's tracker under the GUI camera, linked from the alarm building as the level scene holds it
 	static AlarmNodeTracker AlarmTracker(string node)
 	{
 		GameObject go = LevelWorld.GuiObject("AlarmNodeTracker", GameObject.Find("GUICamera"), Vector3.zero);
@@ -373,7 +374,7 @@ public class PlanningTests
 		tracker.m_rotateThing = TestWorld.Child(go, "Arrow");
 		tracker.m_rotateThing.AddComponent<MeshRenderer>();
 		TestWorld.Tappable(go, go.AddComponent<GeneralPurposeCameraFocus>());
-		tracker.m_AlarmNode = Node(node).gameObject;
+		Node(node).GetComponentInChildren<Security_Building>().nodeTracker = tracker;
 		return tracker;
 	}
 
@@ -384,7 +385,6 @@ public class PlanningTests
 		LevelWorld.Extra = () => { LevelWorld.AddAlarm("1x1", "2x0", "1x1", "1x0", "2x0"); tracker = AlarmTracker("1x1"); };
 		LevelWorld.Start(Level);
 		LevelWorld.Plan();
-		Assert.Same(tracker, Node("1x1").GetComponentInChildren<Security_Building>().nodeTracker);
 		Assert.False(tracker.renderer.enabled);
 		ZoomIn();
 		Pan(800f);
