@@ -45,6 +45,7 @@ public class LevelSelect_ClickLevel : MonoBehaviour
 	
 	public void UnlockAll()
 	{
+		PlayerPrefs.SetInt(Level.ToString(), 1);
 	}
 	public void SetUnlock(int valueIn)
 	{

@@ -346,19 +346,18 @@ public class CityMapTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	[Fact]
-	public void OlderPinMapShowsSavedStatesAndStartsTheLevel()
+	// The older pin map (scene 2_Selection): three pins numbered from 3 in list order, each with its mission panel
+	// and start button, and the map's unlock button.
+	static List<GameObject> s_pins = new List<GameObject>(), s_starts = new List<GameObject>();
+	static GameObject s_blink;
+	static void OpenPinMap()
 	{
-		Start();
-		// pins are numbered from 3 in list order: "3" open, "4" locked, "5" won with two stars
-		PlayerPrefs.SetInt("3", 1);
-		PlayerPrefs.SetInt("4", 0);
-		PlayerPrefs.SetInt("5", 3);
-		List<GameObject> pins = new List<GameObject>(), starts = new List<GameObject>();
-		GameObject blink = null;
 		Host.SceneBuilder = s =>
 		{
 			if (s != "2_Selection") { Boot.BuildScene(s); return; }
+			List<GameObject> pins = s_pins, starts = s_starts;
+			pins.Clear();
+			starts.Clear();
 			Boot.GuiCamera();
 			Camera camera = TestWorld.MainCamera(null);
 			camera.orthographic = true;
@@ -372,7 +371,7 @@ public class CityMapTests
 			select.FadeObjectList = new List<GameObject>();
 			select.startingPlane = new GameObject("Ring");
 			select.startingPlane2 = new GameObject("Ring2");
-			blink = new GameObject("Blink");
+			GameObject blink = s_blink = new GameObject("Blink");
 			blink.SetActive(false);
 			for (int i = 0; i < 3; i++)
 			{
@@ -407,13 +406,31 @@ public class CityMapTests
 				starts.Add(start);
 			}
 			select.LevelClickObjects = pins;
+			GameObject unlock = new GameObject("UnlockButton");
+			unlock.tag = "BUTTON";
+			unlock.transform.position = new Vector3(6, 4, 0);
+			unlock.AddComponent<BoxCollider>();
+			unlock.AddComponent<ButtonScript>().buttonType = ButtonScript.ButtonType.MENU;
 		};
 		LoadingScreen.Get().LoadLevel("2_Selection");
 		Host.Run(1f);
+	}
+	static string[] PinLooks() { return s_pins.ConvertAll(p => p.renderer.material.name).ToArray(); }
 
-		Assert.Equal(new[] { "Unlocked", "Locked", "Completed" }, pins.ConvertAll(p => p.renderer.material.name));
+	[Fact]
+	public void OlderPinMapShowsSavedStatesAndStartsTheLevel()
+	{
+		Start();
+		// "3" open, "4" locked, "5" won with two stars
+		PlayerPrefs.SetInt("3", 1);
+		PlayerPrefs.SetInt("4", 0);
+		PlayerPrefs.SetInt("5", 3);
+		OpenPinMap();
+		List<GameObject> pins = s_pins, starts = s_starts;
+
+		Assert.Equal(new[] { "Unlocked", "Locked", "Completed" }, PinLooks());
 		Assert.Equal(new[] { 1, 0, 3 }, pins.ConvertAll(p => p.GetComponent<LevelSelect_ClickLevel>().b_LevelState));
-		Assert.True(blink.activeSelf);
+		Assert.True(s_blink.activeSelf);
 		Assert.Equal(pins[0].transform.position, GameObject.Find("Ring").transform.position);
 
 		// a locked pin opens its panel but does not start; a won one starts again
@@ -430,6 +447,22 @@ public class CityMapTests
 		Assert.Empty(Host.Exceptions);
 	}
 	static void PinTap(GameObject go) { Host.MouseMove(Host.ScreenPoint(go)); Host.Tap(go); Host.Run(0.2f); }
+
+	[Fact]
+	public void OlderPinMapsUnlockButtonUnlocksTheLockedPinsAndReloadsTheTitle()
+	{
+		Start();
+		PlayerPrefs.SetInt("3", 1);
+		OpenPinMap();
+		Assert.Equal(new[] { "Unlocked", "Locked", "Locked" }, PinLooks());
+		PinTap(GameObject.Find("UnlockButton"));
+		Host.Run(1f);
+		Assert.Equal("0_Title", Application.loadedLevelName);
+		LoadingScreen.Get().LoadLevel("2_Selection");
+		Host.Run(1f);
+		Assert.Equal(new[] { "Unlocked", "Unlocked", "Unlocked" }, PinLooks());
+		Assert.Empty(Host.Exceptions);
+	}
 
 	[Fact]
 	public void DiamondsUnlockTheNextBoroughAndABoroughWithoutAnOpenJobStaysLocked()
