@@ -199,6 +199,36 @@ public class PanelTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	static bool FpsShown() { return (bool)typeof(FPS).GetField("m_visible", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null); }
+
+	[Fact]
+	public void ADebugBuildsPauseMenuUnlocksEveryLevelAndTogglesTheFpsCounter()
+	{
+		TestWorld.Fresh();
+		Host.DebugBuild = true;
+		TestWorld.Title();
+		Open(Level, () =>
+		{
+			BuildLevel();
+			for (int i = 4; i < 6; i++) s_menu.m_buttons.Add(MenuEntry(s_menu.m_mainButtonHolder, i).gameObject);
+			TestWorld.GuiElement("StoreManager").AddComponent<Store>();
+		});
+		Back();
+		Tap(s_tabs["PausePanel"]);
+		Assert.Equal(new[] { "Resume", "Restart", "Settings", "Quit", "Unlock all", "FPS counter" }, Labels(s_menu.m_buttons));
+		Tap(s_menu.m_buttons[5]);
+		Assert.True(FpsShown() && GameObject.Find("FPSCounter") != null);
+		Tap(s_menu.m_buttons[5]);
+		Assert.False(FpsShown());
+
+		string[] jobs = Host.BuildList.Skip(Boot.Scenes.Length).ToArray();
+		Assert.Contains(jobs, job => MissionManager.Get().GetMissionState(job) == LevelSelection.LevelSelectState.LOCKED);
+		Tap(s_menu.m_buttons[4], 1.5f);
+		Assert.Equal("2_Selection", Application.loadedLevelName);
+		Assert.All(jobs, job => Assert.Equal(LevelSelection.LevelSelectState.UNLOCKED, MissionManager.Get().GetMissionState(job)));
+		Assert.Empty(Host.Exceptions);
+	}
+
 	const string GooglePlay = "com.renraria.fatcity.GooglePlayUnityInterface";
 	// the level with the legal screen the menu opens: a support screen with a close button
 	static void BuildLegal()

@@ -73,7 +73,7 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
+		public static bool isDebugBuild { get { return Host.DebugBuild; } }
 		public static void Log(object message) { Host.Write("" + message); }
 		public static void LogWarning(object message) { Host.Write("Warning: " + message); }
 		public static void LogError(object message) { Host.Write("Error: " + message); }

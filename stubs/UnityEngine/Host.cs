@@ -16,6 +16,8 @@ namespace UnityEngine
 		public static bool QuitRequested;
 		public static bool Echo = true;
 		public static float FrameTime = 1f / 30f;
+		// The engine's build setting behind Debug.isDebugBuild: a release player unless the host says otherwise.
+		public static bool DebugBuild;
 		// The device behind the Android bridge: the calls made through it, and its answers by "<class>.<member>".
 		public static List<string> AndroidCalls = new List<string>();
 		public static Dictionary<string, object> AndroidAnswers = new Dictionary<string, object>();
@@ -31,7 +33,7 @@ namespace UnityEngine
 			Write("Exception: " + e);
 		}
 
-		// Clears every object, asset, input and clock; saves go to the given folder from now on.
+		// Clears every object, asset, input and clock, back to a release build; saves go to the given folder from now on.
 		public static void Reset(string persistentDataPath)
 		{
 			foreach (GameObject go in World.AllObjects()) if (go.transform.m_parent == null) go.DestroyNow();
@@ -42,6 +44,7 @@ namespace UnityEngine
 			AndroidCalls.Clear();
 			AndroidAnswers.Clear();
 			QuitRequested = false;
+			DebugBuild = false;
 			Time.s_time = Time.s_deltaTime = Time.s_realtime = Time.s_timeSinceLevelLoad = 0f;
 			Time.s_frameCount = 0;
 			Time.timeScale = 1f;
