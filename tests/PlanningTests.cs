@@ -143,6 +143,22 @@ public class PlanningTests
 	}
 
 	[Fact]
+	public void TheLastFreePlanIsSavedToo()
+	{
+		LevelWorld.Start(Level);
+		LevelWorld.Plan();
+		RevealPath.freeCount = 1; // two free plans spent on other jobs
+		LevelWorld.Tap(LevelWorld.Reveal);
+		Assert.Equal(StringTranslator.GetString("POPUP_NO_REVEAL_FREE_1"), TestWorld.Text(TestWorld.Popup(), "Message"));
+		TapPopupButton("Button1");
+		Assert.Equal(4, Leader.NavNodeList.Count);
+
+		TestWorld.Restart();
+		Assert.Equal(0, RevealPath.freeCount);
+		Assert.True(MissionManager.Get().IsMissionRevealed(Level));
+	}
+
+	[Fact]
 	public void ARevealedRouteTogglesForFreeAndABoughtPlanIsSpentBeforeTheFreeOnes()
 	{
 		LevelWorld.Start(Level);
@@ -350,6 +366,7 @@ public class PlanningTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	// the alarm's tracker under the GUI camera, linked from the alarm building as the level scene holds it
 	static AlarmNodeTracker AlarmTracker(string node)
 	{
 		GameObject go = LevelWorld.GuiObject("AlarmNodeTracker", GameObject.Find("GUICamera"), Vector3.zero);
@@ -357,7 +374,7 @@ public class PlanningTests
 		tracker.m_rotateThing = TestWorld.Child(go, "Arrow");
 		tracker.m_rotateThing.AddComponent<MeshRenderer>();
 		TestWorld.Tappable(go, go.AddComponent<GeneralPurposeCameraFocus>());
-		tracker.m_AlarmNode = Node(node).gameObject;
+		Node(node).GetComponentInChildren<Security_Building>().nodeTracker = tracker;
 		return tracker;
 	}
 
@@ -368,7 +385,6 @@ public class PlanningTests
 		LevelWorld.Extra = () => { LevelWorld.AddAlarm("1x1", "2x0", "1x1", "1x0", "2x0"); tracker = AlarmTracker("1x1"); };
 		LevelWorld.Start(Level);
 		LevelWorld.Plan();
-		Assert.Same(tracker, Node("1x1").GetComponentInChildren<Security_Building>().nodeTracker);
 		Assert.False(tracker.renderer.enabled);
 		ZoomIn();
 		Pan(800f);
