@@ -697,10 +697,8 @@ public class LevelBuilder : EditBlock
 	{
 		if(!oldFolder)
 		{
-			oldFolder = new GameObject("Old");
+			oldFolder = AddFolder("Old", gameObject);
 			oldFolder.SetActive(false);
-			oldFolder.transform.parent = gameObject.transform;
-			objects.Add(oldFolder);
 		}
 
 		if(obj)
