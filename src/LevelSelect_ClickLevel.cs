@@ -45,7 +45,8 @@ public class LevelSelect_ClickLevel : MonoBehaviour
 	
 	public void UnlockAll()
 	{
-		PlayerPrefs.SetInt(Level.ToString(), 1);
+		if (PlayerPrefs.GetInt(Level.ToString()) == 0)
+			PlayerPrefs.SetInt(Level.ToString(), 1);
 	}
 	public void SetUnlock(int valueIn)
 	{

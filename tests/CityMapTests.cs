@@ -449,18 +449,20 @@ public class CityMapTests
 	static void PinTap(GameObject go) { Host.MouseMove(Host.ScreenPoint(go)); Host.Tap(go); Host.Run(0.2f); }
 
 	[Fact]
-	public void OlderPinMapsUnlockButtonUnlocksTheLockedPinsAndReloadsTheTitle()
+	public void OlderPinMapsUnlockButtonUnlocksTheLockedPinsKeepsTheWonOneAndReloadsTheTitle()
 	{
 		Start();
 		PlayerPrefs.SetInt("3", 1);
+		PlayerPrefs.SetInt("5", 3);
 		OpenPinMap();
-		Assert.Equal(new[] { "Unlocked", "Locked", "Locked" }, PinLooks());
+		Assert.Equal(new[] { "Unlocked", "Locked", "Completed" }, PinLooks());
 		PinTap(GameObject.Find("UnlockButton"));
 		Host.Run(1f);
 		Assert.Equal("0_Title", Application.loadedLevelName);
 		LoadingScreen.Get().LoadLevel("2_Selection");
 		Host.Run(1f);
-		Assert.Equal(new[] { "Unlocked", "Unlocked", "Unlocked" }, PinLooks());
+		Assert.Equal(new[] { "Unlocked", "Unlocked", "Completed" }, PinLooks());
+		Assert.Equal(3, PlayerPrefs.GetInt("5"));
 		Assert.Empty(Host.Exceptions);
 	}
 
