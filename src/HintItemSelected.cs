@@ -5,20 +5,20 @@ public class HintItemSelected : Action
     protected override void BeginAction()
     {
         base.BeginAction();
-        // Reads the item name from a sibling Name text and destroys the grandparent menu in either
-        // branch.
+        // Reads the item name from a sibling Name text and dismisses the grandparent popup in either
+        // branch, so the popups waiting behind it are shown.
         string itemName = transform.parent.FindChild("Name").GetComponent<TextMesh>().text;
         
         if ( itemName.Equals("HeistPlanner") )
         {
             // Activate reveal path
             RevealPath.Instance.GivePlayerOptionToBuy();
-            Destroy(transform.parent.parent.gameObject);
+            transform.parent.parent.GetComponent<Popup>().Dismiss();
         }
         else
         {
             Store.Get().BuyItem(Store.GetItemWithName(itemName), true);
-            Destroy(transform.parent.parent.gameObject);        // Destroy HintSelectionMenu(Clone) after buy
+            transform.parent.parent.GetComponent<Popup>().Dismiss();        // Dismiss the hint popup after buy
         }
     }
 }

@@ -116,6 +116,9 @@ public static class PopupCreator
 			GameObject item = NewChild(root, "Item" + (i + 1), new Vector3(x, 0.3f, -0.1f));
 			GameObject itemIcon = NewChild(item, "Icon", Vector3.zero);
 			itemIcon.AddComponent<MeshRenderer>();
+			// A tap on the icon starts its HintItemSelected, which reads the Name beside it.
+			itemIcon.AddComponent<BoxCollider>().size = new Vector3(1.8f, 1.8f, 0.2f);
+			AddTap(itemIcon, itemIcon.AddComponent<HintItemSelected>());
 			AddText(item, "Name", new Vector3(0.0f, -0.8f, 0.0f), TEXT_SIZE * 0.8f);
 			// SetMessage shows the items it fills.
 			item.SetActive(false);
@@ -377,16 +380,20 @@ public static class PopupCreator
 
 		AddText(button, "Text", new Vector3(0.0f, 0.0f, -0.05f), TEXT_SIZE);
 
-		PopupButtonSelected selected = button.AddComponent<PopupButtonSelected>();
+		AddTap(button, button.AddComponent<PopupButtonSelected>());
+		return button;
+	}
 
-		// A tap on this button's collider, seen through the GUI selection, starts the action.
-		InputAction input = button.AddComponent<InputAction>();
+	/// <summary>
+	/// A tap on the object's collider, seen through the GUI selection, starts the action.
+	/// </summary>
+	private static void AddTap(GameObject target, Action action)
+	{
+		InputAction input = target.AddComponent<InputAction>();
 		input.m_objectSelection = true;
 		input.m_touchType = InputAction.TouchType.TAP;
 		input.m_leftMouse = true;
-		input.m_action = selected;
-
-		return button;
+		input.m_action = action;
 	}
 
 	private static void PlaceInFrontOfGUICamera(GameObject popup)

@@ -321,7 +321,7 @@ public class HeistTests
 	}
 
 	[Fact]
-	public void BustsReloadTheLevelTheFourthInARowOffersAHintAndTheFifthJailsTheLeaderBackToTheStart()
+	public void BustsReloadTheLevelTheFourthInARowOffersAHintWhosePlannerOffersTheRevealAndTheFifthJailsTheLeader()
 	{
 		LevelWorld.Heist();
 		LevelWorld.Plan();
@@ -337,7 +337,11 @@ public class HeistTests
 		Assert.Equal(StringTranslator.GetString("QUICK_TIP_TITLE"), Line(hint, "Title"));
 		Assert.Equal(StringTranslator.GetString("QUICK_TIP_DESC_00"), Line(hint, "Header"));
 		Assert.Equal("HeistPlanner", Line(hint, "Item1/Name"));
-		LevelWorld.Tap(hint.transform.Find("Button1").gameObject);
+		LevelWorld.Tap(hint.transform.Find("Item1/Icon").gameObject); // the planner icon offers the reveal
+		Host.Run(0.5f);
+		GameObject offer = TestWorld.Popup();
+		Assert.Equal(StringTranslator.GetString("POPUP_NO_REVEAL_TITLE"), Line(offer, "Title"));
+		LevelWorld.Tap(offer.transform.Find("Button2").gameObject);
 		Host.Run(0.5f);
 		Assert.Null(TestWorld.Popup());
 

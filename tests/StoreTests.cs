@@ -386,24 +386,21 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void HintItemOpensTheBuyPrompt()
+	public void AHintPopupsItemIconOpensTheBuyPrompt()
 	{
 		Selection(100);
 		Store.UnlockItem("SafeTool", false, null);
-		GameObject menu = null, icon = null;
-		Host.Build(() =>
-		{
-			menu = TestWorld.GuiElement("HintSelectionMenu(Clone)", null, 0f, 0f, -4f);
-			GameObject item = TestWorld.GuiElement("Item1", menu);
-			TestWorld.GuiText("Name", item).text = "SafeTool";
-			icon = TestWorld.Tappable<HintItemSelected>(TestWorld.GuiMesh("Icon", item)).gameObject;
-		});
-		Tap(icon);
-		Assert.Null(GameObject.Find("HintSelectionMenu(Clone)"));
+		MissionManager.Get().SetHintItems(MissionManager.Get().GetOptionalItems("Generic_Cops_SquareAndAlleys"));
+		MissionManager.Get().CreateHintPopup();
+		GameObject hint = TestWorld.Popup();
+		Assert.Equal("SafeTool", TestWorld.Text(hint, "Item1/Name"));
+		Tap(hint.transform.Find("Item1/Icon").gameObject);
+		Assert.Null(TestWorld.Popup());
 		Assert.Equal(S("SafeTool_NAME"), Prompt().m_itemName.text);
 		Tap(Prompt().transform.Find("Buy").gameObject);
 		Assert.Equal(90, Fat());
 		Assert.Equal(1, Count("SafeTool"));
+		Assert.Empty(Host.Exceptions);
 	}
 
 	// ---- job 3: in-app purchases
