@@ -430,9 +430,8 @@ public class AccompliceTabInfo : Action
 		
 		RobberInfo robber = InventoryManager.Get().Robbers[m_index];
 		
-		// When the owner is null this reads GetOwner() anyway, so an arrested robber needs an
-		// owner object here.
-		bool isAccomplice = (robber.GetOwner() != null || robber.IsArrested) && robber.GetOwner().GetComponent<Robber>().IsAccomplice;
+		// When the owner is null the arrest alone decides, so an arrested robber keeps its button.
+		bool isAccomplice = robber.GetOwner() != null ? robber.GetOwner().GetComponent<Robber>().IsAccomplice : robber.IsArrested;
 		
 		//the main robber does not need an accomplice button!
 		if(robber.GetAccomType() == RobberInfo.ACCOMPLICE_TYPE.LEADER || !isAccomplice)
@@ -459,12 +458,23 @@ public class AccompliceTabInfo : Action
 			if(robber.IsArrested)
 			{
 				// This subtracts remaining time from realtime since startup and compares the
-				// result with 1200 seconds; when it is reached, no button state is set in this
-				// branch.
+				// result with 1200 seconds; when it is reached, the jail state is shown without
+				// the arrested animation.
 				float secondsInArrest = Time.realtimeSinceStartup - robber.RobberBailInformation.RemainingArrestTime;
 				
 				if(secondsInArrest >= 60 * 20)//20 minutes
 				{
+					buttonState = ButtonState.JAIL;
+					
+					if(JailOverlay)
+					{
+						JailOverlay.SetActive(true);
+					}
+					
+					if(JailTime)
+					{
+						JailTime.SetActive(true);
+					}
 				}
 				//this is necessary cause actions in a prefab just kinda suck...
 				else if(robber.WasJustArrested)//this is necessary cause actions in a prefab just kinda suck...

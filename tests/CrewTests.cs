@@ -440,6 +440,39 @@ public class CrewTests
 	}
 
 	[Fact]
+	public void AJailedHackerWithNoRobberInTheSceneShowsHisBail()
+	{
+		Start(150);
+		Load("2_Selection");
+		Info(TYPE.HACKER).Arrest();
+		Host.SceneBuilder = scene => { BuildScene(scene); if (s != null && s.robbers[TYPE.HACKER]) Object.DestroyImmediate(s.robbers[TYPE.HACKER].gameObject); };
+		Load("Generic_Cop_FollowPath");
+		// his lineup slot is greyed out here, so the player browses to him from the leader
+		Pick(TYPE.LEADER);
+		Tap(s.next);
+		Assert.Equal(Str("HACKER_NAME"), Txt(s.tab.Name));
+		Assert.Equal("Bail:50", Txt(s.action, "Text"));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void AfterLongPlayAJailedHackerStillShowsHisBail()
+	{
+		Start(150);
+		Load("2_Selection");
+		Load("Generic_Cop_FollowPath");
+		Host.Step(2500f);
+		Info(TYPE.HACKER).Arrest();
+		Pick(TYPE.LEADER);
+		Tap(s.back);
+		Tap(s.slots[TYPE.HACKER]);
+		Assert.Equal("Bail:50", Txt(s.action, "Text"));
+		Assert.True(s.tab.JailTime.activeSelf);
+		Assert.True(s.tab.JailOverlay.activeSelf);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void OnTheNextLoadBailPopupsComeLeaderFirstOneAtATime()
 	{
 		Start(200);
