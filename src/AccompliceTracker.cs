@@ -40,6 +40,7 @@ public class AccompliceTracker : OffScreenTracker
 				{
 						gameObject.renderer.material.mainTexture = m_robber.GetDefaultIconMaterial().mainTexture;
 				}
+				SetVisibility(false);
 				gameObject.renderer.enabled = false;
 			
 				Vector2 clampingVal;
