@@ -161,7 +161,7 @@ public class Bank_Building : CNR_Building {
 				float dist = Vector3.Distance(pawnShop.transform.position, Robber.m_leader.transform.position);
 				if (dist > 4.0f) particleSystem = m_medParticle;
 				if (dist > 8.0f) particleSystem = m_maxParticle;
-				particleSystem.position = pawnShop.transform.position;
+				if (particleSystem) particleSystem.position = pawnShop.transform.position;
 			} else {
 				particleSystem = m_particle;
 			}
@@ -215,7 +215,7 @@ public class Bank_Building : CNR_Building {
 	{
 		waitDuration -= time;
 		robbingTimer -= time;
-		AnimateSprite animSprite = diskAnimator.GetComponent<AnimateSprite>();
+		AnimateSprite animSprite = diskAnimator ? diskAnimator.GetComponent<AnimateSprite>() : null;
 		if (animSprite) {
 			animSprite.renderer.material.color = Color.yellow;
 			animSprite.AddTimer(time);
