@@ -133,6 +133,7 @@ public class BaseItem : MonoBehaviour {
             // only as long as the item.
             if (ItemTime <= 0)
             {
+                ItemTime = -1;
 
 
                 // Reset cop effects
