@@ -90,14 +90,14 @@ public class BoroughSelected : Action {
 		// Jumping skips the fly-in by seeking to the end of the clip.
 		if ( jumpToBorough ) {
 			// Jump to end
-			planeAnims[ boroughName ].time = planeAnims.clip.length;
+			planeAnims[ boroughName ].time = planeAnims[ boroughName ].length;
 		}
 		else {
 			planeAnims[ boroughName ].time = 0;
 		}
 				
 		// Enable the borough
-		enableBoroughCenter.m_countDown = planeAnims.clip.length;
+		enableBoroughCenter.m_countDown = planeAnims[ boroughName ].length;
 
 
 		var boroughRing = GameObject.FindGameObjectWithTag( "SELECT_RING" );
@@ -176,7 +176,7 @@ public class BoroughSelected : Action {
         GameObject.Find("ConnectionManager").GetComponent<LineController>().DeselectAllLines();
         LineController.selectBoroughs = false;
         // Line selection waits for the fly-in to end.
-        LineController.delay = planeAnims.clip.length;
+        LineController.delay = planeAnims[ boroughName ].length;
 
         BoroughSelect.OnSelectedBorough();
 
