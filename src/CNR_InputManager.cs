@@ -640,6 +640,7 @@ public class CNR_InputManager : MonoBehaviour
 
 		// The level starts only once the camera zoom has finished.
 		if (prepareToStart && !Camera.mainCamera.animation.IsPlaying ("Camera_Zoom")) {
+			prepareToStart = false;
 			StartLevel ();
 		}
 		
