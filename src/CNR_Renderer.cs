@@ -240,6 +240,7 @@ public class CNR_Renderer : MonoBehaviour {
 			DestroyImmediate (offscreenCamObj);
 			offscreenCamObj = null;
 		}
+		FreeRenderTextures ();
 		renderLayerRT = null;
 		edgeLayerRT = null;
 		edgePostRT = null;
