@@ -240,6 +240,11 @@ public class CameraSystem : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        GameManager.m_onResume1 -= OnResume1;
+    }
+
     // Sorts mapdisplay poi to be arranged in order of (Bank, Hideout, Star, Robber)
     private void SetPOIGameObjects()
     {
@@ -1113,9 +1118,9 @@ public class CameraSystem : MonoBehaviour
         // Give some padding so that the ground doesn't touch edges of screen
         float extent = m_ground.collider.bounds.extents.magnitude * m_padding;
 
-        // Despite the name this is the tangent of half the field of view in degrees passed
-        // straight to Tan, which takes radians.
-        float fovRad = Mathf.Tan(fov);
+        // Despite the name this is the tangent of half the field of view, converted from
+        // degrees to the radians that Tan takes.
+        float fovRad = Mathf.Tan(fov * Mathf.Deg2Rad);
 
         // Tan(theta) = opposite/adjacent
         // fovRad = extent/distance
