@@ -320,7 +320,7 @@ public class ConnectionLine : MonoBehaviour
 
         // If either end has moved since Select, the line is rebuilt from the new positions.
         // Setting INACTIVE first lets Select get past its status guard.
-        if (startPosNoOffset != startObject.transform.position || targetPosNoOffset != targetObject.transform.position)
+        if (startPosNoOffset != (startObject.renderer ? startObject.renderer.bounds.center : startObject.transform.position) || targetPosNoOffset != targetObject.transform.position)
         {
             status = Status.INACTIVE;
             Select(targetObject);
