@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 
 /*! \class CreateAtlas
 	\brief Custom class to processes multiple textures into one texture atlas
@@ -82,7 +83,7 @@ public class CreateAtlas : MonoBehaviour {
 		string s = string.Empty;
 		for ( int i = 0; i < m_rects.Length; i++ ) {
 			// One line per rect: x y width height.
-			s += m_rects[i].x + " " + m_rects[i].y + " " + m_rects[i].width + " " + m_rects[i].height + System.Environment.NewLine;
+			s += m_rects[i].x.ToString(CultureInfo.InvariantCulture) + " " + m_rects[i].y.ToString(CultureInfo.InvariantCulture) + " " + m_rects[i].width.ToString(CultureInfo.InvariantCulture) + " " + m_rects[i].height.ToString(CultureInfo.InvariantCulture) + System.Environment.NewLine;
 		}
 		File.WriteAllText( Application.dataPath + m_relativePath + m_atlasName + ".txt", s );
 		
@@ -102,24 +103,24 @@ public class CreateAtlas : MonoBehaviour {
 				// Whole values print without a decimal point, so 0 becomes 0.0f; fractions such as
 				// 0.125 become 0.125f.
 				if ( m_rects[i].x % 1.0f == 0 ) {
-					x = m_rects[i].x + ".0f";
+					x = m_rects[i].x.ToString(CultureInfo.InvariantCulture) + ".0f";
 				} else {
-					x = m_rects[i].x + "f";
+					x = m_rects[i].x.ToString(CultureInfo.InvariantCulture) + "f";
 				}
 				if ( m_rects[i].y % 1.0f == 0 ) {
-					y = m_rects[i].y + ".0f";
+					y = m_rects[i].y.ToString(CultureInfo.InvariantCulture) + ".0f";
 				} else {
-					y = m_rects[i].y + "f";
+					y = m_rects[i].y.ToString(CultureInfo.InvariantCulture) + "f";
 				}
 				if ( m_rects[i].width % 1.0f == 0 ) {
-					w = m_rects[i].width + ".0f";
+					w = m_rects[i].width.ToString(CultureInfo.InvariantCulture) + ".0f";
 				} else {
-					w = m_rects[i].width + "f";
+					w = m_rects[i].width.ToString(CultureInfo.InvariantCulture) + "f";
 				}
 				if ( m_rects[i].height % 1.0f == 0 ) {
-					h = m_rects[i].height + ".0f";
+					h = m_rects[i].height.ToString(CultureInfo.InvariantCulture) + ".0f";
 				} else {
-					h = m_rects[i].height + "f";
+					h = m_rects[i].height.ToString(CultureInfo.InvariantCulture) + "f";
 				}
 				s += "\t\tnew Rect(" + x + ", " + y + ", " + w + ", " + h + ")";
 				// No comma after the last element.
