@@ -169,17 +169,19 @@ public class Detector : CNR_Object {
 
 	private void SetRingParticles(bool active) {
 		Color color = active ? Color.red : Color.white;
-		detectionParticle.particleSystem.renderer.material.color = color;
-		detectionParticle.particleSystem.startColor = color;
+		if (detectionParticle != null) {
+			detectionParticle.particleSystem.renderer.material.color = color;
+			detectionParticle.particleSystem.startColor = color;
 		
-		// Need to set object's "start color" accordingly
-		// Cannot modify start color on the fly
-		ParticleSystem.Particle[] particleList = new ParticleSystem.Particle[10];
-		int numberOfParticles = detectionParticle.particleSystem.GetParticles(particleList);
-		for (int i = 0; i < numberOfParticles && i < 10; ++i) {
-			particleList[i].color = color;
+			// Need to set object's "start color" accordingly
+			// Cannot modify start color on the fly
+			ParticleSystem.Particle[] particleList = new ParticleSystem.Particle[10];
+			int numberOfParticles = detectionParticle.particleSystem.GetParticles(particleList);
+			for (int i = 0; i < numberOfParticles && i < 10; ++i) {
+				particleList[i].color = color;
+			}
+			detectionParticle.particleSystem.SetParticles(particleList, numberOfParticles);
 		}
-		detectionParticle.particleSystem.SetParticles(particleList, numberOfParticles);
 
 		if (sirenObj) {
 			sirenObj.SetActive(active);

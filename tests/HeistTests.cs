@@ -125,6 +125,20 @@ public class HeistTests
 	}
 
 	[Fact]
+	public void AnAlarmCopWithoutADetectionRingStillGoesAfterTheLeader()
+	{
+		LevelWorld.Extra = () => { LevelWorld.HeistAlarm.copPrefab.GetComponent<Cop>().detectionParticle = null; };
+		LevelWorld.Heist();
+		LevelWorld.Plan();
+		Go(Clean);
+		Assert.True(Host.RunUntil(() => GameObject.Find("AlarmCop(Clone)"), 15f));
+		Cop alarmCop = GameObject.Find("AlarmCop(Clone)").GetComponent<Cop>();
+		Assert.Empty(Host.Exceptions);
+		Assert.True(alarmCop.IsChasingRobber, "chasing");
+		Assert.True(alarmCop.sirenObj.activeSelf, "siren");
+	}
+
+	[Fact]
 	public void TheStartButtonStartsTheClockWhichTurnsRedPastTheTimeGoalAndASlowRunEarnsNoTimeDiamond()
 	{
 		LevelWorld.Extra = () => // a long safe, and no alarm
