@@ -78,6 +78,9 @@ public class FontBoundingBox : MonoBehaviour
 
 	void OnEnable()
 	{
+		if ( this.mTextMeshReference == null )
+			Initialize();
+
 		if ( this.UpdateFontOnEnable )
 			this.UpdateFont();
 	}
@@ -160,7 +163,8 @@ public class FontBoundingBox : MonoBehaviour
 		
 		// Overflow past all four edges is summed, then divided by the text width. The size shrinks
 		// by that fraction: text 10 wide overflowing by 2 shrinks by 20%. The fit is not exact
-		// when height overflows.
+		// when height overflows, and overflow of at least the width is divided by the width plus
+		// that overflow, so the size stays above zero.
 		float cumulativeExtents = 0;
 
 		cumulativeExtents += ( textMesh.renderer.bounds.max.x > maxX ) ? 
@@ -176,7 +180,8 @@ public class FontBoundingBox : MonoBehaviour
 							 ( minY  - textMesh.renderer.bounds.min.y ) :  0.0f;
 
 		// The 0.01 floor keeps the divisor from being zero.
-		cumulativeExtents /= Mathf.Max(0.01f, (textMesh.renderer.bounds.max.x - textMesh.renderer.bounds.min.x));
+		float width = textMesh.renderer.bounds.max.x - textMesh.renderer.bounds.min.x;
+		cumulativeExtents /= Mathf.Max(0.01f, cumulativeExtents < width ? width : width + cumulativeExtents);
 
 		textMesh.characterSize -= textMesh.characterSize * cumulativeExtents;
 	}
