@@ -360,6 +360,7 @@ public class GameManager : MonoBehaviour
 	void OnApplicationPause(bool gamePaused)
 	{
 		Debug.Log("Application " + (gamePaused == false ? "un" : "") + "pause");
+		m_pause = gamePaused;
 		// Bail time is only checked on resume, and only in scenes with a build index of 3 or more.
 		if (!gamePaused && Application.loadedLevel >= 3)
 		{
