@@ -141,7 +141,11 @@ public class ImageInliner
 			{
 				// A newline piece starts a new "Message" TextMesh placed below the current one.
 				// Later pieces go into that new TextMesh.
+				TextMesh previousLine = textMesh;
 				textMesh = CreateNewLine( textMesh );
+
+				if ( !isPopup )
+					StripIgnorableSymbols( previousLine );
 
 				if (textMesh == null)
 				{
@@ -231,7 +235,8 @@ public class ImageInliner
 		Vector3 postSetDifference = textMesh.renderer.bounds.min - prevPos;
 
 		foreach (GameObject currImage in addedImages)
-			currImage.transform.position += postSetDifference;
+			if ( currImage.transform.parent == textMesh.transform )
+				currImage.transform.position += postSetDifference;
 		
 		ResizeBackdrop(textMesh);
 		
