@@ -155,8 +155,12 @@ public class InputSelection : MonoBehaviour {
     }
 
     void OnResume0() {
-        // Assumes the GUI camera has been found; unlike the world camera there is no null check
-        // here.
+        // Without a GUI camera no selection is made.
+        if (m_guiSelection.m_camera == null)
+        {
+            return;
+        }
+
         m_selectionRay = m_guiSelection.m_camera.ScreenPointToRay(Input.mousePosition);
 
         if (Physics.Raycast(m_selectionRay, out m_guiSelection.m_selectionHit, m_castDistance, m_guiSelection.m_selectableLayers))

@@ -47,4 +47,18 @@ public class BootTests
 		Host.Run(0.5f);
 		Assert.True(Host.QuitRequested);
 	}
+
+	[Fact]
+	public void ATitleWithoutTheNamedGuiCameraRunsWithoutErrors()
+	{
+		TestWorld.Fresh();
+		Host.SceneBuilder = scene =>
+		{
+			Boot.BuildScene(scene);
+			GameObject.Find("GUICamera").name = "OtherCamera";
+		};
+		Host.LoadScene("0_Title");
+		Host.Run(0.5f);
+		Assert.Empty(Host.Exceptions);
+	}
 }
