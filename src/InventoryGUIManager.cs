@@ -182,7 +182,7 @@ public class InventoryGUIManager : MonoBehaviour
             BaseItem.ITEM_TYPE iconItemType = robber.GetComponent<Robber>().GetInfo().GetItemTypeFromIndex(useItemIndex);
             if (iconItemType == itemType)
             {
-                if (gameObject != null && target != icon.GetComponent<UseItem>().GetTarget())
+                if (target != null && target != icon.GetComponent<UseItem>().GetTarget())
                 {
                     continue;
                 }
