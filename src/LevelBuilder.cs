@@ -677,6 +677,7 @@ public class LevelBuilder : EditBlock
 		{
 			// Destroying the Old folder is the point where nodes and actors removed earlier are
 			// really deleted.
+			objects.Remove(oldFolder);
 			DestroyImmediate(oldFolder);
 			oldFolder = null;
 		}
