@@ -389,10 +389,10 @@ public class LevelCursor : EditBlock {
         snappedObject = obj;
 
         if (obj.collider) {
-            // The box centre is in the collider's local space and is assigned here as a world
+            // The box centre is in the collider's local space and is converted here to a world
             // position.
             if (obj.collider.GetType() == typeof(BoxCollider)) {
-                transform.position = ((BoxCollider)obj.collider).center;
+                transform.position = obj.collider.transform.TransformPoint(((BoxCollider)obj.collider).center);
             } else {
                 transform.position = obj.collider.transform.position;
             }
