@@ -36,9 +36,7 @@ public class LevelSelect_ClickLevel : MonoBehaviour
 	public void ResetUnlocks()
 	{
 		
-		// This wipes every saved key, including other levels' progress, and then restores only
-		// this marker's default.
-		PlayerPrefs.DeleteAll();
+		// This restores only this marker's default, leaving other levels' progress alone.
 		PlayerPrefs.SetInt(Level.ToString(), _default_bLevelState);
 		
 	}
