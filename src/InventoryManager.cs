@@ -102,8 +102,8 @@ public class InventoryManager : MonoBehaviour
     {
         DontDestroyOnLoad(gameObject);
 
-        // The first instance becomes the singleton; a later one removes only this component, and
-        // its GameObject stays alive because of the DontDestroyOnLoad call above.
+        // The first instance becomes the singleton; a later one removes its whole GameObject, which
+        // the DontDestroyOnLoad call above would otherwise keep alive.
         if (!m_instance)
         {
             m_instance = this;
@@ -113,7 +113,7 @@ public class InventoryManager : MonoBehaviour
         {
             if (m_instance != this)
             {
-                Destroy(this);
+                Destroy(gameObject);
                 return;
             }
         }

@@ -41,11 +41,10 @@ public class LoadingScreen : MonoBehaviour
 	
 	private void Awake()
 	{
-		// A second copy destroys only this component, not its GameObject, so the duplicate's
-		// children remain in the scene.
+		// A second copy destroys its whole GameObject, so the duplicate's children go with it.
 		if ( m_instance != null && m_instance != this )
 		{
-			Destroy( this );
+			Destroy( gameObject );
 			return;
 		}
 

@@ -61,4 +61,25 @@ public class BootTests
 		Host.Run(0.5f);
 		Assert.Empty(Host.Exceptions);
 	}
+
+	[Fact]
+	public void BackOnTheTitleTheSceneCopiesOfTheLoadingScreenAndInventoryManagerGoWithTheirObjects()
+	{
+		TestWorld.FreshAtTitle();
+		LoadingScreen.Get().LoadLevel("2_Selection");
+		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "2_Selection", 2f));
+		LoadingScreen.Get().LoadLevel("0_Title");
+		Assert.True(Host.RunUntil(() => Application.loadedLevelName == "0_Title", 2f));
+		Host.Run(1.5f);
+		int copies = 0, managers = 0;
+		foreach (Transform t in Object.FindObjectsOfType<Transform>())
+		{
+			if (t.name == "LoadingScreen") copies++;
+			if (t.name == "InventoryManager") managers++;
+		}
+		Assert.Equal(1, copies);
+		Assert.Equal(1, managers);
+		Assert.True(LoadingScreen.Get().IsLoadingScreenHidden());
+		Assert.Empty(Host.Exceptions);
+	}
 }
