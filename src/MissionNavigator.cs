@@ -117,7 +117,7 @@ public class MissionNavigator : MonoBehaviour
     /// <summary>
     /// Links work in both directions. The pick is the neighbour most closely aligned with the input
     /// within m_toleranceAngle; at 45° the dot product must be above about 0.707. The result is
-    /// null when nothing qualifies, and a missing selected or connected child throws.
+    /// null when nothing qualifies, a missing selected child throws, and a link to a missing child is skipped.
     /// </summary>
     private GameObject GetMissionFromDirection(Vector2 direction, string name)
     {
@@ -142,6 +142,10 @@ public class MissionNavigator : MonoBehaviour
             if (connectedName != string.Empty)
             {
                 GameObject connected = GetGameObject(connectedName);
+                if (connected == null)
+                {
+                    continue;
+                }
 
                 Vector2 start = new Vector2(selected.transform.position.x, selected.transform.position.y);
                 Vector2 end = new Vector2(connected.transform.position.x, connected.transform.position.y);

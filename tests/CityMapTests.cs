@@ -418,6 +418,31 @@ public class CityMapTests
 	static string[] PinLooks() { return s_pins.ConvertAll(p => p.renderer.material.name).ToArray(); }
 
 	[Fact]
+	public void TheStickSkipsAMissionLinkThatLeadsIntoAnotherBorough()
+	{
+		Map m = OpenMap(() =>
+		{
+			foreach (Dictionary<string, string> row in CSVReader.ReadCSVFile("TextAssets/Mission_Briefings"))
+				if (row["Location"] == "BROOKLYN") Won(row["LevelName"], 0);
+			MissionManager.Get().SetMissionState("Bronx_Pawnshop", LevelSelection.LevelSelectState.UNLOCKED);
+		});
+		Host.Build(() =>
+		{
+			new GameObject("VirtualController").AddComponent<VirtualController>();
+			m.levels["BROOKLYN"].AddComponent<MissionNavigator>().m_addConnections = new List<MissionNavigator.FakeConnection>();
+		});
+		Tap(m.selectable["BROOKLYN"]);
+		Tap(m.selectable["BROOKLYN"], 2.5f);
+		Tap(Mission("Tutorial_Wheelman_Caltrops"));
+		Assert.Equal("Tutorial_Wheelman_Caltrops", LevelSelection.GetCurrentName());
+		Host.SetAxis("Horizontal", -1f);
+		Host.Run(0.5f);
+		Host.SetAxis("Horizontal", 0f);
+		Assert.Equal("Tutorial_Wheelman_Turbo_2", LevelSelection.GetCurrentName());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void OlderPinMapShowsSavedStatesAndStartsTheLevel()
 	{
 		Start();
