@@ -142,7 +142,7 @@ public class NavPathSaver : MonoBehaviour
                         PopupCreator.CreateBailAccomplice(accomplice.GetInfo(), true);
                         bailPopupCreated = true;   // bailing out one accomplice
                     }
-                    else
+                    else if (!accomplice.GetInfo().IsArrested)
                     {
                         gatheredRobbers.Add(accomplice);
                     }

@@ -481,6 +481,7 @@ public class CrewTests
 		Info(TYPE.LEADER).Arrest();
 		Load("Tutorial_Alarm");
 		Assert.Single(Object.FindObjectsOfType<BailPopupBehavior>());
+		Assert.False(s.robbers[TYPE.HACKER].IsShowing());
 		GameObject popup = TestWorld.Popup();
 		Assert.Equal(string.Format(Str("BAIL_TITLE"), Str("LEADER_NAME")), Txt(popup, "Title"));
 		Tap(popup.transform.Find("SingleButton").gameObject);
