@@ -53,10 +53,12 @@ public class ObstacleBuilding : CNR_Building
 	{
 		base.CNR_Update ();
 
-		if (!blocked && blockTimer > 0) {
+		if ((!blocked || unblockedActor) && blockTimer > 0) {
 			blockTimer -= Time.deltaTime;
 			if (blockTimer <= 0) {
-				Block(curReaction.itemType);
+				unblockedActor = null;
+				if (!blocked)
+					Block(curReaction.itemType);
 			}
 		}
 

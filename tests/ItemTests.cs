@@ -285,6 +285,37 @@ public class ItemTests
 	}
 
 	[Fact]
+	public void ASelfishDoorToolLetsOnlyTheHackerThroughAndLocksAgainAfterItsTime()
+	{
+		ObstacleBuilding obstacle = null;
+		LevelWorld.Extra = () =>
+		{
+			NavNode door = Node("2x2");
+			door.nodeType = NavNode.NodeType.OBSTACLE;
+			door.gameObject.AddComponent<MeshRenderer>();
+			door.targetBuilding = TestWorld.Child(door.gameObject, "Door");
+			obstacle = door.targetBuilding.AddComponent<ObstacleBuilding>();
+			obstacle.itemReactions = new List<ObstacleBuilding.ObstacleReaction> { new ObstacleBuilding.ObstacleReaction {
+				itemType = KIND.TRAVERSAL, robberType = TYPE.HACKER, blockMaterial = TestWorld.NamedMaterial("Locked"), unblockMaterial = TestWorld.NamedMaterial("Open") } };
+			LevelWorld.AddRobber(TYPE.HACKER, "NavNode0x2");
+		};
+		Play(() => { TraversalTool tool = Prefab<TraversalTool>("DoorTool", KIND.TRAVERSAL, 1f, 0f); tool.selfish = true; tool.unblockTime = 2f; },
+			Level, new[] { "R.B.", "..H.", "...." }, new[] { TYPE.HACKER }, "DoorTool", 1);
+		Robber hacker = LevelWorld.Hire(TYPE.HACKER);
+		LevelWorld.Plan();
+		LevelWorld.DrawRoute(Leader, "1x0", "2x0", "2x1");
+		LevelWorld.DrawRoute(hacker, "1x2", "2x2", "3x2");
+		Go();
+		LevelWorld.Tap(Shown(hacker));
+		Assert.True(obstacle.IsRecheable(hacker.gameObject));
+		Assert.False(obstacle.IsRecheable(Leader.gameObject));
+		Assert.True(Host.RunUntil(() => At(hacker, "3x2"), 5f));
+		Host.Run(2.5f);
+		Assert.False(obstacle.IsRecheable(hacker.gameObject));
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void TheAlarmToolShownAtTheAlarmHacksItOffTheBankAndTheHackerGoesOn()
 	{
 		Security_Building alarm = null;
