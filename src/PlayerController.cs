@@ -15,9 +15,15 @@ public class PlayerController : MonoBehaviour
     {
         m_instance = this;
 
-        // Subscribes on every Awake without unsubscribing.
+        // Subscribes on every Awake; unsubscribed in OnDestroy.
         GameManager.m_onStart0 += OnStart0;
         GameManager.m_onResume0 += OnResume0;
+    }
+
+    private void OnDestroy()
+    {
+        GameManager.m_onStart0 -= OnStart0;
+        GameManager.m_onResume0 -= OnResume0;
     }
 
     private void OnStart0()
