@@ -888,8 +888,8 @@ public class Robber : Navigator
 
     public void SetExtraPath(bool active, LineStyle style,Robber wheelman)
     {
-        // This expects NavNodeList to hold at least one node; an empty path would fail here.
-        NavNode last = NavNodeList[NavNodeList.Count-1];
+        // The last node is only used when activating, which always follows adding a node; an empty path gives null.
+        NavNode last = NavNodeList.Count > 0 ? NavNodeList[NavNodeList.Count-1] : null;
         if (active)
         {
             // A wheelman that is hidden or already carrying someone rejects a second rider, which

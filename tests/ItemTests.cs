@@ -231,6 +231,20 @@ public class ItemTests
 	}
 
 	[Fact]
+	public void ADragFromANodeOffTheRouteClearsARouteEndingAtTheWheelman()
+	{
+		Play(Turbo, "Tutorial_Wheelman_Turbo", new[] { "RW..", "...B", "...H" }, new[] { TYPE.WHEEL_MAN }, "Turbo", 2);
+		Robber wheelman = Robber(TYPE.WHEEL_MAN);
+		LevelWorld.Plan();
+		LevelWorld.DrawRoute(Leader, "1x0");
+		Assert.Same(Leader, wheelman.GetMyRide());
+		Leader.StartNewDrag(Node("3x2"));
+		Assert.Null(wheelman.GetMyRide());
+		Assert.Empty(Leader.NavNodeList);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void ASwipeAlongTheLeadersWaySprintsOneAgainstItSneaksAndEachEndsBackAtHisSpeed()
 	{
 		Play(SneakSprint, Level, new[] { "R...B", "....H" }, new TYPE[0], "SneakSprint", 2);
