@@ -215,9 +215,9 @@ public class RobberInfo
 	{
 		for(int i = 0; i < m_items.Count; ++ i)
 		{
-			// Compares the Unity object name, not BaseItem.Name, and does not check slot state
-			// first.
-			if(m_items[i].m_item.GetBaseItem() && m_items[i].m_item.GetBaseItem().name == itemName)
+			// Compares the Unity object name, not BaseItem.Name, and skips slots that are not
+			// FILLED.
+			if(m_items[i].m_slotState == ItemSlot.SLOT_STATE.FILLED && m_items[i].m_item.GetBaseItem() && m_items[i].m_item.GetBaseItem().name == itemName)
 			{
 				return GetItemCountWithFree(i);
 			}
@@ -401,7 +401,7 @@ public class RobberInfo
 			break;
 		case "WallExplosive":
 			// Only WallExplosive reads the target, which can be null when no target was set.
-			ObstacleBuilding currObstacle = itemTarget.GetComponent<ObstacleBuilding>();
+			ObstacleBuilding currObstacle = itemTarget ? itemTarget.GetComponent<ObstacleBuilding>() : null;
 			if( currObstacle != null )
 			{
 				if( currObstacle.blockerObstacle )

@@ -530,6 +530,18 @@ public class ItemTests
 	}
 
 	[Fact]
+	public void TheCountByNameSkipsAnEmptySlotBeforeTheItem()
+	{
+		TestWorld.FreshAtTitle();
+		Host.Build(() => TestWorld.RegisterItemPrefab("SneakSprint"));
+		RobberInfo leader = InventoryManager.Get().GetRobberInfo(TYPE.LEADER);
+		leader.EnsureSlotAvailable(0);
+		leader.EnsureSlotAvailable(1);
+		leader.ForceReplaceItem(1, "SneakSprint", 3);
+		Assert.Equal(3, leader.GetItemCountWithFree("SneakSprint"));
+	}
+
+	[Fact]
 	public void ACopsLookSlowsTimeForTwoSecondsThenItRunsAtNormalSpeedAgainUnused()
 	{
 		LevelWorld.Extra = () => CopComing(TYPE.DEMOLITION);
