@@ -101,8 +101,8 @@ public class RobberSelect : MonoBehaviour {
 				InventoryManager.Get().GiveRobberInformation();
 				infoSet = true;
 			}	
-			// GetOwner() is dereferenced before the null owner check that follows it.
-			if(m_robberInfo.GetOwner().GetComponent<Robber>().IsAccomplice && 
+			// A robber without an owner is treated as an accomplice here.
+			if((m_robberInfo.GetOwner() == null || m_robberInfo.GetOwner().GetComponent<Robber>().IsAccomplice) && 
 			    ((Application.loadedLevelName != "2_Selection" && m_robberInfo.GetOwner() == null) || m_robberInfo.IsUnlocked() == false) )
 			{
 				m_backGround.renderer.material.color = lockedColor;

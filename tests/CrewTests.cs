@@ -287,6 +287,23 @@ public class CrewTests
 	}
 
 	[Fact]
+	public void AMissionWithoutADemolitionManStillFillsTheWholeLineup()
+	{
+		Start(150);
+		Host.SceneBuilder = scene =>
+		{
+			BuildScene(scene);
+			if (scene == "Generic_Cop_FollowPath") Object.DestroyImmediate(s.robbers[TYPE.DEMOLITION].gameObject);
+		};
+		Load("Generic_Cop_FollowPath");
+		Tap(s.crewTab);
+		Assert.Equal(Str("LOCKED_ACCOMPLICE"), Txt(s.slots[TYPE.DEMOLITION], "Name"));
+		Assert.Equal(Str("HACKER_NAME"), Txt(s.slots[TYPE.HACKER], "Name"));
+		Assert.False(s.slots[TYPE.DEMOLITION].collider.enabled);
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void HireNeedsItsCostAndARequiredHackerCannotBeFired()
 	{
 		Start(99);
