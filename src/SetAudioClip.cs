@@ -48,7 +48,7 @@ public class SetAudioClip : Action {
 				changeTimer = changeDuration;
 			}
 			// Volume fades back linearly; with 0.2 to 1 over 2 s, it is 0.6 after 1 s.
-			audio.volume = Mathf.Lerp(changedVolume, originalVolume, changeTimer / changeDuration);
+			audio.volume = Mathf.Lerp(changedVolume, originalVolume, changeDuration > 0 ? changeTimer / changeDuration : 1f);
 		}
     }
 	
