@@ -68,7 +68,7 @@ public class SuccessBehavior : MonoBehaviour
 
             m_startTime = Time.timeSinceLevelLoad;
 
-            int currentCP = 0;
+            int currentCP = MissionManager.Get().DidCompleteCallingCardGoal(Application.loadedLevelName) ? 1 : 0;
 
             switch (m_successState)
             {
