@@ -110,8 +110,8 @@ public class SuccessScreen : MonoBehaviour
         {
             UpdateStages();
 
-            // moveOn is false during FINAL_SUM and becomes true again once the sum is done, which
-            // holds the stage from advancing.
+            // moveOn is false during FINAL_SUM and the GIVE_MONEY fly-up, and becomes true again
+            // once each is done, which holds the stage from advancing.
             if (moveOn)
             {
                 stepTimer += deltaTime;
@@ -406,6 +406,7 @@ public class SuccessScreen : MonoBehaviour
 
         if (!bucksLT.started)
         {
+            moveOn = false;
             bucksLT.StartAction(name);
             GameManager.PlaySound(sndFlyUp);
         }

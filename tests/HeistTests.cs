@@ -307,6 +307,17 @@ public class HeistTests
 	}
 
 	[Fact]
+	public void AShortStepWaitStillCreditsTheSum()
+	{
+		LevelWorld.Extra = () => LevelWorld.Summary.GetComponent<SuccessScreen>().stepWait = 0.2f;
+		LevelWorld.Heist();
+		LevelWorld.Plan();
+		Succeed(NoDiamond);
+		Assert.Equal(20, InventoryManager.Get().GetFatBucks());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void AWinSendsOnlyTheAchievementsItEarnsAndABoroughsLastJobDoneSendsItsCompletion()
 	{
 		LevelWorld.Heist();
