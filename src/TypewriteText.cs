@@ -81,8 +81,9 @@ public class TypewriteText : MonoBehaviour
 		timer += Time.deltaTime;
 		
 		// With duration 0.5 and 10 characters, 0.25 seconds in reveals 5 characters; a zero
-		// duration or an empty string makes this division and cast yield no usable count.
-		int currentTallyID = (int)((timer / duration) * textString.Length);
+		// duration makes this division and cast yield no usable count, and an empty string goes
+		// straight to one step past its length.
+		int currentTallyID = textString.Length == 0 ? 1 : (int)((timer / duration) * textString.Length);
 
         if (currentTallyID > oldTallyID)
 		{

@@ -691,6 +691,21 @@ public class ActionTests
 		Assert.False(badge.renderer.enabled);
 		Assert.Empty(Host.Exceptions);
 	}
+
+	[Fact]
+	public void AnEmptyTypewriterLineIsDoneAtOnce()
+	{
+		TestWorld.Fresh();
+		Host.Build(() => TestWorld.RegisterSoundPrefab("sx_complete_text", 0.5f));
+		TestWorld.Title();
+		TypewriteText typewriter = null;
+		Host.Build(() => typewriter = TestWorld.GuiText("Line", null).gameObject.AddComponent<TypewriteText>());
+		Host.Run(0.2f);
+		typewriter.SetText("");
+		Host.Run(0.5f);
+		Assert.True(typewriter.IsDone());
+		Assert.Empty(Host.Exceptions);
+	}
 }
 
 // A scene object's script that records the messages it receives.
