@@ -16,7 +16,7 @@ public class Wait : Action
         if(m_globalWait == false)
         {
             m_globalWait = true;
-            m_globalActiveTime = Time.timeSinceLevelLoad + m_waitTime;
+            m_globalActiveTime = Time.time + m_waitTime;
             m_action.StartAction(this);
         }
     }
@@ -26,7 +26,7 @@ public class Wait : Action
         if (m_globalWait == true)
         {
             // Every instance's Update can clear the shared flag once the time has passed.
-            if (m_globalActiveTime < Time.timeSinceLevelLoad)
+            if (m_globalActiveTime < Time.time)
             {
                 m_globalWait = false;
             }

@@ -128,6 +128,31 @@ public class ActionTests
 	}
 
 	[Fact]
+	public void AWaitLeftRunningByALevelReloadDoesNotBlockTheNextLevelsWaits()
+	{
+		TestWorld.FreshAtTitle();
+		GameObject x = null;
+		Wait wait = null;
+		System.Action<string> scenes = Host.SceneBuilder;
+		Host.SceneBuilder = s =>
+		{
+			scenes(s);
+			if (s != "2_Selection") return;
+			x = Hidden("X");
+			GameObject waits = TestWorld.GuiElement("Waits");
+			wait = Add<Wait>(waits, a => { a.m_waitTime = 1f; a.m_action = Show(waits, x); });
+		};
+		Host.LoadScene("2_Selection");
+		Host.Run(30f);
+		Start(wait);
+		Assert.True(x.activeSelf);
+		Host.LoadScene("2_Selection");
+		Host.Run(2f);
+		Start(wait);
+		Assert.True(x.activeSelf);
+	}
+
+	[Fact]
 	public void MaxCountFiresFromTheMaxCountthBeginOnward()
 	{
 		TestWorld.FreshAtTitle();
