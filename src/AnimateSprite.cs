@@ -95,7 +95,7 @@ public class AnimateSprite : MonoBehaviour {
 	}
 	
 	public void SetNextFrame() {
-		m_animIndex = (int)((m_animIndex + 1) % m_atlasSheet.GetAnimLength());
+		m_animIndex = (m_animIndex + 1) % m_atlasSheet.GetAnimLength();
 		SetIndex(m_animIndex);
 	}
 	private void SetIndex(int index) {

@@ -164,7 +164,7 @@ public class InventoryManager : MonoBehaviour
         // Before we got rid of these, we should save off the data.
         foreach (KeyValuePair<RobberInfo.ACCOMPLICE_TYPE, RobberInfo> info in m_currentRobberInfo)
         {
-            RobberInfo currInfo = info.Value as RobberInfo;
+            RobberInfo currInfo = info.Value;
 
             // Every slot index is written, including empty and locked ones, with whatever name and
             // count RobberInfo gives for them.

@@ -709,7 +709,7 @@ public class RobberInfo
 				Panel panel = panelPrefab.GetComponent<Panel>();				
 				if(panel!=null)
 				{				
-					SetMissionContent ss = ((Component)panel).gameObject.GetComponentInChildren<SetMissionContent>();
+					SetMissionContent ss = panel.gameObject.GetComponentInChildren<SetMissionContent>();
 					if(ss!=null)
 						ss.SetAccomplices();					
 				}

@@ -357,20 +357,20 @@ public class StoreItemSelection : MonoBehaviour
         m_itemName.text = StringTranslator.GetString(itemName);
         m_itemIcon.renderer.material.mainTexture = icon;
 
-        FontBoundingBox boundingBox = (m_itemInfo.gameObject as GameObject).GetComponent<FontBoundingBox>();
+        FontBoundingBox boundingBox = m_itemInfo.gameObject.GetComponent<FontBoundingBox>();
 
         if (boundingBox != null)
         {
             boundingBox.UpdateFont();
         }
 
-        boundingBox = (m_itemName.gameObject as GameObject).GetComponent<FontBoundingBox>();
+        boundingBox = m_itemName.gameObject.GetComponent<FontBoundingBox>();
 
         // The first time through, a FontBoundingBox of 6 by 1.8 is added so the item name fits the
         // slot. After that the existing box is just refreshed.
         if (boundingBox == null)
         {
-            FontBoundingBox boundingBoxAdded = (m_itemName.gameObject as GameObject).AddComponent<FontBoundingBox>();
+            FontBoundingBox boundingBoxAdded = m_itemName.gameObject.AddComponent<FontBoundingBox>();
 
             if (boundingBoxAdded != null)
             {
