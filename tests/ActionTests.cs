@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 12: the scene action graph, audio and the visual helpers, run through the engine's messages and
+// The scene action graph, audio and the visual helpers, run through the engine's messages and
 // Action.StartAction on objects built as a scene would hold them.
 public class ActionTests
 {

@@ -1,4 +1,4 @@
-// Crew jobs (issue 5): browse, hire and fire accomplices in the crew panel, equip their items, jail and bail.
+// Crew jobs: browse, hire and fire accomplices in the crew panel, equip their items, jail and bail.
 // The scenes are built here as the engine would load them: 2_Selection holds the borough map (BoroughSelect,
 // which reads TextAssets/Borough_Information), a mission scene holds the robbers, a cop, the panels (briefing,
 // store, crew) under a PanelManager, and the crew panel's own parts with their inspector fields set.

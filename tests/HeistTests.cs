@@ -1,4 +1,4 @@
-// Issue 8, running the heist and ending the level: robbers move, cops and alarms react, the success and failure
+// Running the heist and ending the level: robbers move, cops and alarms react, the success and failure
 // screens. The level is LevelWorld's heist scene (LevelWorld.Heist: the leader, a demolition accomplice to hire, a
 // diamond, a bank with its alarm building, a patrolling cop, the hideout, and the end-of-level screens).
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Issue 9, using items during the heist: an item shown on a robber (a building reached, a cop's look) is used by
+// Using items during the heist: an item shown on a robber (a building reached, a cop's look) is used by
 // tapping its icon or by a swipe on the robber; its prefab (registered here under Prefabs/Items/<name>, as the
 // engine's asset) is made at the target and does its work. The level is LevelWorld's scene with the parts the
 // items need (the bank's disk, the hideout, the icon prefab of InventoryGUIManager, robbers' swipes).

@@ -349,7 +349,7 @@ public static class LevelWorld
 		return points;
 	}
 
-	// ---- the heist level (issue 8: running the heist and ending the level)
+	// ---- the heist level (running the heist and ending the level)
 	//   Heist(fresh)  a fresh program (or, fresh false, its next start keeping the save), with the sound and item
 	//                 assets the end screens use, that went through the borough map (2_Selection: BROOKLYN, so jail
 	//                 and bail know their borough; the briefing's hint items set) to HeistLevel with HeistRows and

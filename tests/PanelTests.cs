@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 10: panels and back key, pause menu and settings, notifications and popups, tutorial, cinematics,
+// Panels and back key, pause menu and settings, notifications and popups, tutorial, cinematics,
 // achievements and ads, gamepad navigation. Each test builds what the scene would hold and plays it.
 public class PanelTests
 {

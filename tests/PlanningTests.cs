@@ -1,4 +1,4 @@
-// Issue 7, planning the heist: drawing robbers' routes over the node map, revealing the best route, and the
+// Planning the heist: drawing robbers' routes over the node map, revealing the best route, and the
 // plan camera. The level is LevelWorld's small scene (3x2 nodes: leader at 0x0, bank at 2x0, hideout at 2x1).
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 3: save, load, reset progress and change language, driven through the objects the title and city map
+// Save, load, reset progress and change language, driven through the objects the title and city map
 // scenes hold (pause menu with its reset popup and language menu, borough content, translated labels).
 using System.Collections.Generic;
 using System.IO;

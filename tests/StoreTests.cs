@@ -1,4 +1,4 @@
-// Store (issue 6): browse categories and pages, buy with fat bucks, in-app purchases against the billing stand-in.
+// Store: browse categories and pages, buy with fat bucks, in-app purchases against the billing stand-in.
 // The selection scene is built here with the store panel as a scene would hold it: the panel and its tab, the
 // store with its display (rows of slots, page dots, page arrows, back button), the buy prompt prefab and a menu.
 using System.Collections.Generic;
