@@ -34,7 +34,7 @@ public class ActionTests
 	}
 	static AudioSource Source(string name) { return GameManager.Instance.m_audioMng.GetAudioSource(name); }
 
-	// ---- 1. the action graph
+	// ---- the action graph
 	[Fact]
 	public void TapRunsAChainThatOpensThePanelHidesTheArtAndTellsThePanel()
 	{
@@ -511,7 +511,7 @@ public class ActionTests
 		Assert.True(Host.QuitRequested);
 	}
 
-	// ---- 2. audio
+	// ---- audio
 	static void RegisterSounds()
 	{
 		Host.Build(() =>
@@ -604,7 +604,7 @@ public class ActionTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- 3. visual helpers
+	// ---- visual helpers
 	static Material Mat(GameObject go) { return go.renderer.material; }
 
 	[Fact]

@@ -242,7 +242,7 @@ public class CrewTests
 		Tap(s.slots[type]);
 	}
 
-	// ---- 1. browse, hire and fire
+	// ---- browse, hire and fire
 	[Fact]
 	public void BrowseTheCrewThenHireAndFireTheHacker()
 	{
@@ -327,7 +327,7 @@ public class CrewTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- 2. equip items
+	// ---- equip items
 	[Fact]
 	public void ASlotOpensTheBuyPromptAndAChosenItemGoesIntoItsSlot()
 	{
@@ -371,7 +371,7 @@ public class CrewTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- 3. jail and bail
+	// ---- jail and bail
 	static JSONNode Saved(string name)
 	{
 		JSONArray robbers = TestWorld.SavedData()["AllRobberInfo"].AsArray;

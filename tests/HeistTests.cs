@@ -85,7 +85,7 @@ public class HeistTests
 	// the saved record's first int: this level (8th of the build list) has its low 4 bits, the 7 before it the rest
 	static int FailRecord() { return TestWorld.SavedData()["LevelFailRecord"][0].AsInt; }
 
-	// ---- 1. running the heist
+	// ---- running the heist
 	[Fact]
 	public void GoSendsTheCrewOffTheLeaderTakesTheDiamondRobsTheBankTripsTheAlarmAndBringsTheLootHome()
 	{
@@ -214,7 +214,7 @@ public class HeistTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- 2. cops
+	// ---- cops
 	[Fact]
 	public void ThePatrolCopHoldsACaughtAccompliceAWhileAndCatchingTheLeaderBustsTheLevel()
 	{
@@ -255,7 +255,7 @@ public class HeistTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- 3. the end of the level
+	// ---- the end of the level
 	[Fact]
 	public void SuccessCountsTheCashAndDiamondsShowsAndSavesTheRewardsAndNextLoadsTheRewardMission()
 	{

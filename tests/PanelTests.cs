@@ -110,7 +110,7 @@ public class PanelTests
 	}
 	static bool Open(string panel) { return PanelManager.IsPanelOpen(panel) && s_panels[panel].transform.position.x == 0f; }
 
-	// ---- 1. tabs and back key
+	// ---- tabs and back key
 	[Fact]
 	public void FirstVisitShowsTheBriefingAndClosingItStartsThePlanThenTabsSwitchPanels()
 	{
@@ -139,7 +139,7 @@ public class PanelTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- 2. pause menu
+	// ---- pause menu
 	static string[] Labels(List<GameObject> buttons) { return buttons.Where(b => b.activeSelf).Select(Label).ToArray(); }
 	static string Msg() { return TestWorld.Text(TestWorld.Popup(), "Message"); }
 	static void Answer(string button)
@@ -358,7 +358,7 @@ public class PanelTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- 4. tutorial
+	// ---- tutorial
 	static TutorialTip Tip(string name, string text, string learn, params GameObject[] focus)
 	{
 		GameObject tip = TestWorld.GuiElement(name, s_tutorial.gameObject, 0, 2);
@@ -452,7 +452,7 @@ public class PanelTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- 3. notifications and popups
+	// ---- notifications and popups
 	static GameObject Notice(string name)
 	{
 		GameObject n = TestWorld.GuiElement(name);
@@ -500,7 +500,7 @@ public class PanelTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- 5. cinematics
+	// ---- cinematics
 	static TypewriteText s_typewriter;
 	static string Line() { return s_typewriter.GetComponent<TextMesh>().text; }
 	static void Click() { Host.MouseDown(Vector3.zero); Host.MouseUp(Vector3.zero); }
@@ -559,7 +559,7 @@ public class PanelTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- 7. gamepad
+	// ---- gamepad
 	static void Stick(float y)
 	{
 		Host.SetAxis("RightVertical", y);
@@ -587,7 +587,7 @@ public class PanelTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- 6. achievements, ads and analytics
+	// ---- achievements, ads and analytics
 	const string Flurry = "FlurryPlugin.FlurryPlugin";
 	static Dictionary<string, GameObject> AdScene(string level)
 	{

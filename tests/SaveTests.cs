@@ -178,7 +178,7 @@ public class SaveTests
 		return shown == StringTranslator.GetString("SELECT_MIDDLE_TEXT") ? "Middle" : "Right";
 	}
 
-	// ---- job 1
+	// ---- save and load
 	[Fact]
 	public void ProgressSavedComesBackOnTheNextStart()
 	{
@@ -208,7 +208,7 @@ public class SaveTests
 		Assert.Equal("Langue", StringTranslator.GetString("LANGUAGE"));
 	}
 
-	// ---- job 2
+	// ---- reset progress
 	[Fact]
 	public void ResetGameFromThePauseMenuWithItsCodeWipesProgressAndGoesToTheTitle()
 	{
@@ -237,7 +237,7 @@ public class SaveTests
 		AssertFirstRun();
 	}
 
-	// ---- job 3
+	// ---- change language
 	[Fact]
 	public void LanguageMenuRetranslatesTheScreenAndTheChoiceIsSaved()
 	{

@@ -193,7 +193,7 @@ public class StoreTests
 	static int Count(string item) { return Store.GetItemWithName(item).count; }
 	static string S(string key) { return StringTranslator.GetString(key); }
 
-	// ---- job 1: browse
+	// ---- browse
 	[Fact]
 	public void BrowseCategoriesPagesAndBack()
 	{
@@ -265,7 +265,7 @@ public class StoreTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- job 2: buy with fat bucks
+	// ---- buy with fat bucks
 	[Fact]
 	public void BuyAnItemWithFatBucks()
 	{
@@ -403,7 +403,7 @@ public class StoreTests
 		Assert.Empty(Host.Exceptions);
 	}
 
-	// ---- job 3: in-app purchases
+	// ---- in-app purchases
 	[Fact]
 	public void AnUnpaidPurchaseShowsProgressThenFailureAndDeliversNothing()
 	{
