@@ -551,9 +551,9 @@ public class ItemTests
 		LevelWorld.DrawRoute(Leader, "1x0", "2x0", "2x1");
 		Go();
 		Shown(demolition);
-		Assert.Equal(0.2f, Time.timeScale);
+		Assert.Equal(global::Robber.SlowMoSlowDown, Time.timeScale);
 		Host.Run(1.8f);
-		Assert.Equal(0.2f, Time.timeScale);
+		Assert.Equal(global::Robber.SlowMoSlowDown, Time.timeScale);
 		Host.Run(0.3f);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(Icons(demolition)[0].activeSelf);

@@ -326,7 +326,7 @@ public class PanelTests
 		Dictionary<string, GameObject> hud = new Dictionary<string, GameObject>();
 		Open(Level, () =>
 		{
-			Cam("Main Camera", 0).tag = "MainCamera";
+			Cam("Main Camera", DefaultLayer).tag = "MainCamera";
 			GameObject gamePlay = TestWorld.SceneObject("GamePlay", null, 0, 0, 0, DefaultLayer);
 			gamePlay.tag = "MGMT";
 			gamePlay.AddComponent<CNR_GameManager>();

@@ -97,7 +97,7 @@ public class SaveTests
 		reset.m_title = Label("Title", popup.transform, "RESET_GAME_TITLE");
 		reset.m_message = Label("Message", popup.transform, "RESET_GAME_MESSAGE");
 		string[] names = { "Left", "Middle", "Right" };
-		for (int i = 0; i < 3; i++)
+		for (int i = 0; i < names.Length; i++)
 		{
 			GameObject b = Gui(names[i], popup.transform, 2f + 2f * i, -3f);
 			b.AddComponent<MeshRenderer>();

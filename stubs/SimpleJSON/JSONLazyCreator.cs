@@ -92,12 +92,12 @@ namespace SimpleJSON
 
 		public override JSONArray AsArray
 		{
-			get { return Set(new JSONArray()) as JSONArray; }
+			get { return Set(new JSONArray()); }
 		}
 
 		public override JSONClass AsObject
 		{
-			get { return Set(new JSONClass()) as JSONClass; }
+			get { return Set(new JSONClass()); }
 		}
 
 		internal override void WriteText(StringBuilder sb)
