@@ -269,7 +269,7 @@ public class AccompliceTabInfo : Action
 				//save event
 				if(AdManager.Apmetrix != null)
 				{
-					AdManager.Apmetrix.logEvent(2, new string[]{EventEnums.ACCOMPLICE.ACCOMPLICE_BAIL.ToString(),
+					AdManager.Apmetrix.logEvent(EventType.CUSTOM, new string[]{EventEnums.ACCOMPLICE.ACCOMPLICE_BAIL.ToString(),
 																Application.loadedLevelName,
 																string.Empty,
 																string.Empty,
@@ -325,7 +325,7 @@ public class AccompliceTabInfo : Action
 			//save event
 			if(AdManager.Apmetrix != null)
 			{
-				AdManager.Apmetrix.logEvent(2, new string[]{EventEnums.ACCOMPLICE.ACCOMPLICE_HIRE.ToString(),
+				AdManager.Apmetrix.logEvent(EventType.CUSTOM, new string[]{EventEnums.ACCOMPLICE.ACCOMPLICE_HIRE.ToString(),
 															Application.loadedLevelName,
 															string.Empty,
 															string.Empty,
@@ -371,7 +371,7 @@ public class AccompliceTabInfo : Action
 			//save event
 			if(AdManager.Apmetrix != null)
 			{
-				AdManager.Apmetrix.logEvent(2, new string[]{EventEnums.ACCOMPLICE.ACCOMPLICE_FIRE.ToString(),
+				AdManager.Apmetrix.logEvent(EventType.CUSTOM, new string[]{EventEnums.ACCOMPLICE.ACCOMPLICE_FIRE.ToString(),
 															Application.loadedLevelName,
 															string.Empty,
 															string.Empty,

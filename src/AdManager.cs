@@ -132,7 +132,7 @@ public class AdManager : MonoBehaviour
     {
         if (instance != null)
         {
-			instance.logEvent(2, new string[]{
+			instance.logEvent(EventType.CUSTOM, new string[]{
         		"Application Quit",
         		Time.realtimeSinceStartup.ToString()
 			});
@@ -179,7 +179,7 @@ public class AdManager : MonoBehaviour
         // set whenever this branch runs.
         if (Apmetrix != null)
 		{
-			mApmetrix.logEvent(2, new string[]{ 
+			mApmetrix.logEvent(EventType.CUSTOM, new string[]{ 
 					"Application Quit",
 					Application.loadedLevelName, 
 					(Time.realtimeSinceStartup).ToString(), 

@@ -129,7 +129,7 @@ public class BuyPrompt : MonoBehaviour
 
 			if(AdManager.Apmetrix != null)
 		    {
-				AdManager.Apmetrix.logEvent(2, 
+				AdManager.Apmetrix.logEvent(EventType.CUSTOM, 
 				new string[]{ 	EventEnums.ITEM_EVENT.ITEM_BUY.ToString(), 
 					Application.loadedLevelName, 
 					EventEnums.CURRENCY_TYPE.CURRENCY_INGAME.ToString(), 

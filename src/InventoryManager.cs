@@ -441,7 +441,7 @@ public class InventoryManager : MonoBehaviour
         if (AdManager.Apmetrix != null)
         {
             // The analytics event carries 11 positional fields; keep the indices as listed.
-            AdManager.Apmetrix.logEvent(2, new string[] { EventEnums.FATBUCKS_EVENT.FATBUCKS_ADD.ToString(),                // 0. Event Name
+            AdManager.Apmetrix.logEvent(EventType.CUSTOM, new string[] { EventEnums.FATBUCKS_EVENT.FATBUCKS_ADD.ToString(),                // 0. Event Name
                                                           Application.loadedLevelName,                                       // 1. Mission Name
                                                           "#" + amount.ToString(),                                           // 2. Amount of Fatbucks given
                                                           string.Empty,                                                      // 3. 
@@ -468,7 +468,7 @@ public class InventoryManager : MonoBehaviour
         // Don't mess up my DB!
         if (AdManager.Apmetrix != null)
         {
-            AdManager.Apmetrix.logEvent(2, new string[] { EventEnums.FATBUCKS_EVENT.FATBUCKS_REMOVE.ToString(),                // 0. Event Name
+            AdManager.Apmetrix.logEvent(EventType.CUSTOM, new string[] { EventEnums.FATBUCKS_EVENT.FATBUCKS_REMOVE.ToString(),                // 0. Event Name
                                                           Application.loadedLevelName,                                       // 1. Mission Name
                                                           "#" + amount.ToString(),                                           // 2. Amount of Fatbucks given
                                                           string.Empty,                                                      // 3. 

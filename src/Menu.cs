@@ -339,7 +339,7 @@ public class Menu : MonoBehaviour
 			{
 				// The failure count is read through ResetTimesLevelFailed, which is then called
 				// again below.
-				AdManager.Apmetrix.logEvent(2, 
+				AdManager.Apmetrix.logEvent(EventType.CUSTOM, 
 				                            new string[] { EventEnums.LEVEL_EVENT.LEVEL_QUIT.ToString(),
 					Application.loadedLevelName, 
 					"#"+CNR_GameManager.ResetTimesLevelFailed().ToString(),

@@ -159,14 +159,14 @@ public class PanelManager : MonoBehaviour
 				}
 				if (AdManager.Apmetrix != null)
 				{
-					AdManager.Apmetrix.logEvent(2, new string[] { "Looked at briefing screen", Application.loadedLevelName, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, LevelManager.GetLoadedLevelIndex(), StringTranslator.GetString(MissionManager.Get().GetJobName(Application.loadedLevelName)), SystemInfo.deviceUniqueIdentifier });
+					AdManager.Apmetrix.logEvent(EventType.CUSTOM, new string[] { "Looked at briefing screen", Application.loadedLevelName, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, LevelManager.GetLoadedLevelIndex(), StringTranslator.GetString(MissionManager.Get().GetJobName(Application.loadedLevelName)), SystemInfo.deviceUniqueIdentifier });
 				}
 			}
 			else if (newPanel.name == "StorePanel")
 			{
 				if (AdManager.Apmetrix != null)
 				{
-					AdManager.Apmetrix.logEvent(2, new string[] { "Looked at store", Application.loadedLevelName, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, LevelManager.GetLoadedLevelIndex(), StringTranslator.GetString(MissionManager.Get().GetJobName(Application.loadedLevelName)), SystemInfo.deviceUniqueIdentifier });
+					AdManager.Apmetrix.logEvent(EventType.CUSTOM, new string[] { "Looked at store", Application.loadedLevelName, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, LevelManager.GetLoadedLevelIndex(), StringTranslator.GetString(MissionManager.Get().GetJobName(Application.loadedLevelName)), SystemInfo.deviceUniqueIdentifier });
 				}
 			}
 		}

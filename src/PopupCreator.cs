@@ -263,7 +263,7 @@ public static class PopupCreator
 
 			if (AdManager.Apmetrix != null)
 			{
-				AdManager.Apmetrix.logEvent(2, new string[]{EventEnums.ACCOMPLICE.ACCOMPLICE_BAIL.ToString(),
+				AdManager.Apmetrix.logEvent(EventType.CUSTOM, new string[]{EventEnums.ACCOMPLICE.ACCOMPLICE_BAIL.ToString(),
 															Application.loadedLevelName,
 															string.Empty,
 															string.Empty,
