@@ -59,7 +59,7 @@ public class AudioManager : MonoBehaviour {
 		OnLoad();
 	}
 
-	// MonoBehavoir
+	// MonoBehaviour
 
 	void Update()
 	{
@@ -112,7 +112,6 @@ public class AudioManager : MonoBehaviour {
 	// Load / save event for the music and sfx mute settings
 	private void Load(JSONNode node)
 	{
-		JSONNode missionInfo = new JSONClass();
 		bool muted = false;
 		if(node["MuteMusic"] != null)
 		{
@@ -132,11 +131,11 @@ public class AudioManager : MonoBehaviour {
 
 	private JSONNode Save()
 	{
-		JSONNode test = new JSONClass();
+		JSONNode settings = new JSONClass();
 		// Key names must match those read in Load.
-		test["MuteMusic"].AsBool = muteMusic;
-		test["MuteSFX"].AsBool = muteSFX;
-		return test;
+		settings["MuteMusic"].AsBool = muteMusic;
+		settings["MuteSFX"].AsBool = muteSFX;
+		return settings;
 	}
 
 	/// <summary>

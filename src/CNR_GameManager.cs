@@ -1063,7 +1063,7 @@ public class CNR_GameManager : MonoBehaviour {
 		}
 		
 		// References are cached once at start so later calls avoid a scene-wide search.
-		if(gameObject.GetComponent<CNR_InputManager>())    // grab refs. to input and cam managers at start so I don't have to use slow BroadCastMessage!!!
+		if(gameObject.GetComponent<CNR_InputManager>())    // grab refs. to input and cam managers at start so I don't have to use slow BroadcastMessage!!!
 		{
 			inputManager = gameObject.GetComponent<CNR_InputManager>();
 		}

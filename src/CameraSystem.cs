@@ -1118,15 +1118,15 @@ public class CameraSystem : MonoBehaviour
         // Give some padding so that the ground doesn't touch edges of screen
         float extent = m_ground.collider.bounds.extents.magnitude * m_padding;
 
-        // Despite the name this is the tangent of half the field of view, converted from
-        // degrees to the radians that Tan takes.
-        float fovRad = Mathf.Tan(fov * Mathf.Deg2Rad);
+        // The tangent of half the field of view, converted from degrees to the radians that Tan
+        // takes.
+        float tanHalfFov = Mathf.Tan(fov * Mathf.Deg2Rad);
 
         // Tan(theta) = opposite/adjacent
-        // fovRad = extent/distance
-        // distance = extent/fovRad
+        // tanHalfFov = extent/distance
+        // distance = extent/tanHalfFov
         Vector3 newFarZoomPos = Vector3.zero;
-        newFarZoomPos.y = extent / fovRad;
+        newFarZoomPos.y = extent / tanHalfFov;
 
         transform.position = m_ground.collider.bounds.center;
 

@@ -56,11 +56,11 @@ public class CrewLineUp : MonoBehaviour
 	
 	private RobberInfo GetRobberWithType(List<RobberInfo> robbers, RobberInfo.ACCOMPLICE_TYPE type)
 	{
-		foreach (RobberInfo locale in robbers)
+		foreach (RobberInfo robber in robbers)
 		{
-			if (locale.m_accompliceType == type)
+			if (robber.m_accompliceType == type)
 			{
-				return locale;
+				return robber;
 			}
 		}
 		return null;

@@ -237,9 +237,9 @@ public class Detector : CNR_Object {
 				// This is the sum of the absolute x and z differences, not a squared length: dx 3
 				// and dz 4 give 7. Ties go to a robber carrying payload, and the result is null
 				// when no robber is reachable.
-				float distSquared = Mathf.Abs(robberPos.x - selfPos.x) + Mathf.Abs(robberPos.z - selfPos.z);
-				if (distSquared < closestDistance || distSquared == closestDistance && robber.GetHasPayload()) {
-					closestDistance = distSquared;
+				float distance = Mathf.Abs(robberPos.x - selfPos.x) + Mathf.Abs(robberPos.z - selfPos.z);
+				if (distance < closestDistance || distance == closestDistance && robber.GetHasPayload()) {
+					closestDistance = distance;
 					closest = robber;
 				}
 			}
