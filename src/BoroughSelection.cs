@@ -132,8 +132,7 @@ public class BoroughSelection : Action
         else
         {
             int diamondsAcquired = 0;
-            BoroughSelect foo = boroughContent.GetComponent<BoroughSelect>();
-            int percentComplete = foo.BoroughPercentCompletion(this.name, out diamondsAcquired);
+            int percentComplete = boroughContent.GetComponent<BoroughSelect>().BoroughPercentCompletion(this.name, out diamondsAcquired);
             textCompleted.text = percentComplete + "%";
             textCompleted.gameObject.SetActive(true);
         }

@@ -397,9 +397,6 @@ public class ConnectionLine : MonoBehaviour
 
     private Vector3 CalculateOffset(float radiusOff, Vector3 start, Vector3 end)
     {
-        Vector3 reverseNorm = end - start;
-        Vector3 normal = reverseNorm.normalized;
-        Vector3 offset = normal * radiusOff;
-        return offset;
+        return (end - start).normalized * radiusOff;
     }
 }
