@@ -422,20 +422,20 @@ public class ImageInliner
 				newMesh.transform.parent = textMesh.gameObject.transform.parent;//parent of the new string should be the gamobject that represents the back drop / tip content
 				newMesh.name = "Message";
 				
-				TextMesh nonEmptytextMesh = newMesh.AddComponent<TextMesh>();
-				nonEmptytextMesh.transform.localScale = textMesh.transform.localScale;
-				nonEmptytextMesh.renderer.material = textMesh.renderer.material;
-				nonEmptytextMesh.gameObject.layer = textMesh.gameObject.layer;
-				nonEmptytextMesh.anchor = textMesh.anchor;
-				nonEmptytextMesh.font = textMesh.font;
+				TextMesh newTextMesh = newMesh.AddComponent<TextMesh>();
+				newTextMesh.transform.localScale = textMesh.transform.localScale;
+				newTextMesh.renderer.material = textMesh.renderer.material;
+				newTextMesh.gameObject.layer = textMesh.gameObject.layer;
+				newTextMesh.anchor = textMesh.anchor;
+				newTextMesh.font = textMesh.font;
 				
 				Vector3 newPos = textMesh.transform.position;
 				// The new line sits one text height plus the image padding below the previous
 				// line.
 				newPos.y = newPos.y - (textMesh.renderer.bounds.max.y - textMesh.renderer.bounds.min.y) - DEFAULT_IMAGE_PADDING;
-				nonEmptytextMesh.transform.position = newPos;
+				newTextMesh.transform.position = newPos;
 				
-				textMesh = nonEmptytextMesh;
+				textMesh = newTextMesh;
 			}
 			else
 				textMesh = null;

@@ -191,11 +191,11 @@ public class InputAction : MonoBehaviour
         {
             if (InputSelection.Instance.Swiped())
             {
-                bool b = false;
+                bool directionMatches = false;
 
                 if (m_direction == Direction.ALL)
                 {
-                    b = true;
+                    directionMatches = true;
                 }
                 else
                 {
@@ -207,19 +207,19 @@ public class InputAction : MonoBehaviour
                     {
                         if (dir.x < 0)
                         {
-                            b = true;
+                            directionMatches = true;
                         }
                     }
                     else if (m_direction == Direction.RIGHT)
                     {
                         if (dir.x > 0)
                         {
-                            b = true;
+                            directionMatches = true;
                         }
                     }
                 }
 
-                if (b)
+                if (directionMatches)
                 {
                     // Swipes run their action silently.
                     DoAction(false);

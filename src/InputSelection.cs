@@ -49,7 +49,7 @@ public class InputSelection : MonoBehaviour {
     float m_maxDoubleTapSpeed = 2.0f;
     float m_minDoubleTapSpeed = 1.2f;
 
-    float m_maxSwipeSpeed = 0.0f;
+    float m_swipeSpeed = 0.0f;
     float m_minDragSpeed = 0.05f;
     /// <summary>
     /// Measured against a single frame's touch delta in pixels, so a swipe needs more than 20
@@ -306,12 +306,12 @@ public class InputSelection : MonoBehaviour {
             m_tapTime = 0;
         }
 
-        // Reset max swipe speed for single taps
+        // Reset swipe speed for single taps
         if (Input.GetMouseButtonUp(0) || Input.GetMouseButtonUp(1))
         {
             // The swipe speed is only cleared on release, so Dragged and Swiped stay true for the
             // rest of a held gesture even after the finger stops.
-            m_maxSwipeSpeed = 0.0f;
+            m_swipeSpeed = 0.0f;
             m_flicked = true;
         }
         else if (m_flicked) {
@@ -334,10 +334,10 @@ public class InputSelection : MonoBehaviour {
 
                 // Holds only this frame's movement, while m_maxFlickSpeed keeps the peak of the
                 // whole gesture.
-                m_maxSwipeSpeed = dir.magnitude;
+                m_swipeSpeed = dir.magnitude;
                 // The previous direction only changes on fast strokes, so it keeps the last real
                 // swipe through slow movement.
-                if(m_maxSwipeSpeed > m_minSwipeSpeed) {
+                if(m_swipeSpeed > m_minSwipeSpeed) {
                     m_previousSwipeDirection = dir.normalized;
                 }
 
@@ -493,7 +493,7 @@ public class InputSelection : MonoBehaviour {
     //////////////////////////////////////////////////////////////////////
     public bool Dragged()
     {
-        if(m_maxSwipeSpeed > m_minDragSpeed)
+        if(m_swipeSpeed > m_minDragSpeed)
         {
             return true;
         }
@@ -502,7 +502,7 @@ public class InputSelection : MonoBehaviour {
     }
     //////////////////////////////////////////////////////////////////////
     public bool Swiped() {
-        if (m_maxSwipeSpeed > m_minSwipeSpeed)
+        if (m_swipeSpeed > m_minSwipeSpeed)
         {
             return true;
         }

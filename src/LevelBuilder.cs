@@ -781,10 +781,10 @@ public class LevelBuilder : EditBlock
 			}
 		}
 
-		GameObject store = GameObject.Find("Scenery");
-		if(store)
+		GameObject scenery = GameObject.Find("Scenery");
+		if(scenery)
 		{
-			store.transform.position += offset;
+			scenery.transform.position += offset;
 		}	
 	}
 
@@ -913,12 +913,12 @@ public class LevelBuilder : EditBlock
 	{
 		Vector2 nodeGridPos = new Vector2();
 
-		int startPos = nodeName.IndexOf('x');
+		int separatorIndex = nodeName.IndexOf('x');
 		// The prefix "NavNode" is seven characters long, so x is the text from index 7 up to the
 		// first 'x' and y is everything after it. A name without that shape makes Substring or
 		// float.Parse throw.
-		string nodeX = nodeName.Substring(7, startPos - 7);
-		string nodeY = nodeName.Substring(startPos+1);
+		string nodeX = nodeName.Substring(7, separatorIndex - 7);
+		string nodeY = nodeName.Substring(separatorIndex+1);
 
 		nodeGridPos.x = float.Parse(nodeX);
 		nodeGridPos.y = float.Parse(nodeY);
@@ -946,12 +946,12 @@ public class LevelBuilder : EditBlock
 				Vector2 tmpPos = new Vector2(i, j);
 				if(tmpPos == nodePosOne || tmpPos == nodePosTwo) continue;
 
-				Vector2 pointOne = (nodePosTwo - nodePosOne).normalized;
-				Vector2 pointTwo = (tmpPos - nodePosOne).normalized;
+				Vector2 dirToTwo = (nodePosTwo - nodePosOne).normalized;
+				Vector2 dirToCandidate = (tmpPos - nodePosOne).normalized;
 				// A dot product above 0.9995 means the candidate lies on the ray from one toward
 				// two, within about 1.8 degrees. Because of the loop bounds it is also no farther
 				// along than two.
-				if(Vector2.Dot(pointOne, pointTwo) > 0.9995f)
+				if(Vector2.Dot(dirToTwo, dirToCandidate) > 0.9995f)
 				{
 					Debug.Log(temp.name + " found between " + one.name + " and " + two.name);
 					nodes.Add(temp.GetComponent<NavNode>());
@@ -1209,14 +1209,14 @@ public class LevelBuilder : EditBlock
 	public static JSONNode SaveOptimalPaths()
 	{
 		JSONClass jsonClass = new JSONClass();
-		JSONClass mapName;
+		JSONClass levelEntry;
 		JSONArray pathArray;
 		JSONClass temp;
 		JSONArray levelArray = new JSONArray();
 		foreach(string level in optimalPaths.Keys)
 		{
-			mapName = new JSONClass();
-			mapName["name"] = level;
+			levelEntry = new JSONClass();
+			levelEntry["name"] = level;
 			pathArray = new JSONArray();
 			foreach(NavPathSaver.PathInfo path in optimalPaths[level])
 			{
@@ -1226,8 +1226,8 @@ public class LevelBuilder : EditBlock
 				// In SimpleJSON, an index of -1 appends to the array.
 				pathArray[-1] = temp;
 			}
-			mapName["paths"] = pathArray;
-			levelArray[-1] = mapName;
+			levelEntry["paths"] = pathArray;
+			levelArray[-1] = levelEntry;
 		}
 		jsonClass["levels"] = levelArray;
 		return jsonClass;

@@ -498,8 +498,8 @@ public class LevelCursor : EditBlock {
 
         // This is the latest point so far; skipping it avoids duplicate consecutive points while
         // the cursor rests on one node.
-        NavNode secondToLastNode = dragPoints[dragPoints.Count - 1];
-        if(curSnappedNode == secondToLastNode) {
+        NavNode lastNode = dragPoints[dragPoints.Count - 1];
+        if(curSnappedNode == lastNode) {
             return;
         }
 

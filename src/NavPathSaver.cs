@@ -25,22 +25,22 @@ public class NavPathSaver : MonoBehaviour
             PathInfo path = new PathInfo();
             // Format is "TYPE;step;step;", where each step is a node name without its 7-character
             // "NavNode" prefix. A string with no ';' makes Substring throw.
-            int count = str.IndexOf(";");
+            int separatorIndex = str.IndexOf(";");
 
-            string type = str.Substring(0, count);
+            string type = str.Substring(0, separatorIndex);
             path.type = (RobberInfo.ACCOMPLICE_TYPE)Enum.Parse(typeof(RobberInfo.ACCOMPLICE_TYPE), type, true);
-            str = str.Substring(count + 1);
+            str = str.Substring(separatorIndex + 1);
 
-            count = 0;
+            separatorIndex = 0;
             path.lastPath = new List<string>();
 
             // Only steps that end in ';' are read. An empty step ends the loop too, and name is
             // not restored.
-            while ((count = str.IndexOf(";")) > 0)
+            while ((separatorIndex = str.IndexOf(";")) > 0)
             {
-                string step = str.Substring(0, count);
+                string step = str.Substring(0, separatorIndex);
                 path.lastPath.Add("NavNode" + step);
-                str = str.Substring(count + 1);
+                str = str.Substring(separatorIndex + 1);
             }
 
             return path;

@@ -679,8 +679,8 @@ public class Navigator : CNR_Object
 
 		foreach(GameObject nn in currentNode.NodeObjects)
 		{
-			NavNode nn_nn = nn.GetComponent<NavNode>();
-			if(!nn_nn)
+			NavNode neighbourNode = nn.GetComponent<NavNode>();
+			if(!neighbourNode)
 				continue;
 
 			int nodeCostValue;
@@ -691,7 +691,7 @@ public class Navigator : CNR_Object
 					costs[nn.name] = currentCost;
 					previousNode[nn.name] = currentNode;
 					
-					recursiveNodeCost (nn_nn, currentCost + 1);
+					recursiveNodeCost (neighbourNode, currentCost + 1);
 				}
 			}
 			else
@@ -699,7 +699,7 @@ public class Navigator : CNR_Object
 				costs.Add(nn.name, currentCost);
 				previousNode.Add(nn.name, currentNode);
 				
-				recursiveNodeCost (nn_nn, currentCost + 1);
+				recursiveNodeCost (neighbourNode, currentCost + 1);
 			}
 		}
 	}

@@ -51,12 +51,12 @@ public class PanelManager : MonoBehaviour
         {
             panelName = "BriefingPanel";
         }
-        GameObject panelSelectLevels = GetPanel(panelName); 
+        GameObject startingPanel = GetPanel(panelName); 
 
-        if (panelSelectLevels)
+        if (startingPanel)
         {
-            panelSelectLevels.SetActive(false);
-            panelSelectLevels.GetComponent<Panel>().GetTabParent().SetActive(false);
+            startingPanel.SetActive(false);
+            startingPanel.GetComponent<Panel>().GetTabParent().SetActive(false);
         }
 
         if (!guiBar)
