@@ -94,7 +94,7 @@ public class LevelSelection : Action {
         m_minHaulAmount = MissionManager.Get().GetCash(m_levelName);
 		
 		// Set intital states
-		if ( !PlayerPrefs.HasKey ( LevelSelectState.COMPLETED_0.ToString().ToString() ) ) {
+		if ( !PlayerPrefs.HasKey ( LevelSelectState.COMPLETED_0.ToString() ) ) {
 			PlayerPrefs.SetInt( LevelSelectState.COMPLETED_0.ToString(), 0 );
 		}
         if (!PlayerPrefs.HasKey(m_levelName+LevelSelectState.COMPLETED_0.ToString()))

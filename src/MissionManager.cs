@@ -1020,7 +1020,7 @@ public class MissionManager
 						StringTranslator.GetString("QUICK_TIP_DESC_00"), hintButtons, itemIcons, itemNames);
 		}else
 		{
-			for(int i = 0; i < 4; i++)
+			for(int i = 0; i < hintItems.Length; i++)
 			{
 				if(!hintItems[i].Equals(defaultHint) && !hintItems[i].Equals(string.Empty)){
 					Texture2D icon = (Texture2D) Resources.Load("Textures/ItemIcons/Items_Icon_Large_"+hintItems[i], typeof(Texture2D));

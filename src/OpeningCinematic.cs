@@ -82,8 +82,7 @@ public class OpeningCinematic : MonoBehaviour
 
         if (m_isDone == true)
         {
-            LoadingScreen loadScreen = LoadingScreen.Get();
-            loadScreen.LoadLevel("1_Start");
+            LoadingScreen.Get().LoadLevel("1_Start");
         }
 
     }
