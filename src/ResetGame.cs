@@ -185,24 +185,24 @@ public class ResetGame : MonoBehaviour
 
     private string DisplayResetCode()
     {
-        string comboCode = string.Empty;
-        string paddingStr = string.Empty;
+        string padding = string.Empty;
+        string comboText = string.Empty;
         int comboStrLength = 0;
 
         for (int i = 0; i < MAX_COMMANDS; i++)
         {
             string comboStr = GetNameFromIndex(m_order[i]);
-            paddingStr += comboStr + " ";
+            comboText += comboStr + " ";
             comboStrLength += comboStr.Length;
         }
 
         // use to pad the text
         for (int i = Mathf.Max(MAX_PADDING - comboStrLength, 0); i > 0; i--)
         {
-            comboCode += " ";
+            padding += " ";
         }
 
-        return "\n\n" + comboCode + paddingStr;
+        return "\n\n" + padding + comboText;
     }
 
     public void PressedResetButton(int buttonIndex, ResetGameItem targetButton)

@@ -9,8 +9,8 @@ public class RevealScene : MonoBehaviour
 	// Use this for initialization
 	void Start ()
     {
-        GameObject[] inactiveChildObjs = (GameObject[])FindObjectsOfType(typeof(GameObject));
-        foreach (GameObject obj in inactiveChildObjs)
+        GameObject[] sceneObjects = (GameObject[])FindObjectsOfType(typeof(GameObject));
+        foreach (GameObject obj in sceneObjects)
         {
             DisableHideFlags(obj);
         }

@@ -855,9 +855,9 @@ public class Robber : Navigator
                 break;
             }
 
-            Robber rider = node.GetWheelMan();
-            if (rider != null && rider != this)
-                SetExtraPath(true,rider.GetComponent<LineStyle>(),rider);
+            Robber wheelman = node.GetWheelMan();
+            if (wheelman != null && wheelman != this)
+                SetExtraPath(true,wheelman.GetComponent<LineStyle>(),wheelman);
         }
     }
     public void CheckAndHandleCorner(NavNode prevNode, NavNode curNode, NavNode nextNode)
@@ -1337,10 +1337,10 @@ public class Robber : Navigator
             return false;
         }
             
-        GameObject obj_ = activeRobber.GetInfo().UseItem("Turbo", gameObject);
-        if (obj_ != null)
+        GameObject turboItem = activeRobber.GetInfo().UseItem("Turbo", gameObject);
+        if (turboItem != null)
         {
-            obj_.transform.parent = gameObject.transform;
+            turboItem.transform.parent = gameObject.transform;
             if (activeRobber.GetInfo().GetItemCountWithFree("Turbo") <= 0)
             {
                 sprintCount.gameObject.SetActive(false);

@@ -68,15 +68,15 @@ public class RobberBailInformation
 			char[] delimiter = {'{', '"', ':', ',', '}', ' ', '\0'};
 			// Splitting on braces, quotes, colons, commas and spaces makes names with spaces split
 			// into extra tokens, which breaks the key/value pairing.
-			string[] enumString = arrestRecord.Split(delimiter, System.StringSplitOptions.RemoveEmptyEntries);
+			string[] tokens = arrestRecord.Split(delimiter, System.StringSplitOptions.RemoveEmptyEntries);
 			
 			// Cleared before parsing, so a failed parse leaves only the entries added up to that
 			// point.
 			ArrestRecord.Clear();
-			for(int i = 0; i < enumString.Length; i+= 2)
+			for(int i = 0; i < tokens.Length; i+= 2)
 			{
 				// An odd token count makes i+1 out of range; the catch below logs it.
-				ArrestRecord.Add(enumString[i].Trim(), int.Parse(enumString[i+1].Trim()));
+				ArrestRecord.Add(tokens[i].Trim(), int.Parse(tokens[i+1].Trim()));
 			}
 		}
 		catch

@@ -709,9 +709,9 @@ public class RobberInfo
 				Panel panel = panelPrefab.GetComponent<Panel>();				
 				if(panel!=null)
 				{				
-					SetMissionContent ss = panel.gameObject.GetComponentInChildren<SetMissionContent>();
-					if(ss!=null)
-						ss.SetAccomplices();					
+					SetMissionContent missionContent = panel.gameObject.GetComponentInChildren<SetMissionContent>();
+					if(missionContent!=null)
+						missionContent.SetAccomplices();					
 				}
 					
 			}

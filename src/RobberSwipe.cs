@@ -8,7 +8,7 @@ public class RobberSwipe : Action {
     /// <summary>
     /// The swipe must be within 0.3 of parallel, so a dot of 0.8 passes and 0.6 does not.
     /// </summary>
-    private float myLittleThreshold = 0.3f;
+    private float m_parallelTolerance = 0.3f;
     private Vector3 m_swipeDirection = Vector3.zero;
     private const float SPEED_MOD_TIME = 1.0f; // in seconds.
     private float m_curModSpeedTime;
@@ -52,7 +52,7 @@ public class RobberSwipe : Action {
             float dot = Vector3.Dot(directionMoving, m_swipeDirection);
             if (m_slowDown) {
                 // Slow mode needs a swipe opposite the motion, for example dot -0.9.
-                if (dot < 0 && 1 - Mathf.Abs(dot) < myLittleThreshold) {
+                if (dot < 0 && 1 - Mathf.Abs(dot) < m_parallelTolerance) {
                     Robber robber = gameObject.GetComponent<Robber>();
                     // A riding robber cannot sneak; the camera still focuses him.
                     if (!robber.IsRiding) {
@@ -68,7 +68,7 @@ public class RobberSwipe : Action {
                 }
             } else {
                 // Sprint needs a swipe along the motion, for example dot 0.9.
-                if (dot > 0 && 1 - Mathf.Abs(dot) < myLittleThreshold) {
+                if (dot > 0 && 1 - Mathf.Abs(dot) < m_parallelTolerance) {
                     Robber robber = gameObject.GetComponent<Robber>();
                     CameraSystem.Instance.SetTarget(robber.transform);
                     if (!robber.IsRiding) {

@@ -180,8 +180,8 @@ public class SetMissionContent : Action
             }
             jailMeshes.Clear();
 
-            string accomplices2;
-            var accomplices = MissionManager.Get().GetRequiredAccomplices(m_levelName, out accomplices2);
+            string accString;
+            var accomplices = MissionManager.Get().GetRequiredAccomplices(m_levelName, out accString);
 
 
             // m_accPics must hold at least two entries, because indexes 0 and 1 are read without a
@@ -213,10 +213,10 @@ public class SetMissionContent : Action
                     m_accText2.gameObject.SetActive(true);
                     // An '&' anywhere in the raw accomplice string marks the whole list as "and";
                     // otherwise it reads as "or".
-                    m_accText2.text = accomplices2.Contains("&") ? StringTranslator.GetString("AND_TEXT") : StringTranslator.GetString("OR_TEXT");
+                    m_accText2.text = accString.Contains("&") ? StringTranslator.GetString("AND_TEXT") : StringTranslator.GetString("OR_TEXT");
                 }
                 m_accText.gameObject.SetActive(true);
-                m_accText.text = accomplices2.Contains("&") ? StringTranslator.GetString("AND_TEXT") : StringTranslator.GetString("OR_TEXT");
+                m_accText.text = accString.Contains("&") ? StringTranslator.GetString("AND_TEXT") : StringTranslator.GetString("OR_TEXT");
                 m_accomplices.renderer.enabled = false;
                 for (int i = 0; i < m_accPics.Length; ++i)
                 {

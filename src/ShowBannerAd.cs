@@ -9,13 +9,13 @@ public class ShowBannerAd : Action
         // instance must exist.
         if (Application.loadedLevel >= 3)
         {
-            GameObject waitObject = GameObject.Find("FrameBottom");
+            GameObject frameBottom = GameObject.Find("FrameBottom");
             GameObject bannerObj = GameObject.Find("BannerAd(Clone)");
-            if (waitObject && bannerObj)
+            if (frameBottom && bannerObj)
             {
                 Debug.Log("DISPLAYING BANNER");
                 // The banner is moved onto the anchor in the bottom frame before it is displayed.
-                bannerObj.transform.position = waitObject.transform.FindChild("BannerAdPosition").position;
+                bannerObj.transform.position = frameBottom.transform.FindChild("BannerAdPosition").position;
                 bannerObj.GetComponent<BannerAd>().DisplayAd();
             }
         }

@@ -1635,10 +1635,10 @@ public class Store : MonoBehaviour
 		GameObject levelSelectionPanel = GameObject.Find("LevelSelectionPanel");
 		if(levelSelectionPanel != null)
 		{
-			Relay[] dynamics = levelSelectionPanel.GetComponents<Relay>();
-			if(dynamics != null)
+			Relay[] relays = levelSelectionPanel.GetComponents<Relay>();
+			if(relays != null)
 			{
-				foreach(Relay value in dynamics)
+				foreach(Relay value in relays)
 				{
 					if(value != null)
 					{

@@ -389,15 +389,15 @@ public class StoreDisplay : MonoBehaviour
     {
     }
 
-    public void SetItems(StoreItemSelection.SlotInformation[] to)
+    public void SetItems(StoreItemSelection.SlotInformation[] items)
     {
         // A null list hides the rows only once a row width is known. A null list before Start
         // still shows the rows but leaves them unfilled.
-        if (to == null && numPerRow != 0)
+        if (items == null && numPerRow != 0)
             Hide();
         else {
             Show();
-            allItems = to;
+            allItems = items;
             startIndex = 0;
             curPage = 0;
 

@@ -376,12 +376,12 @@ public class StringTranslator
 		if (translatedWithInnerStrings.Count != 0)
 		{
 			translatedWithInnerStrings.Sort();
-			int currentOffset = 0, currentItemFromNotInnerList = 0;
+			int currentOffset = 0, innerListIndex = 0;
 			// Keeps only the list positions held in translatedWithInnerStrings. The offset maps
 			// original indices to positions after removals.
 			for (int i = 0; i < stringList.Count; )
 			{
-				if (i != (translatedWithInnerStrings[currentItemFromNotInnerList] - currentOffset))
+				if (i != (translatedWithInnerStrings[innerListIndex] - currentOffset))
 				{
 					stringList.RemoveAt(i);
 					currentOffset++;
@@ -389,8 +389,8 @@ public class StringTranslator
 				else
 				{
 					i++;
-					currentItemFromNotInnerList ++;
-					if (currentItemFromNotInnerList >= translatedWithInnerStrings.Count)
+					innerListIndex ++;
+					if (innerListIndex >= translatedWithInnerStrings.Count)
 					{
 						break;
 					}

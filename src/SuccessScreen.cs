@@ -148,20 +148,20 @@ public class SuccessScreen : MonoBehaviour
                 if (skipping)
                 {
                     // awful way, but it will always work for jumping to the end of the current stage
-                    Transform thisTransform = this.transform.parent;
+                    Transform ancestor = this.transform.parent;
                     for (int j = 0; j < 2; j++) //2 hardcoded to check only 2 parents
                     {
-                        if (thisTransform.animation && thisTransform.animation.clip)
+                        if (ancestor.animation && ancestor.animation.clip)
                         {
-                            if (!thisTransform.animation.isPlaying)
+                            if (!ancestor.animation.isPlaying)
                             {
-                                thisTransform.animation.Play();
+                                ancestor.animation.Play();
                             }
-                            thisTransform.animation[thisTransform.animation.clip.name].time = thisTransform.animation.clip.length;
-                            thisTransform.GetComponent<PlayAnim>().enabled = false;
+                            ancestor.animation[ancestor.animation.clip.name].time = ancestor.animation.clip.length;
+                            ancestor.GetComponent<PlayAnim>().enabled = false;
                         }
 
-                        thisTransform = thisTransform.parent;
+                        ancestor = ancestor.parent;
                     }
 
                     skipping = false;

@@ -14,7 +14,7 @@ public class TurboTool : BaseItem
     private float turboTimer;
     private Robber rider;
     private Robber driver;
-    private bool itemShown = false;
+    private bool emittersStopped = false;
 
     private bool turboPaused = false;
     public float curvePauseDuration;
@@ -113,10 +113,10 @@ public class TurboTool : BaseItem
 
         // The drive emitters turn off at reTurboTime (2.5 seconds by default), before the turbo
         // ends at 3 seconds.
-        if (turboTimer >= reTurboTime && !itemShown)
+        if (turboTimer >= reTurboTime && !emittersStopped)
         {
             rider.driveEmitters.SetActive(false);
-            itemShown = true;
+            emittersStopped = true;
         }
 
         if (turboTimer >= initialBoostDuration && !boostDone)
