@@ -71,8 +71,7 @@ public class Security_Building : CNR_Building
 		{
 			if(node)
 			{
-				Vector3 nodePos = node.transform.position;
-				nodePath.Add(nodePos);
+				nodePath.Add(node.transform.position);
 			}
 		}
 		connectionLine.Make(nodePath);

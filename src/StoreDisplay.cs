@@ -260,9 +260,7 @@ public class StoreDisplay : MonoBehaviour
     float PositionOfRow(int row)
     {
         // Rows are laid out one row width apart, relative to the current page, which sits at 0.
-        float pos = rowWidth * (row - curPage);
-
-        return pos;
+        return rowWidth * (row - curPage);
     }
 
     public bool IsAnimating()

@@ -527,7 +527,7 @@ public class StoreItemSelection : MonoBehaviour
             if (robInfo.IsArrested)
             {
                 // Show popup
-                PopupCreator.CreateBailAccomplice((m_information as RobberSlotInformation).robberInfo, false);
+                PopupCreator.CreateBailAccomplice(robInfo, false);
             }
 
             // Not a member

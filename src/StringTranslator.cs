@@ -397,7 +397,7 @@ public class StringTranslator
 				}
 			}
 			
-			TranslateStrings(ref stringList, ++currentRecursiveDepth, 5);
+			TranslateStrings(ref stringList, ++currentRecursiveDepth, maxRecursiveDepth);
 		}
 	}
 

@@ -163,9 +163,7 @@ public class SuccessBehavior : MonoBehaviour
         string minutesText = (minutes < 10 ? "0" : string.Empty) + minutes + ":";
         string secondsText = (seconds < 10 ? "0" : string.Empty) + seconds + ".";
         string millisecondsText = (milliseconds < 10 ? "0" : string.Empty) + milliseconds;
-        string textFormat = minutesText + secondsText + millisecondsText;
-
-        return textFormat;
+        return minutesText + secondsText + millisecondsText;
     }
 
     public enum SuccessState

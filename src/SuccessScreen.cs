@@ -478,9 +478,7 @@ public class SuccessScreen : MonoBehaviour
         string minutesText = (minutes < 10 ? "0" : string.Empty) + minutes + ":";
         string secondsText = (seconds < 10 ? "0" : string.Empty) + seconds + ".";
         string millisecondsText = (milliseconds < 10 ? "0" : string.Empty) + milliseconds;
-        string textFormat = minutesText + secondsText + millisecondsText;
-
-        return textFormat;
+        return minutesText + secondsText + millisecondsText;
     }
 
     private void HideContinueButton()
