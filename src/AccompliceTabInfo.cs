@@ -458,26 +458,12 @@ public class AccompliceTabInfo : Action
 			if(robber.IsArrested)
 			{
 				// This subtracts remaining time from realtime since startup and compares the
-				// result with 1200 seconds; when it is reached, the jail state is shown without
-				// the arrested animation.
+				// result with 1200 seconds; once it is reached, the jail state below is shown
+				// without the arrested animation.
 				float secondsInArrest = Time.realtimeSinceStartup - robber.RobberBailInformation.RemainingArrestTime;
 				
-				if(secondsInArrest >= 60 * 20)//20 minutes
-				{
-					buttonState = ButtonState.JAIL;
-					
-					if(JailOverlay)
-					{
-						JailOverlay.SetActive(true);
-					}
-					
-					if(JailTime)
-					{
-						JailTime.SetActive(true);
-					}
-				}
 				//this is necessary cause actions in a prefab just kinda suck...
-				else if(robber.WasJustArrested)//this is necessary cause actions in a prefab just kinda suck...
+				if(secondsInArrest < 60 * 20 && robber.WasJustArrested)//20 minutes; this is necessary cause actions in a prefab just kinda suck...
 				{	
 					if(ArrestedAction)//this is necessary cause actions in a prefab just kinda suck...
 					{
