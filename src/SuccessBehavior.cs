@@ -91,7 +91,6 @@ public class SuccessBehavior : MonoBehaviour
                 case SuccessState.TALLY_DANGER_DIAMOND:
                     if (MissionManager.Get().DidCompleteCallingCardGoal(Application.loadedLevelName))
                     {
-                        currentCP = 1;
                         m_rewardDiamond = true;
                         m_bucksCount = MissionManager.Get().GetDangerDiamondBucks(Application.loadedLevelName);
                     }
