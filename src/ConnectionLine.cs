@@ -180,14 +180,7 @@ public class ConnectionLine : MonoBehaviour
         // span the same number of steps.
         int midIndex = totalPoints / 2;
 
-        if (startObject.renderer)
-        {
-            startPosNoOffset = startObject.renderer.bounds.center;
-        }
-        else
-        {
-            startPosNoOffset = startObject.transform.position;
-        }
+        startPosNoOffset = StartPoint();
         Vector3 startPos = startPosNoOffset + startOffset;
         targetPosNoOffset = targetObj.transform.position;
 		Vector3 targetPos = targetPosNoOffset + endOffset;
@@ -320,7 +313,7 @@ public class ConnectionLine : MonoBehaviour
 
         // If either end has moved since Select, the line is rebuilt from the new positions.
         // Setting INACTIVE first lets Select get past its status guard.
-        if (startPosNoOffset != (startObject.renderer ? startObject.renderer.bounds.center : startObject.transform.position) || targetPosNoOffset != targetObject.transform.position)
+        if (startPosNoOffset != StartPoint() || targetPosNoOffset != targetObject.transform.position)
         {
             status = Status.INACTIVE;
             Select(targetObject);
@@ -393,6 +386,16 @@ public class ConnectionLine : MonoBehaviour
         mid.y = end.y;
         mid.z = end.z;
         return mid;
+    }
+
+    // The start object's renderer centre, or its position when it has no renderer.
+    private Vector3 StartPoint()
+    {
+        if (startObject.renderer)
+        {
+            return startObject.renderer.bounds.center;
+        }
+        return startObject.transform.position;
     }
 
     private Vector3 CalculateOffset(float radiusOff, Vector3 start, Vector3 end)
