@@ -1728,6 +1728,7 @@ public class CNR_GameManager : MonoBehaviour {
 	//bankApproached set to false because this function clears out the whole path
 	public void ClearPath()
 	{
+		banksApproached = 0;
 		// Escape is cleared before approach, so no state ever has escape ready without approach.
 		SetEscapeReady(false);
 		SetApproachReady(false);
@@ -1836,9 +1837,9 @@ public class CNR_GameManager : MonoBehaviour {
 		
 		if (arrayIn != null && mLevelFailRecord != null)
 		{
-			// The loop is bounded by the saved array's length, not by the list's. A saved record
-			// longer than the current level count would index past the end of the list.
-			for (int i = 0; i < arrayIn.Count; ++i)
+			// A saved record longer than the current level count is read only as far as the list
+			// goes.
+			for (int i = 0; i < arrayIn.Count && i < mLevelFailRecord.Count; ++i)
 			{
 				mLevelFailRecord[i] = arrayIn[i].AsInt;
 			}

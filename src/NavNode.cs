@@ -115,16 +115,13 @@ public class NavNode : CNR_Object
 			if (node)
 			{
 				ConnectedNodes.Add( node );
-				
-				// base.CNR_Init runs once per valid neighbour. A node with no valid neighbours
-				// never reaches it.
-				base.CNR_Init();
 			}
 			else
 			{
 				Debug.LogError( "NodeObject " + link.name + " Does Not Contain a NavNode Component!");
 			}
 		}
+		base.CNR_Init();
 		
 		if(m_iconRenderer)
 		{

@@ -126,7 +126,10 @@ public class Navigator : CNR_Object
 				foreach(GameObject gameObj in NavNodeObjList)
 				{
 					if(gameObj == null)
+					{
 						Debug.Log("Null object in list for navigator "+gameObject.name);
+						continue;
+					}
 					NavNode currentNode = gameObj.GetComponent<NavNode>();
 					NavNodeList.Add(currentNode);
 					if(my_robber_component)

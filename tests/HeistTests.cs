@@ -255,6 +255,18 @@ public class HeistTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	[Fact]
+	public void ACopWhoseRouteListHasAnEmptySlotStillPatrolsTheRest()
+	{
+		LevelWorld.Extra = () => LevelWorld.PatrolCop.GetComponent<Navigator>().NavNodeObjList.Insert(2, null);
+		LevelWorld.Heist();
+		LevelWorld.Plan();
+		Navigator cop = LevelWorld.PatrolCop.GetComponent<Navigator>();
+		Assert.True(cop.IsVerified());
+		Assert.True(Host.RunUntil(() => On(cop, "1x2"), 5f));
+		Assert.Empty(Host.Exceptions);
+	}
+
 	// ---- the end of the level
 	[Fact]
 	public void SuccessCountsTheCashAndDiamondsShowsAndSavesTheRewardsAndNextLoadsTheRewardMission()

@@ -1,6 +1,7 @@
 // Planning the heist: drawing robbers' routes over the node map, revealing the best route, and the
 // plan camera. The level is LevelWorld's small scene (3x2 nodes: leader at 0x0, bank at 2x0, hideout at 2x1).
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -182,6 +183,37 @@ public class PlanningTests
 		Assert.Equal(Plan.PlanType.GO, Plan.GetState());
 		Assert.Equal(3, RevealPath.freeCount);
 		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
+	public void HidingARevealedRouteWhereTheHackerAlsoCrossesTheBankStillLetsTheBankReadyTheApproach()
+	{
+		string file = Path.Combine(Application.dataPath, "Resources", "TextAssets", "OptimalPaths.bytes");
+		byte[] shipped = File.ReadAllBytes(file);
+		try
+		{
+			LevelWorld.Boot();
+			InventoryManager.Get().UnlockAccomplice("HACKER_NAME");
+			LevelWorld.Extra = () => LevelWorld.AddRobber(RobberInfo.ACCOMPLICE_TYPE.HACKER, "NavNode0x1");
+			LevelWorld.Load("Tutorial_Alarm");
+			LevelWorld.Plan();
+			LevelWorld.DrawRoute(Leader, "1x0", "2x0", "2x1");
+			LevelWorld.DrawRoute(LevelWorld.Robbers[1], "1x1", "2x1", "2x0");
+			LevelWorld.Builder.RegisterOptimalPath(); // the editor stores them as the level's best routes
+			Store.SetItemCount("RevealPath", 1);
+			LevelWorld.Tap(LevelWorld.Reveal);
+			LevelWorld.Tap(LevelWorld.Reveal);
+			Assert.False(LevelWorld.Game.GetApproachReady());
+
+			LevelWorld.DrawRoute(Leader, "1x0", "2x0");
+			Assert.True(LevelWorld.Game.GetApproachReady());
+			Assert.Equal(Plan.PlanType.ESCAPE, Plan.GetState());
+			Assert.Empty(Host.Exceptions);
+		}
+		finally
+		{
+			File.WriteAllBytes(file, shipped);
+		}
 	}
 
 	[Fact]

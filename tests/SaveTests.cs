@@ -289,6 +289,21 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void ASaveFromABuildWithMoreLevelsLoadsItsFailRecordAsFarAsTheLevelsGo()
+	{
+		Start(true);
+		JSONNode root = new JSONClass();
+		// written by a build of 512 levels, 8 levels a number
+		for (int i = 0; i < 64; i++) root["data"]["LevelFailRecord"][-1].AsInt = 268435456;
+		root["data"]["Inventory"]["fatBucks"].AsInt = 250;
+		using (FileStream file = File.Create(TestWorld.SaveFile)) root.SaveToStream(file);
+
+		Assert.True(SaveManager.Load());
+		Assert.Equal("268435456", (string)CNR_GameManager.SaveFailRecord()[0]);
+		Assert.Equal(250, InventoryManager.Get().GetFatBucks());
+	}
+
+	[Fact]
 	public void ACorruptSaveFileMakesLoadReturnFalseAndTheGameStartsFresh()
 	{
 		Start(true);
