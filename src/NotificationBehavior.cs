@@ -241,7 +241,7 @@ public class NotificationBehavior : MonoBehaviour
             // Another notification is still displayed, so keep the popups hidden
             // and the camera movement disabled
             DisableAllPopups();
-            CameraSystem.DisableCameraMovement(notification.gameObject);
+            CameraSystem.DisableCameraMovement(mActiveNotifications[0].gameObject);
         }
     }
 

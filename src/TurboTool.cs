@@ -58,9 +58,10 @@ public class TurboTool : BaseItem
 
         driver = owner.GetComponent<Robber>();
 
-        rider.turbo = this;
-        // The driver and the rider can be different robbers; the turbo belongs only to the rider.
+        // The driver and the rider can be different robbers, or the same one; the turbo belongs
+        // only to the rider.
         driver.turbo = null;
+        rider.turbo = this;
 
         // Example with the defaults: 10 * 2.5 = 25 speed for the first 0.2 seconds, then 10.
         rider.speed = turboSpeed * initialBoostModifier;

@@ -231,6 +231,23 @@ public class ItemTests
 	}
 
 	[Fact]
+	public void ARidingLeaderWithATurboOfHisOwnKeepsItForTheRide()
+	{
+		Play(Turbo, "Tutorial_Wheelman_Turbo", new[] { "RW..", "...B", "...H" }, new[] { TYPE.WHEEL_MAN }, "Turbo", 2);
+		RobberInfo leader = InventoryManager.Get().GetRobberInfo(TYPE.LEADER);
+		leader.EnsureSlotAvailable(0); // the crew tab puts one in his first slot
+		leader.ReplaceItem(0, "Turbo", 2);
+		LevelWorld.Plan();
+		LevelWorld.DrawRoute(Leader, "1x0", "2x0", "3x0", "3x1", "3x2");
+		Go();
+		Assert.True(Host.RunUntil(() => Leader.IsRiding, 3f));
+		Swipe(Leader, new Vector2(1f, 0f));
+		Assert.Equal(GameObject.Find("Turbo(Clone)"), Leader.turbo.gameObject);
+		Assert.True(Leader.turbo.IsOn());
+		Assert.Empty(Host.Exceptions);
+	}
+
+	[Fact]
 	public void ADragFromANodeOffTheRouteClearsARouteEndingAtTheWheelman()
 	{
 		Play(Turbo, "Tutorial_Wheelman_Turbo", new[] { "RW..", "...B", "...H" }, new[] { TYPE.WHEEL_MAN }, "Turbo", 2);

@@ -500,6 +500,26 @@ public class PanelTests
 		Assert.Empty(Host.Exceptions);
 	}
 
+	[Fact]
+	public void ANoticeShownWhenTheOneBeforeItGoesKeepsTheCameraLockedPastAHintPopup()
+	{
+		TestWorld.FreshAtTitle();
+		GameObject first = Notice("First");
+		first.GetComponent<NotificationBehavior>().DisplayImmediately = true;
+		GameObject second = Notice("Second");
+		Host.Run(0.5f);
+		Assert.True(Shown(first) && !Shown(second) && !CameraSystem.CameraMovementEnabled);
+		Tap(first.transform.Find("SingleButton").gameObject);
+		Assert.True(Shown(second));
+		MissionManager.Get().SetHintItems(MissionManager.Get().GetOptionalItems("Generic_Cops_SquareAndAlleys"));
+		MissionManager.Get().CreateHintPopup(); // as a level start offers after repeated busts
+		Tap(TestWorld.Popup().transform.Find("Button1").gameObject); // no thanks
+		Assert.Null(TestWorld.Popup());
+		Assert.True(Shown(second));
+		Assert.False(CameraSystem.CameraMovementEnabled);
+		Assert.Empty(Host.Exceptions);
+	}
+
 	// ---- cinematics
 	static TypewriteText s_typewriter;
 	static string Line() { return s_typewriter.GetComponent<TextMesh>().text; }
