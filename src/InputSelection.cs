@@ -288,10 +288,10 @@ public class InputSelection : MonoBehaviour {
         // DoubleTap
         m_doubleTap = false;
 
-        // This decay comes from the sub-millisecond fraction of Time.time, so it changes from
-        // frame to frame rather than following elapsed time.
-        float fraction = ((Time.time * 1000) % 1);
-        m_tapTime = Mathf.Max(0, m_tapTime - fraction * 0.1f);
+        // The score decays by 3 for each second of real time, so two releases less than 0.4
+        // seconds apart make a double tap, whatever the frame rate.
+        float fraction = TimeExtensions.GetRealDeltaTime();
+        m_tapTime = Mathf.Max(0, m_tapTime - fraction * 3.0f);
 
         if (Input.GetMouseButtonUp(0) || Input.GetMouseButtonUp(1))
         {

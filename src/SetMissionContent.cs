@@ -355,8 +355,12 @@ public class SetMissionContent : Action
         var requiredAccomplices = MissionManager.Get().GetRequiredAccomplices(m_levelName, out accomplices);
 
 
-        // An empty first entry, or a need for more than one accomplice, hides the whole optional
-        // gear section.
+        // The section and the none label are put back first, as a job shown before may have
+        // changed them. An empty first entry, or a need for more than one accomplice, hides the
+        // whole optional gear section.
+        transform.FindChild("OptionalGear").gameObject.SetActive(true);
+        transform.FindChild("OptionalGearHighlight").gameObject.SetActive(true);
+        m_optionalItemsNone.renderer.enabled = false;
         if (optionalItems[0] == string.Empty || requiredAccomplices.Count > 1)
         {
             transform.FindChild("OptionalGear").gameObject.SetActive(false);

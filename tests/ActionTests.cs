@@ -389,10 +389,10 @@ public class ActionTests
 	}
 
 	[Fact]
-	public void ASwipeOnAColliderRunsTheActionForItsDirectionAndAHeldPressIsNoTap()
+	public void ASwipeOnAColliderRunsTheActionForItsDirectionAHeldPressIsNoTapAndTwoQuickTapsAreADoubleTap()
 	{
 		TestWorld.FreshAtTitle();
-		GameObject pager = null, left = null, right = null, held = null, button = null;
+		GameObject pager = null, left = null, right = null, held = null, button = null, zoom = null;
 		Host.Build(() =>
 		{
 			left = Hidden("PageLeft");
@@ -407,6 +407,8 @@ public class ActionTests
 			swipeRight.m_direction = InputAction.Direction.RIGHT;
 			button = TestWorld.GuiElement("HoldButton", null, -4f, -2f);
 			TestWorld.Tappable(button, Show(button, held));
+			zoom = TestWorld.GuiElement("ZoomButton", null, 0f, 2f);
+			TestWorld.Tappable(zoom, Message(zoom, "Ping")).m_touchType = InputAction.TouchType.DOUBLE_TAP;
 		});
 		Vector3 p = Host.ScreenPoint(pager);
 		Host.MouseDown(p);
@@ -427,6 +429,31 @@ public class ActionTests
 		Host.Tap(button);
 		Host.Run(0.2f);
 		Assert.True(held.activeSelf);
+
+		// at 10 and at 60 frames a second, two taps a second apart are two taps; a tenth of a second apart, a double tap
+		ActionTestLog log = zoom.AddComponent<ActionTestLog>();
+		try
+		{
+			foreach (float fps in new[] { 10f, 60f })
+			{
+				Host.FrameTime = 1f / fps;
+				Host.Tap(zoom);
+				Host.Run(1f);
+				Host.Tap(zoom);
+				Host.Run(1f);
+				Assert.Empty(log.m_calls);
+				Host.Tap(zoom);
+				Host.Run(0.1f);
+				Host.Tap(zoom);
+				Host.Run(1f);
+				Assert.Equal(new[] { "Ping" }, log.m_calls);
+				log.m_calls.Clear();
+			}
+		}
+		finally
+		{
+			Host.FrameTime = 1f / 30f;
+		}
 	}
 
 	[Fact]

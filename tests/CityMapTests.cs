@@ -324,11 +324,16 @@ public class CityMapTests
 		Tap(Mission("Tutorial_Hacker_Tool_Door"));
 		Assert.Equal("Tutorial_Pathing", LevelSelection.GetCurrentName());
 
-		// optional items: one widget per item, none left over from the job shown before; tapping one offers it
+		// optional items: one widget per item, none left over from the job shown before, and the section back after
+		// a job that hid it or showed its none label; tapping one offers it
 		Tap(Mission("Generic_Cops_SquareAndAlleys"));
 		Assert.Equal("Back alleys", Shown(c.m_jobTitle));
 		Tap(Mission("Tutorial_Alarm"));
+		Assert.False(c.transform.Find("OptionalGear").gameObject.activeSelf);
+		Tap(Mission("Generic_Cop_FollowPath"));
+		Assert.True(c.m_optionalItemsNone.renderer.enabled);
 		Tap(Mission("Generic_Cops_SquareAndAlleys"));
+		Assert.True(c.transform.Find("OptionalGear").gameObject.activeSelf && !c.m_optionalItemsNone.renderer.enabled);
 		OptionalItems[] items = Object.FindObjectsOfType<OptionalItems>();
 		Assert.Single(items);
 		Assert.Equal("SafeTool", items[0].GetInfo());
