@@ -290,8 +290,7 @@ public class InputSelection : MonoBehaviour {
 
         // The score decays by 3 for each second of real time, so two releases less than 0.4
         // seconds apart make a double tap, whatever the frame rate.
-        float fraction = TimeExtensions.GetRealDeltaTime();
-        m_tapTime = Mathf.Max(0, m_tapTime - fraction * 3.0f);
+        m_tapTime = Mathf.Max(0, m_tapTime - TimeExtensions.GetRealDeltaTime() * 3.0f);
 
         if (Input.GetMouseButtonUp(0) || Input.GetMouseButtonUp(1))
         {
