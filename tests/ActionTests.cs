@@ -432,6 +432,7 @@ public class ActionTests
 
 		// at 10 and at 60 frames a second, two taps a second apart are two taps; a tenth of a second apart, a double tap
 		ActionTestLog log = zoom.AddComponent<ActionTestLog>();
+		float frameTime = Host.FrameTime;
 		try
 		{
 			foreach (float fps in new[] { 10f, 60f })
@@ -452,7 +453,7 @@ public class ActionTests
 		}
 		finally
 		{
-			Host.FrameTime = 1f / 30f;
+			Host.FrameTime = frameTime;
 		}
 	}
 
